@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public static class CustomExtensions
+{
+    /// <summary>
+    /// Destroys every descendant, not only direct children. Destruction is deferred to the end of
+    /// the frame.
+    /// </summary>
+    public static void PurgeChildren(this Transform parent)
+    {
+        foreach (Transform transform in parent.GetComponentsInChildren<Transform>())
+        {
+            if (transform == parent)
+            {
+                continue;
+            }
+
+            SmartDestroy(transform.gameObject);
+        }
+    }
+
+    /// <summary>
+    /// Objects that are null or already destroyed are ignored.
+    /// </summary>
+    public static void SmartDestroy(Object obj)
+    {
+        if (obj == null)
+            return;
+
+        Object.Destroy(obj);
+    }
+}

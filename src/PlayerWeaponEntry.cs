@@ -1,0 +1,14 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct PlayerWeaponEntry
+{
+    public LootItemScriptableObject data;
+    public GameObject obj;
+    public GameObject muzzleFlash;
+
+    public Transform leftHandIk;
+    
+    public AudioClip[] FireSFX => data.fireSfx;
+    public AudioClip[] ReloadSFX => data.reloadSfx;
+}

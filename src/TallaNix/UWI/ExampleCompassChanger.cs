@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace TallaNix.UWI
+{
+    public class ExampleCompassChanger : MonoBehaviour
+    {
+        public int number;
+
+        private void Start()
+        {
+            // Runs once at Start and passes number unchanged as the compass style index.
+            UltimateWaypointIndicator.Instance.ChangeCompassStyle(number);
+        }
+    }
+}
