@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine.SceneManagement;
-using PlayFab;
 using Newtonsoft.Json;
 
 /// <summary>

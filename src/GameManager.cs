@@ -181,6 +181,11 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
                 }
             }
         }
+        else if (m_startTime > 0 && !isFinished)
+        {
+            UIManager.instance.SetTimer(timer);
+            if (timer <= 0) { isFinished = true; FinishRound(); }
+        }
 
         
     }
@@ -530,9 +535,12 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
         UIManager.instance.RoundLength = DeathmatchRoundLength;
 
         localPlayer.GetComponent<PlayerNetwork>().AutoAssignParty();
-        if(PhotonNetwork.IsMasterClient)
+        if (PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey("start_time"))
+            ResumeAlreadyStartedMatch((double)PhotonNetwork.CurrentRoom.CustomProperties["start_time"]);
+        else if(PhotonNetwork.IsMasterClient)
         {
             SpawnLoots();
+            UIManager.WaitingForPlayers();
             while (PhotonNetwork.CurrentRoom.PlayerCount < (desiredGameMode == GameModes.TeamDeathmatch.ToString() ? TDM_MinPlayers : DeathmatchMinPlayerCount))
                 yield return new WaitForSeconds(0.5f);
 
@@ -541,6 +549,7 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
             ht.Add("uuid", Helpers.GetRandomCode(8));
 
             PhotonNetwork.CurrentRoom.SetCustomProperties(ht);
+            PhotonNetwork.RaiseEvent(GameStartEventCode, null, new RaiseEventOptions { Receivers = ReceiverGroup.All }, SendOptions.SendReliable);
         }
     }
 
@@ -593,6 +602,7 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
             if (PhotonNetwork.IsMasterClient)
             {
                 StartCoroutine(HideRoomIn(DeathmatchRoundLength / 2f));
+                OrbsManager.instance.StartSpawning();
 
                 var customProps = PhotonNetwork.CurrentRoom.CustomProperties;
                 customProps.Add("start_time", StartTime);

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using NetPlayer;
 using Photon.Pun;
 using Photon.Realtime;
-using UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using ProTracer;
 using Random = UnityEngine.Random;
 
 [Serializable]

@@ -87,7 +87,7 @@ public class Leaderboard : MonoBehaviour
 		{
 			for (int j = 0; j < i - 1; j++)
 			{
-				if (list[j].kills > list[j + 1].kills)
+				if (list[j].kills < list[j + 1].kills)
 				{
 					var temp = list[j];
 					list[j] = list[j + 1];

@@ -1,5 +1,3 @@
-using PlayFab;
-using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;

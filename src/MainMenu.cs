@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Permissions;
-using UnityEngine.Networking;
 using Photon.Pun;
 using Photon.Realtime;
 using System;

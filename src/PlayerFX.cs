@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Per-player audio and visual effects, run on every client; anything that must happen once is
@@ -419,7 +418,7 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		compassMarker.gameObject.SetActive(false);
 	}
 
-	public void FireFX(RaycastHit? impact)
+	public void FireFX(RaycastHit? impact = null)
 	{
 		// A miss is sent as a point 200 units along the camera's view, with an empty tag that
 		// means no surface hit.

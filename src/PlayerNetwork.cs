@@ -5,22 +5,11 @@ using Photon.Pun;
 using UnityEngine.Animations.Rigging;
 using TallaNix.UWI;
 using System.Linq;
-using MyBox;
 using Cinemachine;
 using UnityEngine.UI;
 using Photon.Realtime;
 using TMPro;
 
-[System.Serializable]
-public class PlayerWeaponEntry
-{
-    public LootItemScriptableObject data;
-    public GameObject prefab;
-    public GameObject obj;
-    public Transform muzzleFlash;
-    public FireSoundArray FireSFX;
-    public FireSoundArray ReloadSFX;
-}
 [System.Serializable]
 public class LootObjectEntry
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-public struct PlayerWeaponEntry
+public class PlayerWeaponEntry
 {
     public LootItemScriptableObject data;
     public GameObject obj;

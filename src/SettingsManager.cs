@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Cinemachine;
-using DamageNumbersPro.Demo;
 
 public class SettingsManager : MonoBehaviour
 {

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PlayFab;
 using TMPro;
-using PlayFab.ClientModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using UnityEngine.UI;

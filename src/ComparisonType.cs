@@ -1,0 +1,6 @@
+public enum ComparisonType
+{
+    Equals,
+    GreaterThan,
+    SmallerThan
+}

@@ -1,0 +1,5 @@
+public enum DisablingType
+{
+    ReadOnly,
+    DontDraw
+}

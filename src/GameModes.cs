@@ -1,0 +1,6 @@
+public enum GameModes
+{
+    Deathmatch,
+    TeamDeathmatch,
+    BattleRoyale
+}

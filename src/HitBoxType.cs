@@ -1,0 +1,7 @@
+public enum HitBoxType
+{
+    Head,
+    Body,
+    Leg,
+    Hand
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class InventoryEntry
+{
+    public LootItemScriptableObject loot;
+    public int count;
+}

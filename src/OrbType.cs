@@ -1,0 +1,5 @@
+public enum OrbType
+{
+    Health,
+    Shield
+}

@@ -1,0 +1,5 @@
+// Inspector row of InventoryManager.StockDisplay; nothing reads its members, so it has none.
+[System.Serializable]
+public class StockEntry
+{
+}

@@ -1,0 +1,6 @@
+public enum UpdateFrameType
+{
+    Update,
+    Late,
+    Fixed
+}

@@ -1,0 +1,31 @@
+// Stand-in for URP's UniversalRendererData, ScriptableRendererFeature and ScreenSpaceAmbientOcclusion (renderer asset and its features).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UnityEngine.Rendering.Universal
+{
+    public class UniversalRendererData : ScriptableObject
+    {
+        public List<ScriptableRendererFeature> rendererFeatures = new List<ScriptableRendererFeature>();
+    }
+
+    public abstract class ScriptableRendererFeature : ScriptableObject
+    {
+        public abstract void Create();
+    }
+
+    public class ScreenSpaceAmbientOcclusion : ScriptableRendererFeature
+    {
+        public const string k_ShaderName = "Hidden/Universal Render Pipeline/ScreenSpaceAmbientOcclusion";
+        // The material the effect renders with; kept private as in URP (SettingsManager reaches it by reflection).
+        Material m_Material;
+
+        public ScreenSpaceAmbientOcclusion() { Create(); }
+
+        public override void Create()
+        {
+            if (m_Material == null)
+                m_Material = new Material(Shader.Find(k_ShaderName)) { name = k_ShaderName };
+        }
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for Unity's AudioClip and AudioSource (no sound: keeps settings and tells what is playing on simulated time).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        AudioClip() { }
+        public float length { get; private set; }
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        // Host side: a blank placeholder clip of lengthSamples / frequency seconds.
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+    }
+
+    // Playback runs on Time.unscaledTime (audio ignores timeScale): a clip plays for length / pitch seconds.
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float pitch = 1f, spatialBlend;
+        public bool loop, mute, playOnAwake = true;
+        [SerializeField] float m_Volume = 1f;
+        [NonSerialized] bool playing, paused;
+        [NonSerialized] float startTime, pausedAt;
+        [NonSerialized] List<(AudioClip clip, float end)> oneShots = new List<(AudioClip, float)>();
+
+        // Host side: raised for every Play and PlayOneShot with the clip and its effective volume.
+        public static event Action<AudioSource, AudioClip, float> Played;
+
+        public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
+        static float Now => Time.unscaledTime;
+        float Rate => Math.Max(Math.Abs(pitch), 1e-4f);
+        float Elapsed => ((paused ? pausedAt : Now) - startTime) * Rate;
+
+        public bool isPlaying =>
+            !paused && (playing && clip != null && (loop || Elapsed < clip.length) || oneShots.Any(o => o.end > Now));
+
+        // Host side: the clips sounding now (the source's clip and running one-shots).
+        public AudioClip[] playingClips =>
+            paused ? new AudioClip[0] : oneShots.Where(o => o.end > Now).Select(o => o.clip)
+                .Prepend(playing && clip != null && (loop || Elapsed < clip.length) ? clip : null).Where(c => c != null).ToArray();
+
+        public float time
+        {
+            get => !playing || clip == null || clip.length <= 0f ? 0f : loop ? Elapsed % clip.length : Math.Min(Elapsed, clip.length);
+            set { startTime = (paused ? pausedAt : Now) - value / Rate; }
+        }
+
+        public void Play()
+        {
+            if (clip == null) return;
+            playing = true; paused = false; startTime = Now;
+            Played?.Invoke(this, clip, mute ? 0f : volume);
+        }
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
+            oneShots.RemoveAll(o => o.end <= Now);
+            oneShots.Add((clip, Now + clip.length / Rate));
+            Played?.Invoke(this, clip, mute ? 0f : volume * volumeScale);
+        }
+
+        public void Stop() { playing = false; paused = false; oneShots.Clear(); }
+        public void Pause() { if (!paused) { paused = true; pausedAt = Now; } }
+        public void UnPause()
+        {
+            if (!paused) return;
+            float d = Now - pausedAt;
+            startTime += d;
+            for (int i = 0; i < oneShots.Count; i++) oneShots[i] = (oneShots[i].clip, oneShots[i].end + d);
+            paused = false;
+        }
+
+        void OnEnable() { if (playOnAwake && clip != null && !isPlaying) Play(); }
+        void OnDisable() => Stop();
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            var source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.spatialBlend = 1f;
+            source.volume = volume;
+            source.Play();
+            Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
+        }
+    }
+}
