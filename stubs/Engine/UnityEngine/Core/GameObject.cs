@@ -72,6 +72,7 @@ namespace UnityEngine
                     else if (GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
                 }
             var c = (Component)Activator.CreateInstance(type, true);
+            Object.FillSerialized(c, 0);
             c.gameObject = this;
             components.Add(c);
             if (awoken && activeInHierarchy && !Host.Deferring) Host.AwakeAndEnable(c);

@@ -21,6 +21,7 @@ namespace UnityEngine
         static int assetDepth;
 
         public static float DeltaTime = 1f / 60f;
+        public static bool WaitForNetwork = true;
         public static event Action BeforeUpdate;
         public static event Action AfterLateUpdate;
         public static readonly List<string> Errors = new List<string>();
@@ -72,6 +73,7 @@ namespace UnityEngine
         // ---- frame ----
         static void Frame()
         {
+            if (WaitForNetwork) WWW.WaitPending();
             Time.BeginFrame(DeltaTime);
             Input.NextFrame();
             SafeCall(BeforeUpdate);

@@ -171,6 +171,28 @@ namespace UnityEngine
             }
         }
 
+        // As the engine's serializer does: serialized fields are never null (strings "", empty arrays and lists, new plain objects).
+        internal static void FillSerialized(object o, int depth)
+        {
+            if (depth > 3) return;
+            for (var type = o.GetType(); type != null && type.Assembly != engineAssembly; type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(o) != null) continue;
+                    var t = f.FieldType;
+                    if (t == typeof(string)) f.SetValue(o, "");
+                    else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
+                    else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                        && t.GetCustomAttribute<SerializableAttribute>() != null && t.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var v = Activator.CreateInstance(t);
+                        if (t.Assembly != engineAssembly) FillSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
+        }
+
         static bool IsDictionary(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>);
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)

@@ -1,0 +1,12 @@
+// The host's build of a scene: the objects and wiring the editor scene would hold.
+using UnityEngine;
+
+namespace GameExample
+{
+    public static class MainMenuScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}
