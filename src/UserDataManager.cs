@@ -432,8 +432,8 @@ public class UserDataManager : MonoBehaviour
     // The API relays the join notice to the game's Telegram channel.
     public void SendJoinNotificationTelegram()
     {
-        string room = PhotonNetwork.InRoom ? PhotonNetwork.CurrentRoom.Name : "";
-        StartCoroutine(CoroutineSendJoinNotification(DisplayName + " joined " + room + " (" + GameManager.desiredGameMode + ")"));
+        string room = PhotonNetwork.InRoom ? " " + PhotonNetwork.CurrentRoom.Name : "";
+        StartCoroutine(CoroutineSendJoinNotification(DisplayName + " joined" + room + " (" + GameManager.desiredGameMode + ")"));
     }
 
     IEnumerator CoroutineSendJoinNotification(string message)

@@ -104,6 +104,8 @@ namespace UnityEngine
                 pendingScene = null;
                 DoLoadScene(name);
                 op.Complete();
+                // What the new scene's Awakes destroyed (duplicate singletons) is gone before its first Start, as in the engine.
+                while (pendingDestroys.Count > 0) { var o = pendingDestroys[0]; pendingDestroys.RemoveAt(0); DestroyNow(o); }
             }
         }
 
@@ -134,7 +136,7 @@ namespace UnityEngine
         static void ForEachBehaviour(string message)
         {
             foreach (var c in LiveComponents())
-                if (c is MonoBehaviour mb && mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
+                if (c is MonoBehaviour mb && mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy && !pendingDestroys.Contains(mb))
                     CallMessage(mb, message, null);
         }
 
