@@ -13,7 +13,7 @@ namespace GameExample
 
         public static void Main(string[] args)
         {
-            Host.LogHandler = (type, message) => { if (type != LogType.Log) Console.WriteLine(type + ": " + message); };
+            Host.LogHandler = (type, message) => { if (type != LogType.Log) Console.WriteLine(type + ": " + string.Join(" ", message.Split('\n').Take(2))); };
             Scenes.Start();
             Host.RunFor(1f);
             Console.WriteLine(Help);

@@ -49,6 +49,7 @@ namespace GameExample
         {
             var sb = new StringBuilder("=== " + SceneManager.GetActiveScene().name + " ===\n");
             foreach (var l in Lines()) sb.Append(l).Append('\n');
+            if (GameManager.localPlayer != null) sb.Append("(you are at " + GameManager.localPlayer.transform.position + ")\n");
             return sb.ToString();
         }
     }
