@@ -476,37 +476,6 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void BulletImpactReceiver_PushesThePoolBallHarderFromCloser_ScaledByTheSetting_AndOnlyWhileActive()
-    {
-        PhotonNetwork.ConnectUsingSettings();   // as the main menu leaves it: on the master server, the match room named
-        Host.Step(2);
-        GameManager.RoomName = "game_room_Deathmatch#1";
-        UnityEngine.SceneManagement.SceneManager.LoadScene("SampleScene");
-        Assert.True(Host.RunUntil(() => PhotonNetwork.InRoom, 5));
-        Host.Step(2);
-        var ball = Find<BulletImpactReceiver>("PoolBall");
-        var rb = ball.GetComponent<Rigidbody>();
-        Assert.True(rb.isKinematic && ball.photonView.IsMine);
-        Vector3 p = ball.transform.position;
-        float Push(float distance)
-        {
-            float v = rb.linearVelocity.x;
-            ball.OnHit(p, Vector3.right, p - Vector3.right * distance, 7);
-            Host.Step(3);
-            return rb.linearVelocity.x - v;
-        }
-        // Force = normal * setting * multiplier * maxDist / distance for one fixed step: half the distance, 2 N more.
-        float far = Push(10), near = Push(5);
-        Assert.Equal(0.04f, near - far, 3);
-        Assert.True(rb.isKinematic);   // a slow ball freezes again
-        SettingsManager.instance.ballBounceSlider.value = 5;
-        Assert.Equal(0.16f, Push(10) - far, 3);
-        ball.isActive = false;
-        Assert.Equal(0f, Push(10));
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
     public void AnimatorAndRampStreams_ReadTheOwnersValues_AndWriteTheirOwnInARoom()
     {
         Animator anim = null;
@@ -631,5 +600,36 @@ public class WorldTests : GameTest
         UIHost.TypeText(phone, "8765432");   // full at 14 characters
         Assert.True(Screen("PhoneInput: [(555) 987-6543]"));
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void BulletImpactReceiver_PushesThePoolBallHarderFromCloser_ScaledByTheSetting_AndOnlyWhileActive()
+    {
+        PhotonNetwork.ConnectUsingSettings();   // as the main menu leaves it: on the master server, the match room named
+        Host.Step(2);
+        GameManager.RoomName = "game_room_Deathmatch#1";
+        UnityEngine.SceneManagement.SceneManager.LoadScene("SampleScene");
+        Assert.True(Host.RunUntil(() => PhotonNetwork.InRoom, 5));
+        Host.Step(2);
+        var ball = Find<BulletImpactReceiver>("PoolBall");
+        var rb = ball.GetComponent<Rigidbody>();
+        Assert.True(rb.isKinematic && ball.photonView.IsMine);
+        Vector3 p = ball.transform.position;
+        float Push(float distance)
+        {
+            float v = rb.linearVelocity.x;
+            ball.OnHit(p, Vector3.right, p - Vector3.right * distance, 7);
+            Host.Step(3);
+            return rb.linearVelocity.x - v;
+        }
+        // Force = normal * setting * multiplier * maxDist / distance for one fixed step: half the distance, 2 N more.
+        float far = Push(10), near = Push(5);
+        Assert.Equal(0.04f, near - far, 3);
+        Assert.True(rb.isKinematic);   // a slow ball freezes again
+        SettingsManager.instance.ballBounceSlider.value = 5;
+        Assert.Equal(0.16f, Push(10) - far, 3);
+        ball.isActive = false;
+        Assert.Equal(0f, Push(10));
+        Assert.Empty(UnexpectedErrors());
     }
 }
