@@ -1,5 +1,5 @@
-// Jobs 1-7 and 19: login and register, main menu profile, party lobby and matchmaking, invites, friends,
-// tournaments, settings, room explorer; and the rules they rest on.
+// Jobs 1-7 and 19 (login, main menu profile, party lobby and matchmaking, invites, friends, tournaments,
+// settings, room explorer) and the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using GameExample;
@@ -22,10 +22,12 @@ public class MenuTests : GameTest
         Assert.True(UIHost.TypeText(f, s));
     }
 
-    static void NoErrors() => Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+    static void NoErrors() => Assert.Empty(UnexpectedErrors());
     static void Click(string name) => Assert.True(UIHost.Click(Find(name)), name + " not clickable");
     static string Text(string name) => Find<TMP_Text>(name)?.text;
-    static bool SceneReady(string scene) => SceneManager.GetActiveScene().name == scene && !LoadingScreen.loading;
+    static string Label(string button) => Find(button).GetComponentInChildren<TMP_Text>().text;
+    // The scene is up, its loading screen gone, and the client in a room.
+    static bool In(string scene) => SceneManager.GetActiveScene().name == scene && !LoadingScreen.loading && PhotonNetwork.InRoom;
 
     // What the message box shows once its typing coroutine has finished.
     static void ExpectMessage(string title, string message)
@@ -41,6 +43,7 @@ public class MenuTests : GameTest
         GameManager.desiredGameMode = nameof(GameModes.Deathmatch);
         GameManager.tournamentMode = false;
         GameManager.partyMembers = new List<string>();
+        PlayerNetwork.localPlayer = null;
     }
 
     // Accounts get ids 1, 2, ... in the order registered (before anything else is created on the API).
@@ -64,7 +67,7 @@ public class MenuTests : GameTest
         Type("LoginUsername", "tester");
         Type("LoginPassword", "secret");
         Click("LoginButton");
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.MainMenu) && PhotonNetwork.InRoom, 20), "main menu not reached");
+        Assert.True(Host.RunUntil(() => In(Scenes.MainMenu), 20), "main menu not reached");
     }
 
     static void StartLogin()
@@ -88,7 +91,7 @@ public class MenuTests : GameTest
         Type("RegUsername", "alice");
         Type("RegPassword", "secret");
         Click("RegisterButton");
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.MainMenu) && PhotonNetwork.InRoom, 20));
+        Assert.True(Host.RunUntil(() => In(Scenes.MainMenu), 20));
         Assert.Equal("alice", Text("Username"));
         Assert.Equal("alice", PlayerPrefs.GetString("username"));
         Assert.Contains("\"username\":\"alice\"", Api("login", ("username", "alice"), ("password", "secret")));
@@ -133,7 +136,7 @@ public class MenuTests : GameTest
         StartLogin();
         // The wallet bridge sends its 25-character prefix followed by the address.
         if (wallet) Find("LoginManager").SendMessage("OnWalletLogin", "wallet_connected:address:" + address);
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.MainMenu) && PhotonNetwork.InRoom, 20));
+        Assert.True(Host.RunUntil(() => In(Scenes.MainMenu), 20));
         Assert.Equal(name, Text("Username"));
         NoErrors();
     }
@@ -167,7 +170,7 @@ public class MenuTests : GameTest
         Click("GameModePrev");
         Click("PlayButton");
         Assert.True(Host.RunUntil(() => Find("CancelButton") != null && Find("PlayButton") == null, 2));
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.Match) && PhotonNetwork.InRoom, 30));
+        Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
         Assert.Equal("game_room_deathmatch#0", InRoom);
         Assert.Equal(new[] { "bobby" }, GameManager.partyMembers);
         NoErrors();
@@ -183,7 +186,7 @@ public class MenuTests : GameTest
         PhotonServer.AddRemotePlayer("bobby");
         Assert.True(Host.RunUntil(() => Text("LobbyName1") == "bobby", 2));
         Click("PlayButton");
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.Match) && PhotonNetwork.InRoom, 30));
+        Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
         Assert.Equal(expected, InRoom);
         Assert.Equal(expected, (string)PhotonServer.Sent.First(m => m.Kind == "Event" && m.Code == MainMenu.MatchmadeEventCode).Args[0]);
         NoErrors();
@@ -206,7 +209,8 @@ public class MenuTests : GameTest
     public void Invites_AreListed_DeleteRemovesOne_JoinEntersTheFriendsLobby()
     {
         InvitedToLobbies();
-        Assert.Equal("Lobby Invite from <color=green>bobby", Row("InviteList", "bobby").GetComponentInChildren<TMP_Text>().text);
+        Assert.NotNull(Row("InviteList", "Lobby Invite from <color=green>bobby"));
+        Assert.NotNull(Row("InviteList", "Lobby Invite from <color=green>carol"));
         ClickIn(Row("InviteList", "carol"), "DeleteInviteButton");
         Assert.True(Host.RunUntil(() => Rows("InviteList", "InviteItem") == 1 && !Api("get_invites", ("uid", Id("tester"))).Contains("carol"), 5));
         ClickIn(Row("InviteList", "bobby"), "JoinInviteButton");
@@ -227,6 +231,7 @@ public class MenuTests : GameTest
         Assert.Equal("Team Deathmatch", Text("GameModeText"));
         Assert.Equal("TeamDeathmatch", GameManager.desiredGameMode);
         Assert.False(Find<CanvasGroup>("GameModeSelector").interactable);
+        PhotonServer.DeliverEvent(MainMenu.ChangeGameModeEventCode, "deathmatch", bob); // Play is for deathmatch only
         PhotonServer.DeliverEvent(MainMenu.StartMatchmakeEventCode, "", bob);
         Host.RunFor(1.5f);
         Assert.Null(Find("PlayButton"));
@@ -234,9 +239,9 @@ public class MenuTests : GameTest
         Assert.True(Host.RunUntil(() => Find("PlayButton") != null && Find("CancelButton") == null, 2));
         Host.RunFor(1.5f);
         Assert.DoesNotContain(PhotonServer.Sent, m => m.Kind == "Event" && m.Code == MainMenu.MatchmadeEventCode);
-        PhotonServer.DeliverEvent(MainMenu.MatchmadeEventCode, "game_room_team deathmatch#4", bob);
-        Assert.True(Host.RunUntil(() => SceneReady(Scenes.Match) && PhotonNetwork.InRoom, 30));
-        Assert.Equal("game_room_team deathmatch#4", InRoom);
+        PhotonServer.DeliverEvent(MainMenu.MatchmadeEventCode, "game_room_deathmatch#4", bob);
+        Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
+        Assert.Equal("game_room_deathmatch#4", InRoom);
         NoErrors();
     }
 
@@ -266,7 +271,7 @@ public class MenuTests : GameTest
 
         Click("ToggleRequestsButton");
         Assert.True(Host.RunUntil(() => Rows("FriendsList", "FriendRequestItem") == 0, 2));
-        Assert.Equal("Show Requests", Find("ToggleRequestsButton").GetComponentInChildren<TMP_Text>().text);
+        Assert.Equal("Show Requests", Label("ToggleRequestsButton"));
         Click("ToggleRequestsButton");
         Assert.True(Host.RunUntil(() => Rows("FriendsList", "FriendRequestItem") == 2, 2));
 
@@ -318,11 +323,10 @@ public class MenuTests : GameTest
         Assert.Equal("UPCOMING TOURNAMENT!", Text("TournamentStatus"));
         Assert.Equal("'Friday Cup'\n begins in", Text("TournamentText"));
         Assert.Equal("2 Hours 1 mins", Text("TournamentTimeLeft"));
-        var seat = Find<Button>("EnterTournamentButton");
-        Assert.Equal("Take your seat!", seat.GetComponentInChildren<TMP_Text>().text);
+        Assert.Equal("Take your seat!", Label("EnterTournamentButton"));
         Click("EnterTournamentButton");
         ExpectMessage("Successfully joined!", "See you in battle field!");
-        Assert.True(Host.RunUntil(() => seat.GetComponentInChildren<TMP_Text>().text == "You are joined!" && !seat.interactable, 5));
+        Assert.True(Host.RunUntil(() => Label("EnterTournamentButton") == "You are joined!" && !Find<Button>("EnterTournamentButton").interactable, 5));
         Assert.Contains("\"vc\":70", Api("get_vault", ("id", "tester")));
 
         Api("register_tournament_leaderboard", ("username", "tester"), ("tournament_id", id));
@@ -352,9 +356,9 @@ public class MenuTests : GameTest
         else
         {
             Assert.Equal("STARTING SOON!", Text("TournamentStatus"));
-            Assert.Equal("Enter now!", Find("EnterTournamentButton").GetComponentInChildren<TMP_Text>().text);
+            Assert.Equal("Enter now!", Label("EnterTournamentButton"));
             Click("EnterTournamentButton");
-            Assert.True(Host.RunUntil(() => SceneReady(Scenes.Match) && PhotonNetwork.InRoom, 30));
+            Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
             Assert.Equal("Friday Cup", InRoom);
             Assert.True(GameManager.tournamentMode);
             Assert.Contains("tester", Api("get_leaderboard_custom", ("mode", "Friday Cup")));
