@@ -19,7 +19,7 @@ namespace GameExample
             Console.WriteLine(Help);
             Console.Write(ScreenPrinter.Describe());
             string line;
-            while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+            while ((line = Console.ReadLine()) != null)
             {
                 var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;

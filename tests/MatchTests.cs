@@ -1,7 +1,9 @@
 // Jobs 8, 11, 13-16: match lifecycle, damage and rewards, orbs, chat, scoreboard, light switch; and the rules they rest on.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameExample;
+using Newtonsoft.Json.Linq;
 using Photon.Pun;
 using TMPro;
 using UnityEngine;
@@ -385,6 +387,43 @@ public class MatchTests : GameTest
         Assert.False(teams[other].GetChild(2).GetChild(1).gameObject.activeSelf);
         Assert.True(Host.RunUntil(() => Find("FinishPanel") != null, 12));
         Assert.Equal(("", "The Winner is " + me.partyname), (Text("FinishPositionText"), Text("FinishWinnerText")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void Tournament_WaitsForItsStart_TimesItsTenMinutes_AndTheEndScreenRewardsTheWinner()
+    {
+        Api("register", ("username", "tester"), ("password", "secret"));
+        string id = Api("admin/create_tournament", ("name", "Friday Cup"), ("reward", "250"), ("starts_in", "3600"));
+        Assert.Equal("0", Api("join_tournament", ("username", "tester"), ("tournament_id", id)));
+        GameManager.tournamentMode = true;
+        StartMatch();
+        var user = UserDataManager.instance;
+        Assert.Equal(id, user.tournamentData["id"]);
+        // The clock is moved through the server time offset: 90.95 s, then 80.95 s before the tournament's start.
+        void At(double secondsFromStart) { user.serverTimeOffset = user.tournamentEndTime.AddSeconds(secondsFromStart) - DateTime.UtcNow; Host.Step(); }
+        At(-90.95);
+        Assert.True(Find("TournamentWaitingText") != null && Find("TimerPanel") != null);
+        Assert.Equal("01:30", Text("TimerText"));
+        Assert.False(GameManager.isInit);   // no damage while waiting
+        At(-80.95);
+        Assert.Equal("01:20", Text("TimerText"));
+
+        At(59.05);   // started a minute ago: nine of the ten minutes left
+        Assert.Null(Find("TournamentWaitingText"));
+        Assert.Equal("09:00", Text("TimerText"));
+        Assert.True(GameManager.isInit);
+        Host.RunFor(1.5f);   // the scoreboard's list is refreshed
+
+        int vc = JObject.Parse(Api("get_vault", ("id", "tester")))["vc"].Value<int>();
+        Api("admin/clock", ("shift", "4300"));   // the server's clock past the end too, for the reward
+        At(601);
+        var end = Find<CanvasGroup>("TournamentEndScreen");
+        Assert.Equal(1, end.alpha);
+        Assert.Equal(("#YOU WON!", "You earned <color=green>250</color> VC"), (Text("WonStatusText"), Text("CoinsEarnedText")));
+        Assert.Null(Find("TimerPanel"));
+        Assert.True(Host.RunUntil(() => JObject.Parse(Api("get_vault", ("id", "tester")))["vc"].Value<int>() == vc + 250, 5));
+        Assert.False(PhotonNetwork.InRoom);
         NoErrors();
     }
 

@@ -291,7 +291,7 @@ namespace GameExample
                 var ind = go.AddComponent<m_DamageIndicator>();
                 ind.m_CanvasGroup = Kit.Group(go); ind.m_CanvasGroup.alpha = 0;
                 ind.m_RectTransform = go.GetComponent<RectTransform>();
-                Kit.Image("Arrow", go.transform).rectTransform.anchoredPosition = new Vector2(0, 120);
+                Kit.Image("Arrow", go.transform).rectTransform.anchoredPosition = new Vector2(0, -120);
                 return go;
             }).GetComponent<m_DamageIndicator>();
 

@@ -5,11 +5,7 @@ namespace Cinemachine
 {
     public class CinemachineBrain : MonoBehaviour
     {
-        [System.NonSerialized] public CinemachineVirtualCameraBase ActiveVirtualCamera;
-        [System.NonSerialized] public CameraState CurrentCameraState = CameraState.Default;
         [System.NonSerialized] bool subscribed;
-
-        public Camera OutputCamera => GetComponent<Camera>();
 
         // Runs after every LateUpdate of the frame, so targets and groups have already moved.
         void OnEnable() { if (!subscribed) { Host.AfterLateUpdate += ManualUpdate; subscribed = true; } }
@@ -17,7 +13,7 @@ namespace Cinemachine
         void OnDestroy() { OnDisable(); }
 
         // The live vcam: the highest Priority among enabled, active ones (the first found on a tie).
-        public CinemachineVirtualCameraBase FindLiveCamera()
+        CinemachineVirtualCameraBase FindLiveCamera()
         {
             CinemachineVirtualCameraBase best = null;
             foreach (CinemachineVirtualCameraBase vcam in FindObjectsOfType<CinemachineVirtualCameraBase>())
@@ -26,19 +22,19 @@ namespace Cinemachine
             return best;
         }
 
-        public void ManualUpdate()
+        void ManualUpdate()
         {
             if (this == null || !enabled || !gameObject.activeInHierarchy)
                 return;
-            ActiveVirtualCamera = FindLiveCamera();
-            if (ActiveVirtualCamera == null)
+            CinemachineVirtualCameraBase vcam = FindLiveCamera();
+            if (vcam == null)
                 return;
-            CurrentCameraState = ActiveVirtualCamera.CalculateState(Time.deltaTime);
-            transform.position = CurrentCameraState.RawPosition;
-            transform.rotation = CurrentCameraState.RawOrientation;
-            Camera cam = OutputCamera;
+            CameraState state = vcam.CalculateState(Time.deltaTime);
+            transform.position = state.RawPosition;
+            transform.rotation = state.RawOrientation;
+            Camera cam = GetComponent<Camera>();
             if (cam != null)
-                cam.fieldOfView = CurrentCameraState.Lens.FieldOfView;
+                cam.fieldOfView = state.Lens.FieldOfView;
         }
     }
 }

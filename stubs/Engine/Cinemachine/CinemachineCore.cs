@@ -7,7 +7,7 @@ namespace Cinemachine
     public static class CinemachineCore
     {
         // Pipeline stages in the order the brain runs them; Finalize is last.
-        public enum Stage { Body, Aim, Noise, Finalize }
+        public enum Stage { Body, Aim, Finalize }
     }
 
     [Serializable]

@@ -11,28 +11,17 @@ namespace Cinemachine
         {
             public Transform target;
             public float weight;
-            public float radius;
         }
 
         public Target[] m_Targets = new Target[0];
 
-        public bool IsEmpty
-        {
-            get
-            {
-                foreach (Target t in m_Targets)
-                    if (t.target != null && t.weight > 0) return false;
-                return true;
-            }
-        }
-
         public void AddMember(Transform t, float weight, float radius)
         {
             Array.Resize(ref m_Targets, m_Targets.Length + 1);
-            m_Targets[m_Targets.Length - 1] = new Target { target = t, weight = weight, radius = radius };
+            m_Targets[m_Targets.Length - 1] = new Target { target = t, weight = weight };
         }
 
-        public void DoUpdate()
+        void LateUpdate()
         {
             Vector3 sum = Vector3.zero;
             float total = 0f;
@@ -45,7 +34,5 @@ namespace Cinemachine
             if (total > 0)
                 transform.position = sum / total;
         }
-
-        void LateUpdate() { DoUpdate(); }
     }
 }

@@ -54,8 +54,6 @@ namespace Cinemachine
 
     public abstract class CinemachineExtension : MonoBehaviour
     {
-        public CinemachineVirtualCameraBase VirtualCamera => GetComponent<CinemachineVirtualCameraBase>();
-
         internal void InvokePostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime)
         {
             PostPipelineStageCallback(vcam, stage, ref state, deltaTime);

@@ -1,31 +1,21 @@
 // Stand-in for DamageNumbersPro's DamageNumber (a popup number spawned from a prefab that removes itself after its lifetime).
-using System.Globalization;
 using UnityEngine;
 
 namespace DamageNumbersPro
 {
     public class DamageNumber : MonoBehaviour
     {
-        public bool enableNumber = true;
         public float number = 1f;
-        public int decimals = 0;
-        public string leftText = "";
-        public string rightText = "";
         public float lifetime = 2f;
         public bool permanent = false;
         // Numbers of one group belong together (same source); empty means none.
         public string spamGroup = "";
-        [System.NonSerialized] public float scale = 1f;
-
-        // What the popup shows.
-        public string text => leftText + (enableNumber ? number.ToString("F" + decimals, CultureInfo.InvariantCulture) : "") + rightText;
 
         // Spawns a copy of this prefab at the position showing the number; it destroys itself after its lifetime.
         public DamageNumber Spawn(Vector3 newPosition, float newNumber)
         {
             DamageNumber copy = Instantiate(this, newPosition, Quaternion.identity);
             copy.number = newNumber;
-            copy.enableNumber = true;
             copy.gameObject.SetActive(true);
             if (!copy.permanent)
                 Destroy(copy.gameObject, copy.lifetime);
@@ -34,7 +24,6 @@ namespace DamageNumbersPro
 
         public void SetScale(float newScale)
         {
-            scale = newScale;
             transform.localScale = Vector3.one * newScale;
         }
     }

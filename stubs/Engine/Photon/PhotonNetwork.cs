@@ -190,7 +190,7 @@ namespace Photon.Pun
                 PhotonServer.Log("Event", 0, null, eventCode, to.ToString(), new[] { eventContent });
             if (toSelf)
             {
-                var ev = new EventData { Code = eventCode, CustomData = eventContent, Sender = LocalPlayer.ActorNumber };
+                var ev = new EventData { Code = eventCode, CustomData = eventContent };
                 PhotonServer.Enqueue(() => PhotonServer.DispatchEvent(ev));
             }
             return true;

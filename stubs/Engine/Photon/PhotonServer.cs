@@ -54,7 +54,7 @@ namespace Photon.Pun
             nextSerialize = 0;
         }
 
-        static Player NewPlayer(string nickName, bool isLocal) => new Player(nickName, -1, isLocal, Guid.NewGuid().ToString());
+        static Player NewPlayer(string nickName, bool isLocal) => new Player(nickName, -1, isLocal);
 
         // ---- host side ----
         public static Room CreateRemoteRoom(string name, int maxPlayers, Hashtable props, params string[] playerNames)
@@ -105,13 +105,13 @@ namespace Photon.Pun
         public static void DeliverRpc(PhotonView view, string methodName, Player sender, params object[] args)
         {
             if (view == null) { Debug.LogError("DeliverRpc: no PhotonView for " + methodName); return; }
-            view.ExecuteRpc(methodName, args ?? new object[0], sender);
+            view.ExecuteRpc(methodName, args ?? new object[0]);
         }
 
         public static void DeliverEvent(byte code, object content, Player sender)
         {
             if (state != ClientState.Joined) { Debug.LogWarning("DeliverEvent(" + code + ") ignored: the client is not in a room."); return; }
-            DispatchEvent(new EventData { Code = code, CustomData = content, Sender = sender?.ActorNumber ?? 0 });
+            DispatchEvent(new EventData { Code = code, CustomData = content });
         }
 
         // Feeds values that the view's owner wrote to its stream to this client's copy (reading stream).
@@ -120,7 +120,7 @@ namespace Photon.Pun
             if (view == null) return;
             if (view.IsMine) { Debug.LogWarning("DeliverSerialize ignored: view " + view.ViewID + " is owned by this client."); return; }
             var stream = new PhotonStream(false, values);
-            var info = new PhotonMessageInfo(view.Owner, PhotonNetwork.Time, view);
+            var info = new PhotonMessageInfo();
             foreach (var o in view.GetComponents<IPunObservable>())
                 try { o.OnPhotonSerializeView(stream, info); } catch (Exception e) { Debug.LogException(e); }
         }
@@ -151,7 +151,7 @@ namespace Photon.Pun
                 var observed = v.GetComponents<IPunObservable>();
                 if (observed.Length == 0) continue;
                 var stream = new PhotonStream(true, null);
-                var info = new PhotonMessageInfo(local, PhotonNetwork.Time, v);
+                var info = new PhotonMessageInfo();
                 foreach (var o in observed)
                     try { o.OnPhotonSerializeView(stream, info); } catch (Exception e) { Debug.LogException(e); }
                 LastSerialized[v.ViewID] = stream.ToArray();
@@ -220,7 +220,6 @@ namespace Photon.Pun
             {
                 v.networkInstantiated = true;
                 v.Owner = owner;
-                v.InstantiationData = data;
                 v.ViewID = AllocateViewID(actor);
             }
             var root = go.GetComponent<PhotonView>();

@@ -18,17 +18,7 @@ namespace Photon.Pun
         void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info);
     }
 
-    public struct PhotonMessageInfo
-    {
-        public Player Sender;
-        public PhotonView photonView;
-        public double SentServerTime;
-
-        public PhotonMessageInfo(Player sender, double sentServerTime, PhotonView view)
-        {
-            Sender = sender; SentServerTime = sentServerTime; photonView = view;
-        }
-    }
+    public struct PhotonMessageInfo { }
 
     public class PhotonStream
     {
@@ -42,8 +32,6 @@ namespace Photon.Pun
         }
 
         public bool IsWriting { get; }
-        public bool IsReading => !IsWriting;
-        public int Count => data.Count;
 
         public void SendNext(object obj)
         {
@@ -65,7 +53,6 @@ namespace Photon.Pun
     {
         [SerializeField] int viewIdField;
         [NonSerialized] public Player Owner;
-        [NonSerialized] public object[] InstantiationData;
         [NonSerialized] internal bool awoken, networkInstantiated;
 
         public int ViewID
@@ -104,13 +91,13 @@ namespace Photon.Pun
             parameters = parameters ?? new object[0];
             bool master = target == RpcTarget.MasterClient;
             if (!master || !PhotonNetwork.IsMasterClient) PhotonServer.Log("RPC", ViewID, methodName, 0, target.ToString(), parameters);
-            if (target != RpcTarget.Others && (!master || PhotonNetwork.IsMasterClient)) ExecuteRpc(methodName, parameters, PhotonNetwork.LocalPlayer);
+            if (target != RpcTarget.Others && (!master || PhotonNetwork.IsMasterClient)) ExecuteRpc(methodName, parameters);
         }
 
         // Runs every [PunRPC] method of that name on this GameObject's MonoBehaviours whose parameters fit the arguments.
-        internal void ExecuteRpc(string methodName, object[] args, Player sender)
+        internal void ExecuteRpc(string methodName, object[] args)
         {
-            var info = new PhotonMessageInfo(sender, PhotonNetwork.Time, this);
+            var info = new PhotonMessageInfo();
             bool found = false;
             foreach (var mb in GetComponents<MonoBehaviour>())
             {

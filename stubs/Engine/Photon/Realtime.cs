@@ -10,13 +10,12 @@ namespace Photon.Realtime
     {
         public string NickName;
         public int ActorNumber;
-        public string UserId;
         public readonly bool IsLocal;
         internal Room room;
 
-        internal Player(string nickName, int actorNumber, bool isLocal, string userId)
+        internal Player(string nickName, int actorNumber, bool isLocal)
         {
-            NickName = nickName; ActorNumber = actorNumber; IsLocal = isLocal; UserId = userId;
+            NickName = nickName; ActorNumber = actorNumber; IsLocal = isLocal;
         }
 
         public bool IsMasterClient => room != null && room.MasterClientId == ActorNumber;

@@ -8,12 +8,10 @@ namespace Andtech.ProTracer
     {
         [field: NonSerialized] public event EventHandler Completed;
 
-        [NonSerialized] public Vector3 from, to;
-        [NonSerialized] public float speed;
-        [NonSerialized] public float travelled;
-        [NonSerialized] public bool isDrawing, isCompleted;
-
-        public float Distance => Vector3.Distance(from, to);
+        [NonSerialized] Vector3 from, to;
+        [NonSerialized] float speed;
+        [NonSerialized] float travelled;
+        [NonSerialized] bool isDrawing;
 
         // Starts travelling from `from` to `to` at `speed` units per second: distance/speed seconds.
         public void DrawLine(Vector3 from, Vector3 to, float speed)
@@ -23,7 +21,6 @@ namespace Andtech.ProTracer
             this.speed = speed;
             travelled = 0f;
             isDrawing = true;
-            isCompleted = false;
             transform.position = from;
             if (to != from)
                 transform.rotation = Quaternion.LookRotation(to - from);
@@ -33,13 +30,12 @@ namespace Andtech.ProTracer
         {
             if (!isDrawing)
                 return;
-            float distance = Distance;
+            float distance = Vector3.Distance(from, to);
             travelled = speed > 0f ? Mathf.Min(travelled + speed * Time.deltaTime, distance) : distance;
             transform.position = distance > 0f ? Vector3.Lerp(from, to, travelled / distance) : to;
             if (travelled >= distance)
             {
                 isDrawing = false;
-                isCompleted = true;
                 Completed?.Invoke(this, EventArgs.Empty);
             }
         }

@@ -1,6 +1,4 @@
 // Stand-in for Animation Rigging's UnityEngine.Animations.Rigging.Rig (a rig layer's blend weight).
-using UnityEngine;
-
 namespace UnityEngine.Animations.Rigging
 {
     public class Rig : MonoBehaviour

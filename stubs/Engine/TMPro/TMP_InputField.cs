@@ -12,14 +12,12 @@ namespace TMPro
         public abstract char Validate(ref string text, ref int pos, char ch);
     }
 
-    public class TMP_InputField : Selectable, ISubmitHandler
+    public class TMP_InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, EmailAddress, CustomValidator }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum ContentType { Standard, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        public enum LineType { SingleLine, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
         public TMP_Text textComponent;
         public Graphic placeholder;
@@ -33,16 +31,8 @@ namespace TMPro
         public bool onFocusSelectAll = true;
         public bool restoreOriginalTextOnEscape = true;
         public char asteriskChar = '*';
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] SelectionEvent m_OnSelect = new SelectionEvent();
-        [SerializeField] SelectionEvent m_OnDeselect = new SelectionEvent();
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SelectionEvent onSelect { get => m_OnSelect; set => m_OnSelect = value; }
-        public SelectionEvent onDeselect { get => m_OnDeselect; set => m_OnDeselect = value; }
 
         [NonSerialized] bool m_Focused, m_SelectAll, m_WasCanceled;
         [NonSerialized] int m_Caret;
@@ -51,16 +41,17 @@ namespace TMPro
         public bool isFocused => m_Focused;
         public int caretPosition { get => Math.Min(m_Caret, m_Text.Length); set { m_Caret = Mathf.Clamp(value, 0, m_Text.Length); m_SelectAll = false; } }
 
-        public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-        void SetText(string value, bool notify)
+        public string text
         {
-            value = value ?? "";
-            if (m_Text == value) return;
-            m_Text = value;
-            m_Caret = Math.Min(m_Caret, m_Text.Length);
-            UpdateLabel();
-            if (notify) m_OnValueChanged.Invoke(m_Text);
+            get => m_Text;
+            set
+            {
+                value = value ?? "";
+                if (m_Text == value) return;
+                m_Text = value;
+                m_Caret = Math.Min(m_Caret, m_Text.Length);
+                UpdateLabel();
+            }
         }
 
         public ContentType contentType
@@ -111,13 +102,11 @@ namespace TMPro
             m_Focused = false;
             m_SelectAll = false;
             if (m_WasCanceled && restoreOriginalTextOnEscape) text = m_OriginalText;
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         public override void OnSelect(BaseEventData eventData)
         {
             base.OnSelect(eventData);
-            m_OnSelect.Invoke(m_Text);
             ActivateInputField();
         }
 
@@ -125,13 +114,6 @@ namespace TMPro
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-            m_OnDeselect.Invoke(m_Text);
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            ActivateInputField();
         }
 
         // One key from the keyboard while focused: Enter submits (or breaks the line), Escape cancels, Backspace deletes.

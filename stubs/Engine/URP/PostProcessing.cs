@@ -1,6 +1,5 @@
 // Stand-in for URP's UnityEngine.Rendering.Universal Bloom, Vignette, LiftGammaGain and ColorAdjustments volume components.
 using System;
-using UnityEngine;
 
 namespace UnityEngine.Rendering.Universal
 {

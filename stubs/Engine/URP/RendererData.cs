@@ -1,6 +1,5 @@
 // Stand-in for URP's UniversalRendererData, ScriptableRendererFeature and ScreenSpaceAmbientOcclusion (renderer asset and its features).
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace UnityEngine.Rendering.Universal
 {

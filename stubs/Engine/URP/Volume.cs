@@ -1,14 +1,11 @@
 // Stand-in for URP's UnityEngine.Rendering Volume, VolumeProfile, VolumeComponent and volume parameters.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace UnityEngine.Rendering
 {
     public class Volume : MonoBehaviour
     {
-        public bool isGlobal = true;
-        public float weight = 1f;
         [SerializeField] VolumeProfile m_Profile;
 
         public VolumeProfile profile
@@ -22,12 +19,11 @@ namespace UnityEngine.Rendering
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
+        public T Add<T>() where T : VolumeComponent
         {
             if (TryGet(out T _))
                 throw new InvalidOperationException("Component already exists in the volume");
             T component = ScriptableObject.CreateInstance<T>();
-            component.SetAllOverridesTo(overrides);
             components.Add(component);
             return component;
         }
@@ -41,50 +37,27 @@ namespace UnityEngine.Rendering
         }
     }
 
-    public abstract class VolumeComponent : ScriptableObject
-    {
-        public bool active = true;
-
-        public IEnumerable<VolumeParameter> parameters
-        {
-            get
-            {
-                foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
-                    if (f.GetValue(this) is VolumeParameter p) yield return p;
-            }
-        }
-
-        public void SetAllOverridesTo(bool state)
-        {
-            foreach (VolumeParameter p in parameters) p.overrideState = state;
-        }
-    }
+    public abstract class VolumeComponent : ScriptableObject { }
 
     [Serializable]
-    public abstract class VolumeParameter
-    {
-        public bool overrideState;
-    }
-
-    [Serializable]
-    public class VolumeParameter<T> : VolumeParameter
+    public class VolumeParameter<T>
     {
         [SerializeField] protected T m_Value;
         public virtual T value { get { return m_Value; } set { m_Value = value; } }
-        public VolumeParameter(T value = default, bool overrideState = false) { m_Value = value; this.overrideState = overrideState; }
+        public VolumeParameter(T value = default) { m_Value = value; }
     }
 
     [Serializable]
     public class FloatParameter : VolumeParameter<float>
     {
-        public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { }
+        public FloatParameter(float value) : base(value) { }
     }
 
     [Serializable]
     public class MinFloatParameter : FloatParameter
     {
         public float min;
-        public MinFloatParameter(float value, float min, bool overrideState = false) : base(value, overrideState) { this.min = min; }
+        public MinFloatParameter(float value, float min) : base(value) { this.min = min; }
         public override float value { get { return m_Value; } set { m_Value = Mathf.Max(value, min); } }
     }
 
@@ -92,13 +65,13 @@ namespace UnityEngine.Rendering
     public class ClampedFloatParameter : FloatParameter
     {
         public float min, max;
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
+        public ClampedFloatParameter(float value, float min, float max) : base(value) { this.min = min; this.max = max; }
         public override float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, min, max); } }
     }
 
     [Serializable]
     public class Vector4Parameter : VolumeParameter<Vector4>
     {
-        public Vector4Parameter(Vector4 value, bool overrideState = false) : base(value, overrideState) { }
+        public Vector4Parameter(Vector4 value) : base(value) { }
     }
 }

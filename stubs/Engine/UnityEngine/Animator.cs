@@ -25,13 +25,11 @@ namespace UnityEngine
     public struct AnimatorClipInfo
     {
         public AnimationClip clip;
-        public float weight;
     }
 
     public struct AnimatorStateInfo
     {
         internal string layerName, stateName;
-        public float normalizedTime, length;
         public bool IsName(string name) => stateName != null && (name == stateName || name == layerName + "." + stateName);
     }
 
@@ -116,8 +114,6 @@ namespace UnityEngine
 
         public AnimatorOverrideController() { }
         public AnimatorOverrideController(RuntimeAnimatorController controller) { m_Controller = controller; }
-        public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
-        public int overridesCount => m_Controller == null ? 0 : m_Controller.animationClips.Length;
 
         // Indexed by the original clip's name; gives the override, or the original when none is set.
         public AnimationClip this[string name]
@@ -125,7 +121,6 @@ namespace UnityEngine
             get => overrides.TryGetValue(name, out var c) && c != null ? c : m_Controller?.animationClips.FirstOrDefault(x => x.name == name);
             set => overrides[name] = value;
         }
-        public AnimationClip this[AnimationClip clip] { get => this[clip.name]; set => this[clip.name] = value; }
 
         internal override RuntimeAnimatorController Definition => m_Controller?.Definition;
         internal override AnimationClip Resolve(AnimationClip clip)
@@ -143,7 +138,6 @@ namespace UnityEngine
 
         [SerializeField] RuntimeAnimatorController m_Controller;
         public float speed = 1f;
-        public bool applyRootMotion;
         public bool keepAnimatorStateOnDisable;
         [NonSerialized] RuntimeAnimatorController built;
         [NonSerialized] float[] values;
@@ -250,13 +244,9 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { int i = Param(name, AnimatorControllerParameterType.Bool); if (i >= 0) values[i] = value ? 1f : 0f; }
         public bool GetBool(string name) { int i = Param(name, AnimatorControllerParameterType.Bool); return i >= 0 && values[i] != 0f; }
         public void SetTrigger(string name) { int i = Param(name, AnimatorControllerParameterType.Trigger); if (i >= 0) values[i] = 1f; }
-        public void ResetTrigger(string name) { int i = Param(name, AnimatorControllerParameterType.Trigger); if (i >= 0) values[i] = 0f; }
 
         public AnimatorControllerParameter[] parameters => Def == null ? new AnimatorControllerParameter[0] : Def.parameterList.ToArray();
-        public int parameterCount => Def == null ? 0 : Def.parameterList.Count;
         public int layerCount => Def == null ? 0 : Def.layerList.Count;
-        public string GetLayerName(int layerIndex) => ValidLayer(layerIndex) ? Def.layerList[layerIndex].name : null;
-        public int GetLayerIndex(string layerName) => Def == null ? -1 : Def.layerList.FindIndex(l => l.name == layerName);
         public float GetLayerWeight(int layerIndex) => ValidLayer(layerIndex) ? layers[layerIndex].weight : 0f;
         public void SetLayerWeight(int layerIndex, float weight) { if (ValidLayer(layerIndex)) layers[layerIndex].weight = weight; }
 
@@ -271,7 +261,6 @@ namespace UnityEngine
 
         // Play and cross-fades take effect at the animator's next evaluation; cross-fades switch at once.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Go(stateName, layer, normalizedTime, false);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Go(stateName, layer, normalizedTimeOffset, false);
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Go(stateName, layer, fixedTimeOffset, true);
 
         void Go(string stateName, int layer, float offset, bool fixedTime)
@@ -297,15 +286,14 @@ namespace UnityEngine
         {
             if (!ValidLayer(layerIndex) || layers[layerIndex].state < 0) return default;
             var l = Def.layerList[layerIndex]; var ls = layers[layerIndex];
-            float len = StateLength(l, ls.state);
-            return new AnimatorStateInfo { layerName = l.name, stateName = l.states[ls.state].name, length = len, normalizedTime = ls.time / len };
+            return new AnimatorStateInfo { layerName = l.name, stateName = l.states[ls.state].name };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             if (!ValidLayer(layerIndex) || layers[layerIndex].state < 0) return new AnimatorClipInfo[0];
             var clip = m_Controller.Resolve(Def.layerList[layerIndex].states[layers[layerIndex].state].clip);
-            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
+            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip } };
         }
 
         public int GetCurrentAnimatorClipInfoCount(int layerIndex) => GetCurrentAnimatorClipInfo(layerIndex).Length;

@@ -9,24 +9,21 @@ namespace UnityEngine
     {
         AudioClip() { }
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         // Host side: a blank placeholder clip of lengthSamples / frequency seconds.
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
     }
 
     // Playback runs on Time.unscaledTime (audio ignores timeScale): a clip plays for length / pitch seconds.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float pitch = 1f, spatialBlend;
+        public float pitch = 1f;
         public bool loop, mute, playOnAwake = true;
         [SerializeField] float m_Volume = 1f;
-        [NonSerialized] bool playing, paused;
-        [NonSerialized] float startTime, pausedAt;
+        [NonSerialized] bool playing;
+        [NonSerialized] float startTime;
         [NonSerialized] List<(AudioClip clip, float end)> oneShots = new List<(AudioClip, float)>();
 
         // Host side: raised for every Play and PlayOneShot with the clip and its effective volume.
@@ -35,26 +32,20 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         static float Now => Time.unscaledTime;
         float Rate => Math.Max(Math.Abs(pitch), 1e-4f);
-        float Elapsed => ((paused ? pausedAt : Now) - startTime) * Rate;
+        float Elapsed => (Now - startTime) * Rate;
 
         public bool isPlaying =>
-            !paused && (playing && clip != null && (loop || Elapsed < clip.length) || oneShots.Any(o => o.end > Now));
+            playing && clip != null && (loop || Elapsed < clip.length) || oneShots.Any(o => o.end > Now);
 
         // Host side: the clips sounding now (the source's clip and running one-shots).
         public AudioClip[] playingClips =>
-            paused ? new AudioClip[0] : oneShots.Where(o => o.end > Now).Select(o => o.clip)
+            oneShots.Where(o => o.end > Now).Select(o => o.clip)
                 .Prepend(playing && clip != null && (loop || Elapsed < clip.length) ? clip : null).Where(c => c != null).ToArray();
-
-        public float time
-        {
-            get => !playing || clip == null || clip.length <= 0f ? 0f : loop ? Elapsed % clip.length : Math.Min(Elapsed, clip.length);
-            set { startTime = (paused ? pausedAt : Now) - value / Rate; }
-        }
 
         public void Play()
         {
             if (clip == null) return;
-            playing = true; paused = false; startTime = Now;
+            playing = true; startTime = Now;
             Played?.Invoke(this, clip, mute ? 0f : volume);
         }
 
@@ -67,16 +58,7 @@ namespace UnityEngine
             Played?.Invoke(this, clip, mute ? 0f : volume * volumeScale);
         }
 
-        public void Stop() { playing = false; paused = false; oneShots.Clear(); }
-        public void Pause() { if (!paused) { paused = true; pausedAt = Now; } }
-        public void UnPause()
-        {
-            if (!paused) return;
-            float d = Now - pausedAt;
-            startTime += d;
-            for (int i = 0; i < oneShots.Count; i++) oneShots[i] = (oneShots[i].clip, oneShots[i].end + d);
-            paused = false;
-        }
+        public void Stop() { playing = false; oneShots.Clear(); }
 
         void OnEnable() { if (playOnAwake && clip != null && !isPlaying) Play(); }
         void OnDisable() => Stop();
@@ -88,7 +70,6 @@ namespace UnityEngine
             go.transform.position = position;
             var source = go.AddComponent<AudioSource>();
             source.clip = clip;
-            source.spatialBlend = 1f;
             source.volume = volume;
             source.Play();
             Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));

@@ -9,11 +9,8 @@ namespace UnityEngine
         static readonly List<Camera> cameras = new List<Camera>();
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         public static Camera main => cameras.FirstOrDefault(c => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public float aspect => (float)Screen.width / Screen.height;
 
         void Awake() { if (!cameras.Contains(this)) cameras.Add(this); }
@@ -32,8 +29,6 @@ namespace UnityEngine
 
         Vector3 LocalDir(Vector3 screen) => new Vector3((screen.x / Screen.width * 2f - 1f) * TanHalf * aspect, (screen.y / Screen.height * 2f - 1f) * TanHalf, 1f);
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * (LocalDir(position) * position.z);
-
         public Ray ScreenPointToRay(Vector3 pos)
         {
             Vector3 d = LocalDir(pos);
@@ -41,7 +36,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -49,13 +44,11 @@ namespace UnityEngine
         public static bool visible = true;
     }
 
-    // The host sets width/height/dpi (or calls SetResolution) the way a display would.
+    // The host sets width/height/dpi the way a display would.
     public static class Screen
     {
         public static int width = 1920;
         public static int height = 1080;
         public static float dpi = 96f;
-        public static bool fullScreen = true;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public bool isTrigger;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>(true);
-        public Vector3 ClosestPoint(Vector3 position) => Shape().Closest(position);
 
         internal bool IsLive => !destroyed && m_Enabled && gameObject.activeInHierarchy;
         internal virtual bool Collides => true;
@@ -46,23 +45,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public int direction = 1;
-        internal override Shape Shape()
-        {
-            Vector3 s = transform.lossyScale, axis = Vector3.zero;
-            axis[direction] = 1;
-            float r = radius * (direction == 0 ? MaxAbs(s.y, s.z) : direction == 1 ? MaxAbs(s.x, s.z) : MaxAbs(s.x, s.y));
-            float half = Mathf.Max(0, height * Mathf.Abs(s[direction]) * 0.5f - r);
-            Vector3 c = transform.TransformPoint(center), w = transform.rotation * axis * half;
-            return UnityEngine.Shape.Capsule(c - w, c + w, r);
-        }
-    }
-
     // An upright capsule that moves only through Move, stopping at and sliding along non-trigger colliders.
     public class CharacterController : Collider
     {
@@ -70,15 +52,10 @@ namespace UnityEngine
         public float height = 2f;
         public float radius = 0.5f;
         public float slopeLimit = 45f;
-        public float stepOffset = 0.3f;
         public float skinWidth = 0.08f;
         public bool detectCollisions = true;
         [NonSerialized] bool m_Grounded;
-        [NonSerialized] Vector3 m_Velocity;
-        [NonSerialized] CollisionFlags m_Flags;
         public bool isGrounded => m_Grounded;
-        public Vector3 velocity => m_Velocity;
-        public CollisionFlags collisionFlags => m_Flags;
 
         internal override bool Collides => detectCollisions;
         internal override Shape Shape()
@@ -92,7 +69,6 @@ namespace UnityEngine
         public CollisionFlags Move(Vector3 motion)
         {
             if (!IsLive) { Debug.LogWarning("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
-            Vector3 start = transform.position;
             Shape s = Shape();
             float reach = motion.magnitude + skinWidth;
             var others = Physics.colliders.Where(o => o != this && o.IsLive && !o.isTrigger && o.Collides && !o.transform.IsChildOf(transform))
@@ -122,9 +98,6 @@ namespace UnityEngine
                     if (!pushed) break;
                 }
             }
-            m_Flags = flags;
-            float dt = Time.deltaTime;
-            m_Velocity = dt > 0 ? (transform.position - start) / dt : Vector3.zero;
             m_Grounded = (flags & CollisionFlags.Below) != 0 || motion.y <= 0 && GroundBelow(others, minUp);
             return flags;
         }

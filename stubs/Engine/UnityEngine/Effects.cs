@@ -12,19 +12,12 @@ namespace UnityEngine
         [NonSerialized] float startTime;
 
         public bool isPlaying => playing && (loop || Time.time - startTime < duration);
-        public bool isStopped => !isPlaying;
 
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
             if (!isPlaying) { playing = true; startTime = Time.time; }
             if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>()) if (ps != this) ps.Play(false);
-        }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren)
-        {
-            playing = false;
-            if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>()) if (ps != this) ps.Stop(false);
         }
 
         void OnEnable() { if (playOnAwake) Play(false); }

@@ -71,14 +71,9 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => GetKey(ToKey(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(ToKey(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(ToKey(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta => new Vector2(0, scroll);
 
@@ -96,17 +91,6 @@ namespace UnityEngine
                 case "Mouse ScrollWheel": return scroll * 0.1f;
                 default: throw new ArgumentException("Input Axis " + name + " is not setup.");
             }
-        }
-
-        // Unity's key names: "a", "1", "space", "left shift", "up", "mouse 0", "enter", "escape", ...
-        static KeyCode ToKey(string name)
-        {
-            string n = name.ToLowerInvariant();
-            if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.StartsWith("mouse ")) return KeyCode.Mouse0 + int.Parse(n.Substring(6));
-            switch (n) { case "up": case "down": case "left": case "right": n += "arrow"; break; case "enter": n = "return"; break; case "[enter]": n = "keypadenter"; break; case "left ctrl": n = "leftcontrol"; break; case "right ctrl": n = "rightcontrol"; break; }
-            if (Enum.TryParse(n.Replace(" ", ""), true, out KeyCode k)) return k;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
     }
 }

@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum QueryTriggerInteraction { UseGlobal, Collide }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
     [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public struct RaycastHit
@@ -20,26 +20,12 @@ namespace UnityEngine
         public Transform transform => rigidbody != null ? rigidbody.transform : m_Collider != null ? m_Collider.transform : null;
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point;
-        public Vector3 normal;
-        public float separation;
-        public Collider thisCollider;
-        public Collider otherCollider;
-    }
-
     public class Collision
     {
         public Collider collider { get; internal set; }
         public Vector3 impulse { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
-        public ContactPoint[] contacts { get; internal set; }
-        public int contactCount => contacts.Length;
         public Rigidbody rigidbody => collider.attachedRigidbody;
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public static class Physics
@@ -54,7 +40,7 @@ namespace UnityEngine
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        internal static readonly Dictionary<(Collider, Collider), (Vector3 impulse, Vector3 relVel)> stepImpulses = new Dictionary<(Collider, Collider), (Vector3, Vector3)>();
+        internal static readonly Dictionary<(Collider, Collider), Vector3> stepImpulses = new Dictionary<(Collider, Collider), Vector3>();
 
         internal static List<Collider> Live() => colliders.Where(c => c.IsLive).ToList();
 
@@ -116,7 +102,7 @@ namespace UnityEngine
             var shapes = live.ToDictionary(c => c, c => c.Shape());
             Func<Collider, bool> moving = c => rbOf.ContainsKey(c) || c is CharacterController;
             var now = new HashSet<(Collider, Collider)>();
-            var entered = new List<(Collider a, Collider b, Vector3 n, Vector3 p)>();
+            var entered = new List<(Collider a, Collider b)>();
             for (int i = 0; i < live.Count; i++)
             {
                 var a = live[i];
@@ -134,34 +120,27 @@ namespace UnityEngine
                     if (!trigger && (!a.Collides || !b.Collides || !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic))) continue;
                     Shape sa = shapes[a], sb = shapes[b];
                     if (!sa.BoundsOverlap(sb, ContactOffset)) continue;
-                    float depth = Shape.Separate(sa, sb, out Vector3 n, out _, out Vector3 pb);
+                    float depth = Shape.Separate(sa, sb, out _, out _, out _);
                     if (depth < (trigger ? 0 : -ContactOffset)) continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now.Add(key);
-                    if (!touching.Contains(key)) entered.Add((a, b, n, pb + n * sb.r));
+                    if (!touching.Contains(key)) entered.Add((a, b));
                 }
             }
             touching = now;
-            foreach (var (a, b, n, p) in entered)
+            foreach (var (a, b) in entered)
             {
                 if (a.isTrigger || b.isTrigger) { SendBoth(a, "OnTriggerEnter", b); SendBoth(b, "OnTriggerEnter", a); }
-                else { SendBoth(a, "OnCollisionEnter", MakeCollision(a, b, n, p)); SendBoth(b, "OnCollisionEnter", MakeCollision(b, a, -n, p)); }
+                else { SendBoth(a, "OnCollisionEnter", MakeCollision(a, b)); SendBoth(b, "OnCollisionEnter", MakeCollision(b, a)); }
             }
         }
 
-        static Collision MakeCollision(Collider self, Collider other, Vector3 n, Vector3 p)
+        static Collision MakeCollision(Collider self, Collider other)
         {
-            Vector3 imp = Vector3.zero, rel = Vector3.zero;
-            if (stepImpulses.TryGetValue((self, other), out var s)) { imp = s.impulse; rel = s.relVel; }
-            else if (stepImpulses.TryGetValue((other, self), out s)) { imp = -s.impulse; rel = -s.relVel; }
-            else
-            {
-                Vector3 va = self.attachedRigidbody != null ? self.attachedRigidbody.linearVelocity : Vector3.zero;
-                Vector3 vb = other.attachedRigidbody != null ? other.attachedRigidbody.linearVelocity : Vector3.zero;
-                rel = va - vb;
-            }
-            return new Collision { collider = other, impulse = imp, relativeVelocity = rel,
-                contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } } };
+            Vector3 imp = Vector3.zero;
+            if (stepImpulses.TryGetValue((self, other), out var s)) imp = s;
+            else if (stepImpulses.TryGetValue((other, self), out s)) imp = -s;
+            return new Collision { collider = other, impulse = imp };
         }
 
         static void SendBoth(Collider c, string message, object arg)
@@ -210,12 +189,6 @@ namespace UnityEngine
             if (kind == 1) { Vector3 ab = b - a; return a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / ab.sqrMagnitude); }
             Vector3 l = Quaternion.Inverse(rot) * (p - c);
             return c + rot * new Vector3(Mathf.Clamp(l.x, -ext.x, ext.x), Mathf.Clamp(l.y, -ext.y, ext.y), Mathf.Clamp(l.z, -ext.z, ext.z));
-        }
-
-        public Vector3 Closest(Vector3 p)
-        {
-            Vector3 q = CoreClosest(p), d = p - q;
-            return d.magnitude <= r ? p : q + d.normalized * r;
         }
 
         void Project(Vector3 L, out float min, out float max)

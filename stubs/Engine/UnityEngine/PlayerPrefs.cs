@@ -84,10 +84,6 @@ namespace UnityEngine
         {
             lock (gate) { var s = Prefs; return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key); }
         }
-        public static void DeleteKey(string key)
-        {
-            lock (gate) { var s = Prefs; s.ints.Remove(key); s.floats.Remove(key); s.strings.Remove(key); Write(); }
-        }
         public static void DeleteAll()
         {
             lock (gate) { var s = Prefs; s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); Write(); }

@@ -89,19 +89,12 @@ namespace UnityEngine
         }
 
         public Shader shader { get => m_Shader; set => m_Shader = value; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         T Get<T>(string name) => props.TryGetValue(name, out var v) && v is T t ? t : default;
         public bool HasProperty(string name) => props.ContainsKey(name);
         public void SetFloat(string name, float value) => props[name] = value;
         public float GetFloat(string name) => Get<float>(name);
-        public void SetInt(string name, int value) => props[name] = (float)value;
-        public int GetInt(string name) => (int)Get<float>(name);
-        public void SetColor(string name, Color value) => props[name] = value;
-        public Color GetColor(string name) => Get<Color>(name);
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
         public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name);
     }
@@ -122,27 +115,17 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
         Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class Sprite : Object
     {
-        [SerializeField] Texture2D m_Texture;
-        [SerializeField] Rect m_Rect;
-        [SerializeField] Vector2 m_Pivot;
         Sprite() { }
-        public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
-        public Vector2 pivot => new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) => new Sprite();
     }
 }

@@ -91,9 +91,8 @@ namespace UnityEngine
                         float vtm = vt.magnitude, mu = c is SphereCollider ? 0.05f : 0.6f;
                         linearVelocity = vtm > 0 ? vt * Mathf.Max(0, 1 - mu * -vn / vtm) : Vector3.zero;
                         var key = (c, o.col);
-                        Vector3 ov = rbOf.TryGetValue(o.col, out var orb) ? orb.linearVelocity : Vector3.zero;
                         Physics.stepImpulses.TryGetValue(key, out var prev);
-                        Physics.stepImpulses[key] = (prev.impulse + (linearVelocity - old) * mass, prev.impulse == Vector3.zero ? old - ov : prev.relVel);
+                        Physics.stepImpulses[key] = prev + (linearVelocity - old) * mass;
                     }
             }
         }

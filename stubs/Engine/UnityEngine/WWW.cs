@@ -23,7 +23,6 @@ namespace UnityEngine
         static readonly List<Task> running = new List<Task>();
 
         // Host side: simulated frames run faster than the wire, so the host can wait for the requests in flight.
-        public static int pendingCount { get { lock (running) { running.RemoveAll(t => t.IsCompleted); return running.Count; } } }
         public static bool WaitPending(int millisecondsTimeout = 10000)
         {
             Task[] all;
@@ -62,10 +61,7 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !done;
-        public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public string error => done ? m_Error : null;
-        public byte[] bytes => done ? m_Bytes : new byte[0];
         public string text
         {
             get

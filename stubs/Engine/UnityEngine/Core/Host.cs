@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         static readonly List<GameObject> all = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour mb, string name, float due, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour mb, string name, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float due)> timedDestroys = new List<(Object, float)>();
         static readonly List<Object> pendingDestroys = new List<Object>();
         static readonly Dictionary<string, (int index, Action build)> scenes = new Dictionary<string, (int, Action)>();
@@ -27,7 +27,6 @@ namespace UnityEngine
         public static readonly List<string> Errors = new List<string>();
         public static Action<LogType, string> LogHandler = (t, m) => { if (t != LogType.Log && t != LogType.Warning) Console.Error.WriteLine(t + ": " + m); };
 
-        public static bool QuitRequested;
         internal static bool BuildingAsset => assetDepth > 0;
         internal static bool Deferring => deferred != null;
         public static IEnumerable<GameObject> AllGameObjects => all.Where(g => !g.destroyed).ToArray();
@@ -275,9 +274,7 @@ namespace UnityEngine
         static void Finish(Coroutine co) { co.done = true; co.owner.coroutines.Remove(co); }
 
         // ---- invoke ----
-        internal static void AddInvoke(MonoBehaviour mb, string name, float t, float repeat) => invokes.Add((mb, name, Time.time + t, repeat));
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.mb == (object)mb && i.name == name);
+        internal static void AddInvoke(MonoBehaviour mb, string name, float t) => invokes.Add((mb, name, Time.time + t));
         static void RunInvokes()
         {
             foreach (var inv in invokes.ToArray())
@@ -285,7 +282,6 @@ namespace UnityEngine
                 if (inv.due > Time.time) continue;
                 invokes.Remove(inv);
                 if (inv.mb.destroyed) continue;
-                if (inv.repeat >= 0) invokes.Add((inv.mb, inv.name, inv.due + Math.Max(inv.repeat, 0.0001f), inv.repeat));
                 CallMessage(inv.mb, inv.name, null);
             }
         }

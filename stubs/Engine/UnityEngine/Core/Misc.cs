@@ -14,14 +14,11 @@ namespace UnityEngine
         public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime => inFixed ? fixedStep : scaledDelta;
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get => fixedStep; set => fixedStep = value; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             unscaledTime += dt;
             scaledDelta = dt * timeScale;
             time += scaledDelta;
@@ -31,7 +28,7 @@ namespace UnityEngine
         internal static void ResetClock() { time = unscaledTime = fixedTime = 0; frameCount = 0; timeScale = 1; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -44,14 +41,11 @@ namespace UnityEngine
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Application
@@ -59,7 +53,6 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
         public static bool isPlaying => true;
         public static string dataPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
-        public static void Quit() => Host.QuitRequested = true;
     }
 
     public class ScriptableObject : Object
@@ -83,9 +76,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
@@ -109,6 +101,5 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => Host.QueueScene(sceneName);
         public static void LoadScene(int sceneBuildIndex) => Host.QueueScene(Host.SceneName(sceneBuildIndex));
         public static AsyncOperation LoadSceneAsync(string sceneName) => Host.QueueScene(sceneName);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Host.QueueScene(Host.SceneName(sceneBuildIndex));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems: event data, handler interfaces, EventTrigger, EventSystem.
+// Stand-in for Unity's UnityEngine.EventSystems: event data, handler interfaces, EventTrigger.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -13,27 +13,17 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
-    public class BaseEventData
-    {
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public GameObject selectedObject => UIHost.selected;
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
         public InputButton button;
-        public Vector2 position;
-        public int clickCount;
-        public GameObject pointerEnter;
         public GameObject pointerPress;
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Select, Deselect, Submit, Cancel }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Select, Deselect }
 
     public class UIBehaviour : MonoBehaviour
     {
@@ -41,7 +31,7 @@ namespace UnityEngine.EventSystems
     }
 
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-        IPointerClickHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, ICancelHandler
+        IPointerClickHandler, ISelectHandler, IDeselectHandler
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
         [Serializable]
@@ -66,22 +56,5 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
         public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
         public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
-        public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
-        public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
-    }
-
-    public class EventSystem : UIBehaviour
-    {
-        static EventSystem s_Current;
-        public static EventSystem current { get => s_Current != null ? s_Current : null; set => s_Current = value; }
-        void OnEnable() { if (s_Current == null) s_Current = this; }
-        void OnDisable() { if (s_Current == this) s_Current = null; }
-
-        public GameObject currentSelectedGameObject => UIHost.selected;
-        public bool alreadySelecting => UIHost.selecting;
-        public void SetSelectedGameObject(GameObject selected) => UIHost.SetSelected(selected);
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => UIHost.SetSelected(selected);
-        public bool IsPointerOverGameObject() => UIHost.hovered.Count > 0;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
         internal static readonly List<GameObject> hovered = new List<GameObject>();
 
         public static GameObject selected => s_Selected != null ? s_Selected : null;
-        public static GameObject[] Hovered { get { hovered.RemoveAll(g => g == null); return hovered.ToArray(); } }
 
         public static void Reset() { s_Selected = null; selecting = false; hovered.Clear(); }
 
@@ -70,7 +69,7 @@ namespace UnityEngine.EventSystems
         {
             var chain = new List<GameObject>();
             if (CanReach(go)) for (var t = go.transform; t != null; t = t.parent) chain.Add(t.gameObject);
-            var data = new PointerEventData { pointerEnter = go };
+            var data = new PointerEventData();
             foreach (var old in hovered.ToArray())
                 if (!chain.Contains(old)) { hovered.Remove(old); Send<IPointerExitHandler>(old, h => h.OnPointerExit(data)); }
             foreach (var g in chain)
@@ -95,7 +94,7 @@ namespace UnityEngine.EventSystems
         {
             if (!CanReach(go)) return false;
             Hover(go);
-            var data = new PointerEventData { button = button, pointerEnter = go, clickCount = 1 };
+            var data = new PointerEventData { button = button };
             if (HandlerOf<ISelectHandler>(go) != selected) SetSelected(null);
             var press = HandlerOf<IPointerDownHandler>(go);
             var click = HandlerOf<IPointerClickHandler>(go);
@@ -108,25 +107,12 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
-        // Pointer press and release alone, for handlers that act on down or up.
+        // Pointer press alone, for handlers that act on down.
         public static bool PointerDown(GameObject go)
         {
             if (!CanReach(go)) return false;
-            var data = new PointerEventData { pointerEnter = go };
+            var data = new PointerEventData();
             return Send<IPointerDownHandler>(HandlerOf<IPointerDownHandler>(go), h => h.OnPointerDown(data));
-        }
-        public static bool PointerUp(GameObject go)
-        {
-            var data = new PointerEventData { pointerEnter = go };
-            return Send<IPointerUpHandler>(HandlerOf<IPointerUpHandler>(go) ?? go, h => h.OnPointerUp(data));
-        }
-
-        // The submit key (Enter) on go, or on the selected object when go is null.
-        public static bool Submit(GameObject go = null)
-        {
-            go = go ?? selected;
-            if (go == null || !go.activeInHierarchy) return false;
-            return Send<ISubmitHandler>(go, h => h.OnSubmit(new BaseEventData()));
         }
 
         public static void SetSelected(GameObject go)
@@ -158,6 +144,5 @@ namespace UnityEngine.EventSystems
             return true;
         }
         public static bool PressEnter(TMP_InputField field) => TypeText(field, "\n");
-        public static bool PressEscape(TMP_InputField field) => TypeText(field, "\x1b");
     }
 }

@@ -17,10 +17,8 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get => new Vector2(m_HorizontalPosition, m_VerticalPosition);
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
+            set { m_HorizontalPosition = Mathf.Clamp01(value.x); m_VerticalPosition = Mathf.Clamp01(value.y); MoveContent(); }
         }
-        public float horizontalNormalizedPosition { get => m_HorizontalPosition; set { m_HorizontalPosition = Mathf.Clamp01(value); MoveContent(); } }
-        public float verticalNormalizedPosition { get => m_VerticalPosition; set { m_VerticalPosition = Mathf.Clamp01(value); MoveContent(); } }
 
         // Content larger than the view is shifted so that the chosen part of it shows.
         void MoveContent()
