@@ -536,7 +536,10 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
 
         localPlayer.GetComponent<PlayerNetwork>().AutoAssignParty();
         if (PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey("start_time"))
+        {
+            yield return null; // the spawned player's Start sets PlayerController.localPlayer first
             ResumeAlreadyStartedMatch((double)PhotonNetwork.CurrentRoom.CustomProperties["start_time"]);
+        }
         else if(PhotonNetwork.IsMasterClient)
         {
             SpawnLoots();

@@ -428,6 +428,27 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void JoiningAStartedRoom_ResumesTheRoundAtItsTimeWithTheDefaultLoadout()
+    {
+        Api("register", ("username", "tester"), ("password", "secret"));
+        bool ok = false;
+        new GameObject("UserDataManager").AddComponent<UserDataManager>().Login("tester", "secret", () => ok = true, e => { });
+        PhotonNetwork.ConnectUsingSettings();
+        Assert.True(Host.RunUntil(() => ok, 10), "login");
+        Host.RunFor(31);
+        // Bob's match in this room began 30 s ago.
+        PhotonServer.CreateRemoteRoom("game_room_Deathmatch#1", 8, new ExitGames.Client.Photon.Hashtable { { "uuid", "abcdefgh" }, { "start_time", PhotonNetwork.Time - 30 } }, "Bob");
+        GameManager.RoomName = "game_room_Deathmatch#1";
+        SceneManager.LoadScene(Scenes.Match);
+        Assert.True(Host.RunUntil(() => GameManager.instance != null && GameManager.instance.StartTime > 0, 10));
+        Host.Step();
+        Assert.False(PhotonNetwork.IsMasterClient);
+        Assert.Equal("09:29", Text("TimerText"));
+        Assert.Equal("12 / 30", Text("PistolSlotAmount"));
+        NoErrors();
+    }
+
+    [Fact]
     public void LightSwitch_PromptsNearby_FFlipsTheRoomPropertyForAll_LightsAndExposureFollow()
     {
         StartMatch();
