@@ -23,23 +23,6 @@ public class WorldTests : GameTest
         return cam;
     }
 
-    // The indicator as a scene holds it: the waypoint panel at the screen centre, three compass bars 600 wide.
-    static void Indicator()
-    {
-        var go = Kit.Go("WaypointIndicator");
-        var uwi = go.AddComponent<UltimateWaypointIndicator>();
-        uwi.DoNotDestroyOnLoad = false;
-        var panel = Kit.Panel("WaypointPanel", go.transform);
-        panel.transform.position = Centre;
-        uwi.waypointPanelManager = panel.AddComponent<WaypointPanelManager>();
-        uwi.compassPanelManager = Enumerable.Range(0, 3).Select(i =>
-        {
-            var p = Kit.Panel("CompassPanel" + i, go.transform);
-            p.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 40);
-            return p.AddComponent<CompassPanelManager>();
-        }).ToArray();
-        uwi.Set("_defaultState_CompassPanel", true);
-    }
     static Vector3 Centre => new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
 
     static void Tap(KeyCode key) { Input.PressKey(key); Host.Step(); Input.ReleaseKey(key); Host.Step(); }
@@ -52,7 +35,7 @@ public class WorldTests : GameTest
         Host.BuildDeferred(() =>
         {
             MainCam(Vector3.zero);
-            Indicator();
+            MatchScene.WaypointIndicator(3);
             Kit.Go("Flag", new Vector3(0, 0, 10)).AddComponent<ExampleWaypoint>();
             home = Kit.Go("Base", new Vector3(0, 0, 15)).AddComponent<WaypointWorldMarker>();
             home.WaypointProperties = new WaypointMarkerProperties { Title = "Base", onScreenImageColor = Color.red, UnlimitedDistance = false, MaxDistance = 20 };
@@ -103,7 +86,7 @@ public class WorldTests : GameTest
         Host.BuildDeferred(() =>
         {
             MainCam(Vector3.zero);
-            Indicator();
+            MatchScene.WaypointIndicator(3);
             fading = Track("Right", new Vector3(10, 0, 10), new CenterTrackMarkerProperties { UnlimitedDistance = false, MaxDistance = 20, maxDisFadingTime = 10 });
             hidden = Track("Left", new Vector3(-10, 0, 10), new CenterTrackMarkerProperties { _disableType = CenterTrackMarkerProperties.DisableType.Disable, destroyTime = 1 });
             gone = Track("Above", new Vector3(0, 10, 10), new CenterTrackMarkerProperties { _disableType = CenterTrackMarkerProperties.DisableType.Destroy, destroyTime = 0.5f });
@@ -147,7 +130,7 @@ public class WorldTests : GameTest
         Animator door = null;
         Host.BuildDeferred(() =>
         {
-            Indicator();
+            MatchScene.WaypointIndicator(3);
             player = Kit.Go("Player", new Vector3(0, 1, 0)).transform;
             player.gameObject.AddComponent<Rigidbody>().useGravity = false;
             player.gameObject.AddComponent<ExamplePlayerController>();

@@ -179,6 +179,26 @@ namespace GameExample
             return s;
         }
 
+        // Waypoint indicator: the screen panel at the screen centre (center-track arrows sit there) and compass styles 600 wide (the first shown).
+        public static UltimateWaypointIndicator WaypointIndicator(int compassStyles)
+        {
+            var wp = Kit.Go("WaypointIndicator");
+            wp.AddComponent<Canvas>();
+            var uwi = wp.AddComponent<UltimateWaypointIndicator>();
+            uwi.DoNotDestroyOnLoad = false;
+            var panel = Kit.Panel("WaypointPanel", wp.transform);
+            panel.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            uwi.waypointPanelManager = panel.AddComponent<WaypointPanelManager>();
+            uwi.compassPanelManager = Enumerable.Range(0, compassStyles).Select(i =>
+            {
+                var p = Kit.Panel("CompassPanel" + i, wp.transform);
+                p.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 40);
+                return p.AddComponent<CompassPanelManager>();
+            }).ToArray();
+            uwi.Set("_defaultState_CompassPanel", true);
+            return uwi;
+        }
+
         static TMP_Text T(string name, Transform parent, string text = "") => Kit.Text(name, parent, text);
         static Image Bar(string name, Transform parent, float fill = 1) { var i = Kit.Image(name, parent); i.fillAmount = fill; return i; }
 
@@ -345,19 +365,7 @@ namespace GameExample
             Kit.Button("TourneyMainMenuButton", tourney.transform, "Main Menu", ui.LoadMainMenu);
             ui.tourneyEndScreen = tourney;
 
-            // Waypoint indicator: the screen panel and two compass styles (the first shown).
-            var wp = Kit.Go("WaypointIndicator");
-            wp.AddComponent<Canvas>();
-            var uwi = wp.AddComponent<UltimateWaypointIndicator>();
-            uwi.DoNotDestroyOnLoad = false;
-            uwi.waypointPanelManager = Kit.Panel("WaypointPanel", wp.transform).AddComponent<WaypointPanelManager>();
-            uwi.compassPanelManager = Enumerable.Range(0, 2).Select(i =>
-            {
-                var p = Kit.Panel("CompassPanel" + i, wp.transform);
-                p.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 40);
-                return p.AddComponent<CompassPanelManager>();
-            }).ToArray();
-            uwi.Set("_defaultState_CompassPanel", true);
+            var wp = WaypointIndicator(2).gameObject;
 
             ui.UI_Groups = new[] { Kit.Group(hudGo), Kit.Group(wp) };
             ui.mainCamera = mainCam;
