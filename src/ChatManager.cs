@@ -103,7 +103,7 @@ public class ChatManager : MonoBehaviour
     public void AddNewMessage(string text)
     {
         var messageObj = Instantiate(messageItemPrefab, messageListParent);
-        var textObj = messageObj.GetComponentInChildren<TMP_Text>();
+        var textObj = messageObj.GetComponentInChildren<TMP_Text>(true);
         textObj.text = text;
 
         StartCoroutine(HackForContentSizeFitter());

@@ -54,10 +54,13 @@ public class LeaderboardDeathmatch : MonoBehaviour
 				ListParent.GetChild(i).gameObject.SetActive(false);
 		}
 
-		// If the local player is in neither source, they overwrite the last slot, which may be a
-		// hidden row that stays hidden.
-		if (!ourNameIsInTheList)
+		// If the local player is in neither source, they overwrite the last slot and show it; before
+		// the local player spawns there is no one to show.
+		if (!ourNameIsInTheList && PlayerNetwork.localPlayer != null)
+		{
+			ListParent.GetChild(ListParent.childCount - 1).gameObject.SetActive(true);
 			SetLeaderboardItem(ListParent.childCount - 1, PlayerNetwork.localPlayer.username, PlayerNetwork.localPlayer.kills, PlayerNetwork.localPlayer.deaths, PlayerNetwork.localPlayer.assists);
+		}
 	}
 
 	/// <summary>

@@ -87,6 +87,9 @@ public class LightSwitch : MonoBehaviourPunCallbacks
 
     void UpdateSwitchVisual()
     {
+        if (PhotonNetwork.CurrentRoom == null)
+            return;
+
         var val = PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey(LIGHTS_HASH_KEY) ? (bool)PhotonNetwork.CurrentRoom.CustomProperties[LIGHTS_HASH_KEY] : true;
 
         onObject.SetActive(val);

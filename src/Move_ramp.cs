@@ -48,12 +48,12 @@ public class Move_ramp : MonoBehaviourPunCallbacks, IPunObservable
         else
         {
             // Receivers move their angle halfway toward the sender's each update instead of
-            // snapping.
+            // snapping, the short way round across the wrap at 360.
             float sinR = (float)stream.ReceiveNext();
 
             if (!Mathf.Approximately(a, sinR))
             {
-                a = Mathf.Lerp(a, sinR, 0.5f);
+                a = Mathf.LerpAngle(a, sinR, 0.5f);
             }
         }
     }

@@ -519,7 +519,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
         if (photonView.IsMine)
         {
             jumpBoostCooldown = 1f;
-            moveDirection.y += boost;
+            moveDirection.y = boost;
             playerFX.PlayLaunchSFX();
             //bounce player
         }
@@ -1165,7 +1165,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
         // Jumping while crouched only stands up; the jump itself needs a second press.
         if (crouched)
         {
-            crouched = false;
+            toggleCrouch();
             return;
         }
         jumped = true;
@@ -1534,13 +1534,6 @@ public class PlayerController : MonoBehaviourPunCallbacks
                 // Reports this step's yaw change, clamped to ±0.9, for the turn-in-place
                 // animation. With a lerp factor of 1 the new value replaces the old one outright.
                 anim.SetFloat("rotatingSpeed", Mathf.Lerp(anim.GetFloat("rotatingSpeed"), Mathf.Clamp((transform.eulerAngles.y - prevEuler.y) / 1f, -0.9f, 0.9f), 1f));
-            }
-
-            if (playerFX.isOnMovingPlatform)
-            {
-                // Platform velocity is added as a per-step offset capped at length 1, so fast
-                // platforms cannot throw the player far in one step.
-                movingVector += Vector3.ClampMagnitude(playerFX.groundVelocity, 1);
             }
 
 

@@ -183,10 +183,10 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		if (Physics.Raycast(new Ray(transform.position, -transform.up), out hit, 5f, PlayerController.ShootingLayerMask))
 		{
 			groundTag = hit.collider.tag;
-			// After losing ground, the previous position is reset so the first frame on new ground
-			// measures from the origin.
-			if (groundCollider == null)
-				groundPrevPos = Vector3.zero;
+			// On new ground the previous position starts at the ground's own, so the first step
+			// measures no motion.
+			if (groundCollider != hit.collider)
+				groundPrevPos = hit.transform.position;
 
 			groundCollider = hit.collider;
 			// Per-physics-step displacement of the ground, not per second.

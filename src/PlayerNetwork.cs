@@ -767,12 +767,12 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
     }
     public void AddHealth(float amount)
     {
-        health += amount;
+        health = Mathf.Min(health + amount, 100);
         UIManager.SetHealth(health, shield);
     }
     public void AddShield(float amount)
     {
-        shield += amount;
+        shield = Mathf.Min(shield + amount, 100);
         UIManager.SetHealth(health, shield);
     }
     IEnumerator CoroutineRespawner()

@@ -107,6 +107,7 @@ public class SettingsManager : MonoBehaviour
         bloomShakeSlider.value = PlayerPrefs.GetFloat(BLOOM_SHAKE_KEY);
         vignetteSlider.value = PlayerPrefs.GetFloat(VIGNETTE_KEY);
         armShakeSlider.value = PlayerPrefs.GetFloat(ARM_SHAKE_KEY);
+        tracerSpeedSlider.value = PlayerPrefs.GetFloat(TRACER_SPEED_KEY);
 
         // The preview stays white and only its alpha follows the opacity setting.
         previewCrosshair.color = new Color(1, 1, 1, crosshairOpacitySlider.value);

@@ -73,9 +73,8 @@ public abstract class GameTest : IDisposable
         return Http.PostAsync(ApiServerFixture.Url + name, form).Result.Content.ReadAsStringAsync().Result;
     }
 
-    // Errors the first commit's code logs on every match load, left as they are: LightSwitch reads the room before
-    // the join completes, and the deathmatch board reads the local player before it spawns.
-    protected static string[] UnexpectedErrors() => Host.Errors.FindAll(e => !e.Contains("LightSwitch.UpdateSwitchVisual") && !e.Contains("LeaderboardDeathmatch.Populate")).ToArray();
+    // Every error logged so far: a match load logs none.
+    protected static string[] UnexpectedErrors() => Host.Errors.ToArray();
 
     protected static GameObject Find(string name)
     {

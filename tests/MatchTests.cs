@@ -307,11 +307,11 @@ public class MatchTests : GameTest
         StartMatch(mode, others: team ? new[] { "A", "B", "C" } : new string[0]);
         var me = PlayerNetwork.localPlayer;
         var bob = Remote("Bob", new Vector3(0, 0, 20));
-        // Spaced out: a message within 0.15 s of the last finds the list hidden by ChatManager's layout hack.
+        // 0.1 s apart, so messages arrive while ChatManager's layout hack has the list switched off.
         void Say(string text, string party, bool isPublic)
         {
             PhotonServer.DeliverRpc(bob.photonView, "RpcSendChat", bob.photonView.Owner, text, "Bob", party, isPublic);
-            Host.RunFor(0.2f);
+            Host.RunFor(0.1f);
         }
         string other = Helpers.battleTeamNames.First(n => n != me.partyname);
         Say("to my party", me.partyname, false);

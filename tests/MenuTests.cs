@@ -417,12 +417,13 @@ public class MenuTests : GameTest
     public void Settings_DefaultsFillMissingPrefs_AndKeepSavedOnes()
     {
         PlayerPrefs.SetFloat(SettingsManager.LOOKSENS_PREF_KEY, 4f);
+        PlayerPrefs.SetFloat(SettingsManager.TRACER_SPEED_KEY, 350f);
         LoginToMenu();
         Assert.Equal(4f, Find<Slider>("LookSensSlider").value);
         Assert.Equal(4f, PlayerPrefs.GetFloat(SettingsManager.LOOKSENS_PREF_KEY));
         Assert.Equal(0, PlayerPrefs.GetInt(SettingsManager.CROSSHAIR_PREF_KEY, -1));
-        Assert.Equal(200f, PlayerPrefs.GetFloat(SettingsManager.TRACER_SPEED_KEY));
         var sm = SettingsManager.instance;
+        Assert.Equal(350f, sm.tracerSpeedSlider.value);
         foreach (var (slider, key, value) in new[] { (sm.crosshairOpacitySlider, SettingsManager.CROSSHAIR_OPACITY_PREF_KEY, 0.39f),
             (sm.cameraOffsetXSlider, SettingsManager.CAMERA_OFFSET_X_KEY, -0.17692f), (sm.cameraOffsetYSlider, SettingsManager.CAMERA_OFFSET_Y_KEY, -0.13076f),
             (sm.cameraFovShakeSlider, SettingsManager.CAMEAR_FOV_SHAKE_KEY, 1.015f), (sm.bloomShakeSlider, SettingsManager.BLOOM_SHAKE_KEY, 1.5f),

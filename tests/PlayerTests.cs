@@ -95,6 +95,7 @@ public class PlayerTests : GameTest
         Tap(KeyCode.Space);   // the first press only stands up
         Host.RunFor(0.3f);
         Assert.False(player.crouched);
+        Assert.Equal(2f, player.controller.height);
         Assert.True(Landed(), "Y " + Pos.y + " h " + player.controller.height);
         Tap(KeyCode.Space);
         Assert.True(Host.RunUntil(() => Pos.y > 5, 2));
@@ -106,11 +107,17 @@ public class PlayerTests : GameTest
     public void Movement_JumpPadLaunches_PlatformsCarry_LedgeClimbs_AndGlidingSinksUnarmed()
     {
         StartMatch();
-        Teleport(new Vector3(10, 0.05f, -3));
-        Input.PressKey(KeyCode.W);   // walk onto the pad
-        Assert.True(Host.RunUntil(() => Pos.y > 15, 4));
-        Input.ReleaseKey(KeyCode.W);
-        Assert.True(Host.RunUntil(Landed, 6));
+        float Launch()   // walks onto the pad and returns the top of the flight
+        {
+            Teleport(new Vector3(10, 0.05f, -3));
+            Input.PressKey(KeyCode.W);
+            Assert.True(Host.RunUntil(() => Pos.y > 15, 4));
+            Input.ReleaseKey(KeyCode.W);
+            float top = 0;
+            Assert.True(Host.RunUntil(() => (top = Mathf.Max(top, Pos.y)) > 0 && Landed(), 6));
+            return top;
+        }
+        Assert.Equal(Launch(), Launch(), 1);
 
         var lift = Find("Elevator").transform;
         Teleport(lift.position + Vector3.up * 0.3f);
@@ -124,9 +131,10 @@ public class PlayerTests : GameTest
         var ramp = Find("MovingRamp").transform;
         Teleport(ramp.position + Vector3.up * 0.3f);
         Assert.Equal(ramp, player.transform.parent);
-        float x = Pos.x, rampX = ramp.position.x;
-        Host.RunFor(0.3f);
-        Assert.True(Mathf.Abs(ramp.position.x - rampX) > 0.3f && Mathf.Sign(Pos.x - x) == Mathf.Sign(ramp.position.x - rampX));
+        Vector3 onRamp = Pos - ramp.position;
+        path = 0;
+        for (int i = 0; i < 300; i++) { float rx = ramp.position.x; Host.Step(); path += Mathf.Abs(ramp.position.x - rx); }
+        Assert.True(path > 3 && (Pos - ramp.position - onRamp).magnitude < 0.05f);   // 5 s on it, carried once, no jolt
         Assert.InRange(ramp.position.x, -18f, -6f);
 
         Teleport(new Vector3(18, 0.05f, 14.4f));   // facing the 2 m high platform
@@ -297,10 +305,10 @@ public class PlayerTests : GameTest
         Hold(KeyCode.Mouse0, 1.2f);   // full shield: refused and kept
         Assert.Equal(100f, Net.shield);
         Assert.Equal("1", Text("UsableSlotAmount"));
-        foreach (var damage in new[] { 100f, 60f })
+        foreach (var damage in new[] { 100f, 40f })
             PhotonServer.DeliverRpc(Net.photonView, "RpcOnHit", PhotonServer.Rooms[0].Players.Values.First(p => !p.IsLocal), bob.photonView.ViewID, damage, Pos, "Body");
         Host.Step();
-        Assert.True(Net.shield == 0 && Net.health == 40);
+        Assert.True(Net.shield == 0 && Net.health == 60);
         Input.PressKey(KeyCode.Mouse0);
         Host.RunFor(0.5f);
         Assert.True(Find<Image>("UsableSlotRing").fillAmount > 0.2f);   // the hold ring fills
@@ -313,8 +321,8 @@ public class PlayerTests : GameTest
         Take("health_kit");
         Tap(KeyCode.Alpha5);
         Hold(KeyCode.Mouse0, 1.2f);
-        Assert.Equal(90f, Net.health);
-        Assert.Equal(0.9f, Find<Image>("HealthBar").fillAmount, 3);
+        Assert.Equal(100f, Net.health);   // capped at 100
+        Assert.Equal(1f, Find<Image>("HealthBar").fillAmount, 3);
         NoErrors();
     }
 

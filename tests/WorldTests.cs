@@ -484,14 +484,14 @@ public class WorldTests : GameTest
         Host.RunFor(2);
         Assert.Equal(0f, ramp.transform.localPosition.x, 1);
 
-        // Out of a room these scene views are not ours: the owner's values are read, the ramp's angle moves halfway.
+        // Out of a room these scene views are not ours: the owner's values are read, the ramp's angle moves halfway (across 360 the short way).
         var view = anim.GetComponent<PhotonView>();
         Assert.False(view.IsMine);
         PhotonServer.DeliverSerialize(view, 4, 1.5f, 2, true, 2, 1f, 0.25f);
         Assert.True(anim.GetFloat("Speed") == 1.5f && anim.GetInteger("Weapon") == 2 && anim.GetBool("Crouch") && anim.GetLayerWeight(1) == 0.25f);
-        float before = ramp.a;
-        PhotonServer.DeliverSerialize(ramp.GetComponent<PhotonView>(), before + 40f);
-        Assert.Equal(before + 20f, ramp.a, 3);
+        ramp.a = 350f;
+        PhotonServer.DeliverSerialize(ramp.GetComponent<PhotonView>(), 10f);
+        Assert.Equal(360f, ramp.a, 3);
         Assert.Empty(Host.Errors);
         // Another parameter count is still read, but logged.
         PhotonServer.DeliverSerialize(view, 5, 0.5f, 1, false, 2, 1f, 1f);
