@@ -183,8 +183,12 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
         }
         else if (m_startTime > 0 && !isFinished)
         {
-            UIManager.instance.SetTimer(timer);
-            if (timer <= 0) { isFinished = true; FinishRound(); }
+            UIManager.instance.SetTimer(Mathf.Max(timer, 0));
+            if (timer <= 0)
+            {
+                isFinished = true;
+                FinishRound();
+            }
         }
 
         
@@ -193,6 +197,7 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
     {
         isInit = true;
 
+        InventoryManager.ResetStocks(); // the spawn gave the default loadout already; Respawn gives it again
         PlayerNetwork.localPlayer.Respawn();
 
     }
@@ -552,7 +557,8 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
             ht.Add("uuid", Helpers.GetRandomCode(8));
 
             PhotonNetwork.CurrentRoom.SetCustomProperties(ht);
-            PhotonNetwork.RaiseEvent(GameStartEventCode, null, new RaiseEventOptions { Receivers = ReceiverGroup.All }, SendOptions.SendReliable);
+            if (!tournamentMode)
+                PhotonNetwork.RaiseEvent(GameStartEventCode, null, new RaiseEventOptions { Receivers = ReceiverGroup.All }, SendOptions.SendReliable);
         }
     }
 

@@ -48,12 +48,5 @@ public class PickupItem : MonoBehaviourPun
     public void SetActive(bool active)
     {
         gameObject.SetActive(active);
-        photonView.RPC("RpcSetActive", RpcTarget.Others, active);
-    }
-
-    [PunRPC]
-    void RpcSetActive(bool active)
-    {
-        gameObject.SetActive(active);
     }
 }

@@ -6,8 +6,10 @@ using Newtonsoft.Json;
 using Photon.Pun;
 using UnityEngine;
 
-// Logged-in user's account, friends, invites and tournament, kept in sync with the game's web API.
-// Lives across scenes; reach it through instance.
+/// <summary>
+/// Logged-in user's account, friends, invites and tournament, kept in sync with the game's web API.
+/// Lives across scenes; reach it through instance.
+/// </summary>
 public class UserDataManager : MonoBehaviour
 {
     public static UserDataManager instance;
@@ -270,6 +272,9 @@ public class UserDataManager : MonoBehaviour
             yield return new WaitForSeconds(refreshInterval);
             RefreshFriends();
             RefreshInvites();
+            // For the main menu's tournament panel; a match keeps the tournament it was entered for.
+            if (GameManager.instance == null)
+                StartCoroutine(CoroutineTournamentsCheck());
         }
     }
 

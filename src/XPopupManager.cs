@@ -20,29 +20,24 @@ public class XPopupManager : MonoBehaviour
 
     public static void XpGain(string reason, int amount)
     {
-        if (instance == null)
-        {
-            Debug.Log($"+{amount} {reason} (no XP popup on this HUD)");
-            return;
-        }
         instance.AddPopup($"+{amount} {reason}");
     }
 
     void AddPopup(string text)
     {
         GameObject popup = Instantiate(popupPrefab, listParent);
-        TMP_Text label = popup.GetComponentInChildren<TMP_Text>();
-        label.text = text;
-        StartCoroutine(CoroutineAutoFadeaway(popup, label));
+        popup.GetComponentInChildren<TMP_Text>().text = text;
+        StartCoroutine(CoroutineAutoFadeaway(popup));
     }
 
-    IEnumerator CoroutineAutoFadeaway(GameObject go, TMP_Text label)
+    IEnumerator CoroutineAutoFadeaway(GameObject go)
     {
         yield return new WaitForSeconds(popupExpirationTime);
 
         int steps = 20;
         for (int i = steps; i > 0; i--)
         {
+            var label = go.GetComponentInChildren<TMP_Text>();
             label.color = new Color(label.color.r, label.color.g, label.color.b, (float)(i - 1) / (float)steps);
             yield return new WaitForSeconds(1f / steps);
         }

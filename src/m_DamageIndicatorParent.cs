@@ -33,8 +33,7 @@ public class m_DamageIndicatorParent : MonoBehaviour
             return;
         }
 
-        // Without a local player (a test scene) the camera stands in for it.
-        Transform player = PlayerController.localPlayer != null ? PlayerController.localPlayer.transform : Camera.main.transform;
+        Transform player = PlayerController.localPlayer.transform;
 
         indicator = Instantiate(instance.m_IndicatorPrefab, instance.transform);
         instance.m_Indicators.Add(target, indicator);

@@ -58,7 +58,7 @@ public class MatchTests : GameTest
             if (s != statuses.LastOrDefault()) statuses.Add(s);
             // the others join one by one while the match waits for players
             if (s == "Waiting For Players" && joining.Count > 0 && Time.frameCount % 30 == 0) PhotonServer.AddRemotePlayer(joining.Dequeue());
-            return GameManager.instance.StartTime > 0;
+            return GameManager.instance.StartTime > 0 || GameManager.tournamentMode && GameManager.localPlayer != null;   // a tournament starts at its own time
         }, 15), "round start: " + Text("StatusText"));
         Host.Step();
         return statuses;
@@ -121,7 +121,7 @@ public class MatchTests : GameTest
         Assert.Equal("00:04", Text("TimerText"));
 
         Assert.True(Host.RunUntil(() => Find("FinishPanel") != null, 6));
-        Assert.Equal(("You finished 1st", "Well Played!"), (Text("FinishPositionText"), Text("FinishWinnerText")));
+        Assert.Equal(("You finished 1st", "Well Played!", "00:00"), (Text("FinishPositionText"), Text("FinishWinnerText"), Text("TimerText")));
         Assert.False(PhotonNetwork.InRoom);
         Assert.True(Host.RunUntil(() => Api("get_last_champ") == "tester", 5));
         Assert.Contains("{\"username\":\"tester\",\"xp\":0,\"kills\":2,\"deaths\":0,\"assists\":0}", Api("get_leaderboard_ingame"));
@@ -395,13 +395,17 @@ public class MatchTests : GameTest
     {
         Api("register", ("username", "tester"), ("password", "secret"));
         string id = Api("admin/create_tournament", ("name", "Friday Cup"), ("reward", "250"), ("starts_in", "3600"));
+        Api("admin/create_tournament", ("name", "Saturday Cup"), ("starts_in", "90000"));
         Assert.Equal("0", Api("join_tournament", ("username", "tester"), ("tournament_id", id)));
         GameManager.tournamentMode = true;
-        StartMatch();
+        StartMatch(roundLength: 10);   // a started deathmatch round would close its room at half of it
         var user = UserDataManager.instance;
         Assert.Equal(id, user.tournamentData["id"]);
-        // The clock is moved through the server time offset: 90.95 s, then 80.95 s before the tournament's start.
+        // The clock is moved through the server time offset: 8 minutes, 90.95 s, then 80.95 s before the tournament's start.
         void At(double secondsFromStart) { user.serverTimeOffset = user.tournamentEndTime.AddSeconds(secondsFromStart) - DateTime.UtcNow; Host.Step(); }
+        At(-480);
+        Host.RunFor(11);   // the room stays open for ticket holders who enter later
+        Assert.True(PhotonNetwork.CurrentRoom.IsOpen);
         At(-90.95);
         Assert.True(Find("TournamentWaitingText") != null && Find("TimerPanel") != null);
         Assert.Equal("01:30", Text("TimerText"));
@@ -413,6 +417,7 @@ public class MatchTests : GameTest
         Assert.Null(Find("TournamentWaitingText"));
         Assert.Equal("09:00", Text("TimerText"));
         Assert.True(GameManager.isInit);
+        Assert.Equal("12 / 30", Text("PistolSlotAmount"));   // the default loadout, given once
         Host.RunFor(1.5f);   // the scoreboard's list is refreshed
 
         int vc = JObject.Parse(Api("get_vault", ("id", "tester")))["vc"].Value<int>();
@@ -424,6 +429,9 @@ public class MatchTests : GameTest
         Assert.Null(Find("TimerPanel"));
         Assert.True(Host.RunUntil(() => JObject.Parse(Api("get_vault", ("id", "tester")))["vc"].Value<int>() == vc + 250, 5));
         Assert.False(PhotonNetwork.InRoom);
+        // Back in the main menu, its tournament panel shows the server's next one.
+        Assert.True(UIHost.Click(Find("TourneyMainMenuButton")));
+        Assert.True(Host.RunUntil(() => !LoadingScreen.loading && Text("TournamentText") == "'Saturday Cup'\n begins in", 15), "tournament panel: " + Text("TournamentText"));
         NoErrors();
     }
 
