@@ -96,6 +96,18 @@ public class HudTests : GameTest
         Assert.InRange(Vector3.Distance(rest, cam.position), 0.001f, 0.5f * 1.74f);
         Host.Step(25);
         Near(rest, cam.position);
+
+        // Crouching lowers the camera by about 0.5, above the floor; sprinting, not walking, widens the view by the FOV setting (10).
+        Tap(KeyCode.C);
+        Host.RunFor(1);
+        Assert.InRange(rest.y - cam.position.y, 0.45f, 0.55f);
+        Tap(KeyCode.C);
+        Input.PressKey(KeyCode.W);
+        Host.RunFor(1);
+        Assert.Equal(60f, Camera.main.fieldOfView, 1);
+        Input.PressKey(KeyCode.LeftShift);
+        Host.RunFor(1);
+        Assert.Equal(70f, Camera.main.fieldOfView, 1);
         NoErrors();
     }
 
@@ -294,9 +306,8 @@ public class HudTests : GameTest
         Click("MessageClose");
         Assert.Equal(0f, box.alpha);
 
-        // The login scene fades its fader to black before leaving; the next scene's fader starts dark and clears.
+        // The Login button fades the fader to black before leaving (refused logins too); the next scene's fader starts dark and clears.
         var fader = Find<LoadingScreenSmoother>("Fader");
-        fader.Activate();
         Host.RunFor(1.1f);
         Assert.True(fader.img.color.a > 0.95f);
         var loading = LoadingScreen.instance;
@@ -319,6 +330,11 @@ public class HudTests : GameTest
         // The persistent ones from the login scene stay; the menu's own copies removed themselves.
         Assert.Same(loading, Object.FindObjectsOfType<LoadingScreen>().Single());
         Assert.Single(Object.FindObjectsOfType<MessageBox>());
+        PhotonNetwork.LeaveRoom();
+        Assert.True(Host.RunUntil(() => !PhotonNetwork.InRoom, 2));
+        SceneManager.LoadScene(Scenes.MainMenu);   // the menu again while connected: the panel removes itself at once, its text with it
+        Host.Step(2);
+        Assert.DoesNotContain(Host.AllGameObjects, g => g.name == "ConnectingText");
         LoadingScreenSmoother.isShowing = false;
         NoErrors();
     }

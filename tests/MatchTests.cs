@@ -146,7 +146,7 @@ public class MatchTests : GameTest
         Input.PressMouse(0); Host.Step(); Input.ReleaseMouse(0);
         Host.RunFor(0.5f);
         Assert.Equal(100, bob.health);
-        Assert.InRange(bob.shield, 80, 82);   // 20 for the body, times the pistol's curve at ~10 of 100 m
+        Assert.InRange(bob.shield, 75, 77);   // 25 for the body, times the pistol's curve at ~10 of 100 m
         Assert.Equal(100 - bob.shield, UnityEngine.Object.FindObjectOfType<DamageNumbersPro.DamageNumber>().number, 3);
 
         // Bob's client reports his hits on the local player: shield, then health; the last one kills.
@@ -203,11 +203,11 @@ public class MatchTests : GameTest
         // Head 50 at 50 of 100 m: the pistol's curve (1 at 0 m, 0.5 at 100 m) gives 0.75.
         Shoot("Head", 50);
         Assert.Equal((100f, 62.5f), (bob.health, bob.shield));
-        Shoot("Torso", 0);   // 20
+        Shoot("Torso", 0);   // 25
         Shoot("LeftArm", 100);   // 15 * 0.5
-        Shoot("Legs", 200);   // 15, the distance clamped at the range: 0.5
-        Assert.Equal((100f, 27.5f), (bob.health, bob.shield));
-        Shoot("Head", 0);   // 50 on 27.5 shield: the rest is lost
+        Shoot("Legs", 200);   // 20, the distance clamped at the range: 0.5
+        Assert.Equal((100f, 20f), (bob.health, bob.shield));
+        Shoot("Head", 0);   // 50 on 20 shield: the rest is lost
         Assert.Equal((100f, 0f), (bob.health, bob.shield));
         Shoot("Torso", 20, punch: true);   // 10 * 0.9
         Assert.Equal(91f, bob.health, 3);

@@ -410,7 +410,12 @@ public class MenuTests : GameTest
         var ssao = (ScreenSpaceAmbientOcclusion)sm.urpAsset.rendererFeatures[0];
         var mat = (Material)typeof(ScreenSpaceAmbientOcclusion).GetField("m_Material", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ssao);
         Assert.Equal(2f, mat.GetFloat("Intensity"));
+        Find<Slider>("BloomShakeSlider").value = 3.5f;
         NoErrors();
+        SceneManager.LoadScene(Scenes.Match);   // the match's settings screen keeps what the menu saved
+        Host.Step(2);
+        Assert.Equal(3.5f, SettingsManager.instance.bloomShakeSlider.value);
+        Assert.Equal(3.5f, PlayerPrefs.GetFloat(SettingsManager.BLOOM_SHAKE_KEY));
     }
 
     [Fact]

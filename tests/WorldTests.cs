@@ -601,18 +601,20 @@ public class WorldTests : GameTest
         float Push(float distance)
         {
             float v = rb.linearVelocity.x;
-            ball.OnHit(p, Vector3.right, p - Vector3.right * distance, 7);
+            ball.OnHit(p, -Vector3.right, p - Vector3.right * distance, 7);   // the struck face looks back at the shooter
             Host.Step(3);
             return rb.linearVelocity.x - v;
         }
-        // Force = normal * setting * multiplier * maxDist / distance for one fixed step: half the distance, 2 N more.
+        // Force = normal * setting * multiplier (-50) * maxDist / distance for one fixed step: 2 m/s away from a shot at 10 m.
+        Assert.Equal(2f, Push(10), 1);
+        Assert.True(Host.RunUntil(() => rb.isKinematic, 5));   // it rolls on, and a slow ball freezes again
+        Assert.InRange(ball.transform.position.x - p.x, 3f, 5f);
         float far = Push(10), near = Push(5);
-        Assert.Equal(0.04f, near - far, 3);
-        Assert.True(rb.isKinematic);   // a slow ball freezes again
+        Assert.Equal(2f, near - far, 1);   // half the distance: twice the push
         SettingsManager.instance.ballBounceSlider.value = 5;
-        Assert.Equal(0.16f, Push(10) - far, 3);
+        Assert.Equal(8f, Push(10) - far, 1);
         ball.isActive = false;
-        Assert.Equal(0f, Push(10));
+        Assert.Equal(0f, Push(10), 1);
         Assert.Empty(UnexpectedErrors());
     }
 }

@@ -21,7 +21,9 @@ namespace GameExample
             lm.btnReg = Kit.Button("RegisterButton", reg, "Register");
             AddMessageBox();
             AddLoadingScreen();
-            AddFader();
+            var fader = AddFader();
+            lm.btnLogin.onClick.AddListener(fader.Activate);
+            lm.btnReg.onClick.AddListener(fader.Activate);
         }
 
         static TMP_InputField Password(string name, Transform parent)

@@ -20,7 +20,8 @@ namespace GameExample
             var canvas = Kit.Canvas("MenuCanvas").transform;
             var home = Kit.Panel("MainMenu", canvas).transform;
             var loading = Kit.Panel("LobbyLoading", canvas);
-            Kit.Add<ConnectingPanel>("ConnectingPanel", loading.transform).txt = Kit.Text("ConnectingText", loading.transform, "Connecting");
+            var connecting = Kit.Add<ConnectingPanel>("ConnectingPanel", loading.transform);
+            connecting.txt = Kit.Text("ConnectingText", connecting.transform, "Connecting");
 
             var mm = Kit.Go("MainMenuManager").AddComponent<MainMenu>();
             mm.loadingPanel = loading;
@@ -126,7 +127,7 @@ namespace GameExample
 
             LoginScene.AddMessageBox();
             LoginScene.AddLoadingScreen();
-            LoginScene.AddFader();
+            mm.btnPlay.onClick.AddListener(LoginScene.AddFader().Activate);
         }
 
         static AudioClipEntry Sfx(string name) => new AudioClipEntry { clip = Kit.Clip(name, 0.1f) };

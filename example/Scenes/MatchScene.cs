@@ -45,7 +45,7 @@ namespace GameExample
             sounds.battleClips = new[] { Kit.Clip("battle_music_1", 60), Kit.Clip("battle_music_2", 60) };
             sounds.newPlayerSFX = Kit.Clip("new_player");
 
-            var settings = Settings();
+            var settings = MainMenuScene.BuildSettings(Kit.Canvas("SettingsCanvas").transform);
             Hud(gm, settings, cam.gameObject, freeCam);
         }
 
@@ -99,7 +99,7 @@ namespace GameExample
             var ball = Kit.Go("PoolBall", new Vector3(-5, 0.5f, -5), w);
             ball.AddComponent<SphereCollider>();
             ball.AddComponent<Rigidbody>().isKinematic = true;
-            View<BulletImpactReceiver>(ball, 5);
+            View<BulletImpactReceiver>(ball, 5).impactMultiplier = -50; // the hit normal faces the shooter: negative pushes the ball away
             return Kit.Go("MapCenter", Vector3.zero, w).transform;
         }
 
@@ -117,6 +117,7 @@ namespace GameExample
             var follow = cam.gameObject.AddComponent<CameraFollow>();
             follow.UpdateType = UpdateFrameType.Late;
             follow.offset = new Vector2(0.6f, 0.5f); follow.gliding_offset = new Vector2(0, -1);
+            follow.crouchOffset = 0.5f; follow.movingEffectsThershold = 0.15f; // per fixed step: walking moves 0.12, sprinting 0.18
             follow.yMinLimit = -40; follow.yMaxLimit = 70; follow.xSpeed = 120; follow.ySpeed = 120;
             follow.obstacleLayerMask = 1;
             follow.LookAtTargetOnBegin = center;
@@ -130,53 +131,6 @@ namespace GameExample
             fx.ppVolume.profile = profile;
             fx.cam = cam;
             return cam;
-        }
-
-        // The settings screen (hidden by its CanvasGroup) whose sliders the match reads.
-        static SettingsManager Settings()
-        {
-            var go = Kit.Go("Settings");
-            go.AddComponent<Canvas>();
-            var g = Kit.Group(go); g.alpha = 0; g.interactable = g.blocksRaycasts = false;
-            var s = go.AddComponent<SettingsManager>();
-            var names = new[] { "Options", "Controls", "Graphics", "Crosshair", "Dev" };
-            s.panels = names.Select((n, i) => Kit.Panel(n, go.transform, i == 0)).ToArray();
-            Transform P(string n) => s.panels.First(p => p.name == n).transform;
-            foreach (var n in names.Skip(1)) { var b = Kit.Button(n + "Button", P("Options"), n, () => s.TogglePanel(n)); if (n == "Dev") s.devOptionsButton = b.gameObject; }
-            Kit.Button("CloseSettingsButton", P("Options"), "Close", s.Hide);
-            foreach (var n in names.Skip(1)) Kit.Button(n + "BackButton", P(n), "Back", () => s.TogglePanel("Options"));
-            Transform c = P("Controls"), gr = P("Graphics"), x = P("Crosshair"), d = P("Dev");
-            s.lookSenseSlider = Kit.Slider("LookSensSlider", c, 0.1f, 5, 1.5f);
-            s.cameraOffsetXSlider = Kit.Slider("CameraOffsetXSlider", c, -1, 1);
-            s.cameraOffsetYSlider = Kit.Slider("CameraOffsetYSlider", c, -1, 1);
-            s.cameraFovShakeSlider = Kit.Slider("FovShakeSlider", c, 1, 1.1f, 1);
-            s.armShakeSlider = Kit.Slider("ArmShakeSlider", c, 0, 0.2f);
-            s.GammaSlider = Kit.Slider("GammaSlider", gr, -1, 1);
-            s.GainSlider = Kit.Slider("GainSlider", gr, -1, 1);
-            s.ExposureSlider = Kit.Slider("ExposureSlider", gr, -3, 3);
-            s.ContrastSlider = Kit.Slider("ContrastSlider", gr, -100, 100);
-            s.SaturationSlider = Kit.Slider("SaturationSlider", gr, -100, 100);
-            s.bloomShakeSlider = Kit.Slider("BloomShakeSlider", gr, 1, 3, 1);
-            s.vignetteSlider = Kit.Slider("VignetteSlider", gr, 0, 1);
-            s.SSAOSlider = Kit.Slider("SSAOSlider", gr, 0, 4, 1);
-            s.urpAsset = ScriptableObject.CreateInstance<UniversalRendererData>();
-            s.urpAsset.rendererFeatures.Add(ScriptableObject.CreateInstance<ScreenSpaceAmbientOcclusion>());
-            s.crosshairs = ScriptableObject.CreateInstance<CrosshairsScriptable>();
-            s.crosshairs.crosshairs = Enumerable.Range(0, 4).Select(_ => Kit.BlankSprite).ToList();
-            s.crosshairOpacitySlider = Kit.Slider("CrosshairOpacitySlider", x, 0, 1, 0.39f);
-            s.previewCrosshair = Kit.Image("CrosshairPreview", x);
-            s.crosshairListItem = Kit.Button("CrosshairItem", Kit.Panel("CrosshairList", x).transform).gameObject;
-            Kit.Image("Icon", s.crosshairListItem.transform);
-            s.moveSpeedSlider = Kit.Slider("MoveSpeedSlider", d, 0.5f, 3, 1);
-            s.ballBounceSlider = Kit.Slider("BallBounceSlider", d, 0, 5, 1);
-            s.cameraFovSlider = Kit.Slider("CameraFovSlider", d, 0, 30, 10);
-            s.cameraZoomSlider = Kit.Slider("CameraZoomSlider", d, 0, 5, 1);
-            s.tracerSpeedSlider = Kit.Slider("TracerSpeedSlider", d, 50, 500, 200);
-            s.HeadshotSlider = Kit.Slider("HeadshotSlider", d, 0, 100, 50);
-            s.BodySlider = Kit.Slider("BodySlider", d, 0, 100, 20);
-            s.ArmsSlider = Kit.Slider("ArmsSlider", d, 0, 100, 15);
-            s.LegsSlider = Kit.Slider("LegsSlider", d, 0, 100, 15);
-            return s;
         }
 
         // Waypoint indicator: the screen panel at the screen centre (center-track arrows sit there) and compass styles 600 wide (the first shown).
