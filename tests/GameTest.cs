@@ -27,7 +27,7 @@ public sealed class ApiServerFixture : IDisposable
         listener.Stop();
         Url = "http://127.0.0.1:" + port + "/";
         var dll = Path.Combine(AppContext.BaseDirectory, "ApiServer.dll");
-        server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + Url.TrimEnd('/')) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+        server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + Url.TrimEnd('/')) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, Environment = { ["GAME_API_TEST_CALLS"] = "1" } });
         server.OutputDataReceived += (s, e) => { };
         server.BeginOutputReadLine();
         server.BeginErrorReadLine();

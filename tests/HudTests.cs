@@ -288,6 +288,7 @@ public class HudTests : GameTest
         Assert.Null(Find("MessageClose"));
         Assert.True(Host.RunUntil(() => Find("MessageClose") != null, 2));
         Assert.Equal(tooShort, Text("MessageText"));
+        Click("MessageClose"); // the box covers the login form until closed
         Login("tester", "nope1"); // a second message replaces text and title
         Assert.True(Host.RunUntil(() => Text("MessageTitle") == "Notice" && Find("MessageClose") != null, 5));
         Assert.Equal("Username or Password is incorrect", Text("MessageText"));
@@ -307,6 +308,7 @@ public class HudTests : GameTest
         Assert.True(screen.blocksRaycasts);
         Assert.Equal(1f, music.volume, 2);
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.MainMenu, 10));
+        Assert.False(UIHost.Click(Find("PlayButton"))); // the loading screen on top takes the click
         Assert.True(Find<Image>("Fader").color.a > 0.9f);
         Assert.Matches(@"^\d+%$", Text("LoadingProgressText"));
         Host.Step();

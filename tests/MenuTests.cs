@@ -29,12 +29,13 @@ public class MenuTests : GameTest
     // The scene is up, its loading screen gone, and the client in a room.
     static bool In(string scene) => SceneManager.GetActiveScene().name == scene && !LoadingScreen.loading && PhotonNetwork.InRoom;
 
-    // What the message box shows once its typing coroutine has finished.
+    // What the message box shows once its typing coroutine has finished; then OK closes it, as it covers the screen.
     static void ExpectMessage(string title, string message)
     {
         Assert.True(Host.RunUntil(() => Text("MessageText") == message, 10), "message: " + Text("MessageText"));
         Assert.Equal(title, Text("MessageTitle"));
         Host.RunFor(0.1f);
+        Click("MessageClose");
     }
 
     // What a fresh start of the program holds in the game's statics that outlive a scene.
@@ -450,15 +451,23 @@ public class MenuTests : GameTest
     [Fact]
     public void RoomExplorer_ListsTheRooms_AndShowsOneAsJson()
     {
-        PhotonServer.CreateRemoteRoom("game_room_deathmatch#0", 8, null, "p1", "p2", "p3");
+        var room = PhotonServer.CreateRemoteRoom("game_room_deathmatch#0", 8, null, "p1", "p2", "p3");
         PhotonServer.CreateRemoteRoom("bobby#2", 8, null, "bobby");
+        PhotonServer.CreateRemoteRoom("carol#3", 8, null, "carol");
         LoginToMenu();
-        Assert.True(2 == Rows("RoomList", "RoomItem"));
+        Assert.True(3 == Rows("RoomList", "RoomItem"));
         var row = Row("RoomList", "game_room_deathmatch#0");
         Assert.Equal("3", row.transform.Find("RoomPlayers").GetComponent<TMP_Text>().text);
         Assert.True(UIHost.Click(row));
         Assert.Contains("\"Name\":\"game_room_deathmatch#0\"", Text("RoomInfoText"));
         Assert.Contains("\"PlayerCount\":3", Text("RoomInfoText"));
+        // Back in the lobby on the way to a match, an update for the room another player joins still lists all three.
+        Click("PlayButton");
+        Assert.True(Host.RunUntil(() => PhotonNetwork.InLobby, 5));
+        PhotonServer.AddRemotePlayer("p4", room);
+        Host.Step();
+        Assert.True(3 == Rows("RoomList", "RoomItem") && MainMenu.RoomList.Count == 3);
+        Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
         NoErrors();
     }
 }

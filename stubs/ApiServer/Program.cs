@@ -183,31 +183,30 @@ Api("reward_tourney_winner", r =>
     a.vc += t.reward;
     return "0";
 });
-Api("send_join_notification", r =>
-{
-    db.Notifications.Add(new { username = r.S("username"), message = r.S("message"), time = db.Now });
-    return "0";
-});
+Api("send_join_notification", r => "0");
 
-// Stand-in only: for the example and tests
-Api("admin/reset", r => { db.Reset(); return "0"; });
-Api("admin/create_tournament", r =>
+// Stand-in only: calls for the tests' own setup (VIP, vault, tournaments, the clock, reset), mapped only when the test
+// fixture starts the server with GAME_API_TEST_CALLS=1, so no other client can make an account VIP
+if (Environment.GetEnvironmentVariable("GAME_API_TEST_CALLS") == "1")
 {
-    var t = new Tournament { id = ++db.NextId, name = r.S("name", "Tournament"), game_mode = r.S("game_mode", "Deathmatch"), reward = r.I("reward", 100),
-        fee = r.I("fee"), start = db.Now.AddSeconds(r.I("starts_in", 3600)) };
-    db.Tournaments.Add(t);
-    return t.id.ToString();
-});
-Api("admin/set_vip", r => { var a = db.ByName(r.S("username")); if (a == null) return "Unknown user"; a.vip = r.I("vip", 1); return "0"; });
-Api("admin/set_vault", r =>
-{
-    var a = db.ByName(r.S("username"));
-    if (a == null) return "Unknown user";
-    a.coins = r.I("coins", a.coins); a.vc = r.I("vc", a.vc); a.prehp = r.I("prehp", a.prehp);
-    return "0";
-});
-Api("admin/clock", r => { db.Shift += TimeSpan.FromSeconds(r.I("shift")); return db.Now.ToString("o"); });
-Api("admin/notifications", r => db.Notifications.ToList());
+    Api("admin/reset", r => { db.Reset(); return "0"; });
+    Api("admin/create_tournament", r =>
+    {
+        var t = new Tournament { id = ++db.NextId, name = r.S("name", "Tournament"), game_mode = r.S("game_mode", "Deathmatch"), reward = r.I("reward", 100),
+            fee = r.I("fee"), start = db.Now.AddSeconds(r.I("starts_in", 3600)) };
+        db.Tournaments.Add(t);
+        return t.id.ToString();
+    });
+    Api("admin/set_vip", r => { var a = db.ByName(r.S("username")); if (a == null) return "Unknown user"; a.vip = r.I("vip", 1); return "0"; });
+    Api("admin/set_vault", r =>
+    {
+        var a = db.ByName(r.S("username"));
+        if (a == null) return "Unknown user";
+        a.coins = r.I("coins", a.coins); a.vc = r.I("vc", a.vc); a.prehp = r.I("prehp", a.prehp);
+        return "0";
+    });
+    Api("admin/clock", r => { db.Shift += TimeSpan.FromSeconds(r.I("shift")); return db.Now.ToString("o"); });
+}
 
 app.Run();
 
@@ -253,7 +252,6 @@ class Db
     public Dictionary<int, Row> Leaderboard = new();
     public List<Session> Sessions = new();
     public List<Tournament> Tournaments = new();
-    public List<object> Notifications = new();
     public DateTime Now => DateTime.UtcNow + Shift;
     public Account ById(int id) => Accounts.Find(a => a.id == id);
     public Account ByName(string name) => Accounts.Find(a => string.Equals(a.username, name, StringComparison.OrdinalIgnoreCase));
@@ -261,6 +259,6 @@ class Db
     public void Reset()
     {
         NextId = 0; Shift = TimeSpan.Zero;
-        Accounts.Clear(); Friendships.Clear(); Invites.Clear(); Leaderboard.Clear(); Sessions.Clear(); Tournaments.Clear(); Notifications.Clear();
+        Accounts.Clear(); Friendships.Clear(); Invites.Clear(); Leaderboard.Clear(); Sessions.Clear(); Tournaments.Clear();
     }
 }

@@ -7,7 +7,6 @@ namespace DamageNumbersPro
     {
         public float number = 1f;
         public float lifetime = 2f;
-        public bool permanent = false;
         // Numbers of one group belong together (same source); empty means none.
         public string spamGroup = "";
 
@@ -17,8 +16,7 @@ namespace DamageNumbersPro
             DamageNumber copy = Instantiate(this, newPosition, Quaternion.identity);
             copy.number = newNumber;
             copy.gameObject.SetActive(true);
-            if (!copy.permanent)
-                Destroy(copy.gameObject, copy.lifetime);
+            Destroy(copy.gameObject, copy.lifetime);
             return copy;
         }
 

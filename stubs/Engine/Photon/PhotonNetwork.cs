@@ -22,7 +22,7 @@ namespace Photon.Pun
         {
             if (!ResourceCache.TryGetValue(prefabId, out var res) || res == null)
             {
-                Debug.LogError("DefaultPool failed to load \"" + prefabId + "\". Make sure it's in a \"Resources\" folder. Or use a custom IPunPrefabPool.");
+                Debug.LogError("No prefab called " + prefabId + " was put in the pool.");
                 return null;
             }
             bool wasActive = res.activeSelf;
@@ -56,7 +56,7 @@ namespace Photon.Pun
         {
             if (State != ClientState.Disconnected)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + State);
+                Debug.LogWarning("Already connecting or connected (" + State + "), so this connect call does nothing.");
                 return false;
             }
             State = ClientState.ConnectingToMaster;
@@ -75,7 +75,7 @@ namespace Photon.Pun
         {
             if (!OnMaster)
             {
-                Debug.LogError("JoinLobby() failed. Can only join a lobby when connected to the master server and not in a room. State: " + State);
+                Debug.LogError("Cannot enter the lobby now (" + State + "): connect first and leave any room.");
                 return false;
             }
             bool joined = false;
@@ -111,12 +111,12 @@ namespace Photon.Pun
         {
             if (!OnMaster)
             {
-                Debug.LogError(op + " failed. Client is not on the master server or not yet ready to call operations. State: " + State);
+                Debug.LogError(op + ": not ready for rooms yet (" + State + ").");
                 return false;
             }
             if (string.IsNullOrEmpty(roomName))
             {
-                Debug.LogError(op + " failed. A roomname is required. If you don't know one, how will you join?");
+                Debug.LogError(op + ": no room name given.");
                 return false;
             }
             var back = State;
@@ -130,18 +130,18 @@ namespace Photon.Pun
                     room = new Room(roomName, options.MaxPlayers, options.IsOpen, options.IsVisible, null);
                     PhotonServer.Rooms.Add(room);
                 }
-                string fail = room == null ? "Game does not exist" : !room.IsOpen ? "Game closed"
-                    : room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers ? "Game full" : null;
+                string fail = room == null ? "there is no such room" : !room.IsOpen ? "the room is shut"
+                    : room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers ? "the room has no free place" : null;
                 if (fail != null)
                 {
-                    Debug.LogWarning(op + " \"" + roomName + "\" failed: " + fail);
+                    Debug.LogWarning(op + " " + roomName + ": " + fail + ".");
                     State = back;
                     return;
                 }
                 room.AddPlayer(LocalPlayer);
                 PhotonServer.current = room;
                 State = ClientState.Joined;
-                PhotonServer.RoomChanged(room);
+                PhotonServer.RoomChanged();
                 PhotonServer.Callback(c => c.OnJoinedRoom());
             });
             return true;
@@ -151,7 +151,7 @@ namespace Photon.Pun
         {
             if (!InRoom)
             {
-                Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room. State: " + State);
+                Debug.LogWarning("Nothing to leave: the client is in no room (" + State + ").");
                 return false;
             }
             State = ClientState.Leaving;
@@ -181,7 +181,7 @@ namespace Photon.Pun
         {
             if (!InRoom)
             {
-                Debug.LogWarning("RaiseEvent(" + eventCode + ") failed. Your event is not being sent! Check if your are in a Room");
+                Debug.LogWarning("Event " + eventCode + " dropped: events go out only from inside a room.");
                 return false;
             }
             var to = raiseEventOptions?.Receivers ?? ReceiverGroup.Others;
@@ -207,7 +207,7 @@ namespace Photon.Pun
         {
             if (!InRoom)
             {
-                Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + State);
+                Debug.LogError("Cannot make a networked " + prefabName + " outside a room (" + State + ").");
                 return null;
             }
             return PhotonServer.Spawn(LocalPlayer, prefabName, position, rotation, data, true);
@@ -217,7 +217,7 @@ namespace Photon.Pun
         {
             if (!InRoom || !IsMasterClient)
             {
-                Debug.LogError("Failed to InstantiateRoomObject prefab: " + prefabName + ". Client is not the MasterClient in a room.");
+                Debug.LogError("Only the room's master client makes room objects; " + prefabName + " was not made.");
                 return null;
             }
             return PhotonServer.Spawn(null, prefabName, position, rotation, data, true);
@@ -229,12 +229,12 @@ namespace Photon.Pun
             var view = targetGo.GetComponent<PhotonView>();
             if (view == null)
             {
-                Debug.LogError("Failed to 'network-remove' GameObject because has no PhotonView components: " + targetGo);
+                Debug.LogError(targetGo + " has no view, so it cannot be removed over the network.");
                 return;
             }
             if (!view.IsMine)
             {
-                Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor MasterClient taking over for owner who left: " + view);
+                Debug.LogError(view + " belongs to another player, so this client cannot remove it.");
                 return;
             }
             if (InRoom) PhotonServer.Log("Destroy", view.ViewID, targetGo.name, 0, "Others", null);

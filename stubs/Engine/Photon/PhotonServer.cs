@@ -63,7 +63,7 @@ namespace Photon.Pun
             var room = new Room(name, maxPlayers, true, true, props);
             Rooms.Add(room);
             foreach (var n in playerNames) room.AddPlayer(NewPlayer(n, false));
-            RoomChanged(room);
+            RoomChanged();
             return room;
         }
 
@@ -74,7 +74,7 @@ namespace Photon.Pun
             if (room == null || !Rooms.Contains(room)) { Debug.LogError("AddRemotePlayer: no such room on the server."); return null; }
             var p = room.AddPlayer(NewPlayer(nickName, false));
             if (room == current && state == ClientState.Joined) Callback(c => c.OnPlayerEnteredRoom(p));
-            RoomChanged(room);
+            RoomChanged();
             return p;
         }
 
@@ -88,7 +88,7 @@ namespace Photon.Pun
             room.RemovePlayer(player);
             if (room.PlayerCount == 0) Rooms.Remove(room);
             if (here && state == ClientState.Joined) Callback(c => c.OnPlayerLeftRoom(player));
-            RoomChanged(room);
+            RoomChanged();
         }
 
         // A copy of the prefab owned by another player in this client's room (IsMine false).
@@ -188,13 +188,13 @@ namespace Photon.Pun
 
         internal static Room FindRoom(string name) => Rooms.FirstOrDefault(r => r.Name == name);
 
-        internal static List<RoomInfo> RoomList() => Rooms.Where(r => r.Listed).Select(r => new RoomInfo(r, false)).ToList();
+        internal static List<RoomInfo> RoomList() => Rooms.Where(r => r.Listed).Select(r => new RoomInfo(r)).ToList();
 
-        // Lobby members get a room-list update with the changed room (RemovedFromList once it is gone, closed, hidden or full).
-        internal static void RoomChanged(Room room)
+        // Lobby members get the whole current list of listed rooms at each change, as its callers take it.
+        internal static void RoomChanged()
         {
             if (state != ClientState.JoinedLobby) return;
-            var list = new List<RoomInfo> { new RoomInfo(room, !room.Listed || !Rooms.Contains(room)) };
+            var list = RoomList();
             Callback(c => c.OnRoomListUpdate(list));
         }
 
@@ -207,7 +207,7 @@ namespace Photon.Pun
             local.ActorNumber = -1;
             current = null;
             if (room.PlayerCount == 0) Rooms.Remove(room);
-            RoomChanged(room);
+            RoomChanged();
         }
 
         // ---- views and network-instantiated objects ----
@@ -243,7 +243,7 @@ namespace Photon.Pun
                 int id = actor * 1000 + n;
                 if (!views.TryGetValue(id, out var v) || v == null) return id;
             }
-            Debug.LogError("AllocateViewID() failed. The ViewID range of actor " + actor + " is full.");
+            Debug.LogError("Player " + actor + " has used up all its view numbers.");
             return 0;
         }
 
@@ -251,7 +251,7 @@ namespace Photon.Pun
         {
             if (v.ViewID == 0) return;
             if (views.TryGetValue(v.ViewID, out var old) && old != null && !ReferenceEquals(old, v))
-                Debug.LogError("PhotonView ID duplicate found: " + v.ViewID + ". New: " + v + " old: " + old + ". Maybe one wasn't destroyed on scene load?!");
+                Debug.LogError("Two views share the number " + v.ViewID + ": " + old + " and now " + v + ".");
             views[v.ViewID] = v;
         }
 

@@ -35,14 +35,14 @@ namespace Photon.Pun
 
         public void SendNext(object obj)
         {
-            if (!IsWriting) { Debug.LogError("Error: you cannot write/send to a stream that is in read mode."); return; }
+            if (!IsWriting) { Debug.LogError("This stream is for reading; nothing can be written to it."); return; }
             data.Add(obj);
         }
 
         public object ReceiveNext()
         {
-            if (IsWriting) { Debug.LogError("Error: you cannot read this stream for you are writing!"); return null; }
-            if (readIndex >= data.Count) { Debug.LogError("Error: read past the end of the stream (" + data.Count + " items)."); return null; }
+            if (IsWriting) { Debug.LogError("This stream is for writing; nothing can be read from it."); return null; }
+            if (readIndex >= data.Count) { Debug.LogError("All " + data.Count + " values of the stream were read already."); return null; }
             return data[readIndex++];
         }
 
@@ -85,7 +85,7 @@ namespace Photon.Pun
         {
             if (!PhotonNetwork.InRoom)
             {
-                Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+                Debug.LogWarning("Not in a room: " + methodName + " goes to nobody else and runs here at most.");
                 return;
             }
             parameters = parameters ?? new object[0];
@@ -115,8 +115,8 @@ namespace Photon.Pun
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
             if (!found)
-                Debug.LogError("PhotonView with ID " + ViewID + " has no (non-static) method \"" + methodName + "\" marked with the [PunRPC](C#) or @PunRPC(JS) property! Args: "
-                    + string.Join(", ", args.Select(a => a == null ? "null" : a.GetType().Name)));
+                Debug.LogError("Nothing on view " + ViewID + " can take the call " + methodName + "("
+                    + string.Join(", ", args.Select(a => a == null ? "null" : a.GetType().Name)) + ").");
         }
 
         static MethodInfo FindRpcMethod(Type type, string name, object[] args)

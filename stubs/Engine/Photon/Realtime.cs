@@ -19,7 +19,7 @@ namespace Photon.Realtime
         }
 
         public bool IsMasterClient => room != null && room.MasterClientId == ActorNumber;
-        public override string ToString() => "#" + ActorNumber.ToString("00") + " '" + NickName + "'";
+        public override string ToString() => NickName + " (player " + ActorNumber + ")";
     }
 
     public class RoomInfo
@@ -30,7 +30,6 @@ namespace Photon.Realtime
         protected Hashtable customProperties = new Hashtable();
         int playerCount;
 
-        public bool RemovedFromList { get; internal set; }
         public string Name => name;
         public virtual int PlayerCount => playerCount;
         public int MaxPlayers => maxPlayers;
@@ -39,12 +38,12 @@ namespace Photon.Realtime
         public Hashtable CustomProperties => customProperties;
 
         internal RoomInfo(string name) { this.name = name; }
-        internal RoomInfo(Room r, bool removed)
+        internal RoomInfo(Room r)
         {
             name = r.Name; maxPlayers = r.MaxPlayers; isOpen = r.IsOpen; isVisible = r.IsVisible;
-            playerCount = r.PlayerCount; customProperties = new Hashtable(r.CustomProperties); RemovedFromList = removed;
+            playerCount = r.PlayerCount; customProperties = new Hashtable(r.CustomProperties);
         }
-        public override string ToString() => "Room: '" + name + "' " + (isVisible ? "visible" : "hidden") + "," + (isOpen ? "open" : "closed") + " " + PlayerCount + "/" + maxPlayers;
+        public override string ToString() => name + ", " + PlayerCount + " of " + maxPlayers + " players" + (isOpen ? "" : ", shut") + (isVisible ? "" : ", hidden");
     }
 
     public class Room : RoomInfo
@@ -60,8 +59,8 @@ namespace Photon.Realtime
         }
 
         public override int PlayerCount => Players.Count;
-        public new bool IsOpen { get => isOpen; set { isOpen = value; PhotonServer.RoomChanged(this); } }
-        public new bool IsVisible { get => isVisible; set { isVisible = value; PhotonServer.RoomChanged(this); } }
+        public new bool IsOpen { get => isOpen; set { isOpen = value; PhotonServer.RoomChanged(); } }
+        public new bool IsVisible { get => isVisible; set { isVisible = value; PhotonServer.RoomChanged(); } }
 
         // Merges the given properties into the room's (a null value removes the key).
         public bool SetCustomProperties(Hashtable propertiesToSet)
@@ -69,7 +68,7 @@ namespace Photon.Realtime
             if (propertiesToSet == null) return false;
             foreach (var kv in propertiesToSet.ToArray())
                 if (kv.Value == null) customProperties.Remove(kv.Key); else customProperties[kv.Key] = kv.Value;
-            PhotonServer.RoomChanged(this);
+            PhotonServer.RoomChanged();
             return true;
         }
 
@@ -104,7 +103,7 @@ namespace Photon.Realtime
         public static readonly TypedLobby Default = new TypedLobby();
     }
 
-    public enum ReceiverGroup { Others = 0, All = 1, MasterClient = 2 }
+    public enum ReceiverGroup { Others, All, MasterClient }
 
     public class RaiseEventOptions
     {

@@ -15,7 +15,6 @@ namespace UnityEngine.Rendering.Universal
 
     public class ScreenSpaceAmbientOcclusion : ScriptableRendererFeature
     {
-        public const string k_ShaderName = "Hidden/Universal Render Pipeline/ScreenSpaceAmbientOcclusion";
         // The material the effect renders with; kept private as in URP (SettingsManager reaches it by reflection).
         Material m_Material;
 
@@ -24,7 +23,7 @@ namespace UnityEngine.Rendering.Universal
         public override void Create()
         {
             if (m_Material == null)
-                m_Material = new Material(Shader.Find(k_ShaderName)) { name = k_ShaderName };
+                m_Material = new Material(Shader.Find("Ambient occlusion")) { name = "Ambient occlusion" };
         }
     }
 }

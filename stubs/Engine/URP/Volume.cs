@@ -22,7 +22,7 @@ namespace UnityEngine.Rendering
         public T Add<T>() where T : VolumeComponent
         {
             if (TryGet(out T _))
-                throw new InvalidOperationException("Component already exists in the volume");
+                throw new InvalidOperationException("The profile holds this effect already.");
             T component = ScriptableObject.CreateInstance<T>();
             components.Add(component);
             return component;

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    public enum AnimatorControllerParameterType { Float, Int, Bool, Trigger }
 
     public class AnimatorControllerParameter
     {
@@ -138,7 +138,6 @@ namespace UnityEngine
 
         [SerializeField] RuntimeAnimatorController m_Controller;
         public float speed = 1f;
-        public bool keepAnimatorStateOnDisable;
         [NonSerialized] RuntimeAnimatorController built;
         [NonSerialized] float[] values;
         [NonSerialized] LayerState[] layers;
@@ -177,12 +176,7 @@ namespace UnityEngine
         }
 
         void OnEnable() { lastTime = Time.time; }
-        void OnDisable()
-        {
-            if (!keepAnimatorStateOnDisable) { dirty = true; return; }
-            if (Ensure() && Time.time > lastTime) Advance(Time.time - lastTime);
-            lastTime = Time.time;
-        }
+        void OnDisable() { dirty = true; }
 
         // Runs the frames since the last evaluation; each frame a layer takes at most one transition.
         void Advance(float dt)
@@ -233,7 +227,7 @@ namespace UnityEngine
             var list = Def.parameterList;
             for (int i = 0; i < list.Count; i++)
                 if (list[i].name == name && (list[i].type == type || type == AnimatorControllerParameterType.Bool && list[i].type == AnimatorControllerParameterType.Trigger)) return i;
-            Debug.LogWarning("Parameter '" + name + "' does not exist.");
+            Debug.LogWarning("The controller has no " + type + " parameter called " + name + ".");
             return -1;
         }
 
@@ -255,7 +249,7 @@ namespace UnityEngine
             Sync();
             if (layers == null) return false;
             if (layer >= 0 && layer < layers.Length) return true;
-            Debug.LogError("Invalid Layer Index '" + layer + "'");
+            Debug.LogError("There is no layer " + layer + ".");
             return false;
         }
 
@@ -266,12 +260,12 @@ namespace UnityEngine
         void Go(string stateName, int layer, float offset, bool fixedTime)
         {
             Sync();
-            if (layers == null) { Debug.LogWarning("Animator is not playing an AnimatorController"); return; }
+            if (layers == null) { Debug.LogWarning("No controller is set on this animator."); return; }
             var def = Def;
             int li = layer, si = -1;
             if (layer < 0) { for (li = 0; li < layers.Length && si < 0; li++) si = def.layerList[li].states.FindIndex(s => s.name == stateName); li--; }
             else if (layer < layers.Length) si = def.layerList[layer].states.FindIndex(s => s.name == stateName);
-            if (si < 0) { Debug.LogWarning("Animator.GotoState: State could not be found"); return; }
+            if (si < 0) { Debug.LogWarning("No state called " + stateName + " to play."); return; }
             var ls = layers[li];
             if (float.IsNegativeInfinity(offset))
             {

@@ -52,7 +52,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
+            if (clip == null) { Debug.LogWarning("No clip given, so no sound plays."); return; }
             oneShots.RemoveAll(o => o.end <= Now);
             oneShots.Add((clip, Now + clip.length / Rate));
             Played?.Invoke(this, clip, mute ? 0f : volume * volumeScale);

@@ -68,7 +68,7 @@ namespace UnityEngine
 
         public CollisionFlags Move(Vector3 motion)
         {
-            if (!IsLive) { Debug.LogWarning("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
+            if (!IsLive) { Debug.LogWarning("This controller is switched off, so it does not move."); return CollisionFlags.None; }
             Shape s = Shape();
             float reach = motion.magnitude + skinWidth;
             var others = Physics.colliders.Where(o => o != this && o.IsLive && !o.isTrigger && o.Collides && !o.transform.IsChildOf(transform))

@@ -5,9 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Collide }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum ForceMode { Force, Acceleration, Impulse }
+    [Flags] public enum CollisionFlags { None = 0, Below = 1, Sides = 2, Above = 4 }
 
     public struct RaycastHit
     {
@@ -34,7 +33,6 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = -1;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers = true;
         const float ContactOffset = 0.01f;
 
         internal static readonly List<Collider> colliders = new List<Collider>();
@@ -44,28 +42,25 @@ namespace UnityEngine
 
         internal static List<Collider> Live() => colliders.Where(c => c.IsLive).ToList();
 
-        static bool Passes(Collider c, int layerMask, QueryTriggerInteraction q)
-        {
-            if (((1 << c.gameObject.layer) & layerMask) == 0) return false;
-            return !c.isTrigger || (q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-        }
+        // Queries hit triggers too, as the engine does by default.
+        static bool Passes(Collider c, int layerMask) => ((1 << c.gameObject.layer) & layerMask) != 0;
 
         // ---- raycasts ----
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out _);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out _);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(origin, direction, maxDistance, layerMask, out _);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(origin, direction, maxDistance, layerMask, out hitInfo);
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(ray.origin, ray.direction, maxDistance, layerMask, out _);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(ray.origin, ray.direction, maxDistance, layerMask, out hitInfo);
 
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(start, end - start, (end - start).magnitude, layerMask, queryTriggerInteraction, out _);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(start, end - start, (end - start).magnitude, layerMask, queryTriggerInteraction, out hitInfo);
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
+            => Cast(start, end - start, (end - start).magnitude, layerMask, out _);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
+            => Cast(start, end - start, (end - start).magnitude, layerMask, out hitInfo);
 
-        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, out RaycastHit hit)
+        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, out RaycastHit hit)
         {
             hit = default;
             Vector3 d = direction.normalized;
@@ -73,7 +68,7 @@ namespace UnityEngine
             bool found = false;
             foreach (var c in colliders)
             {
-                if (!c.IsLive || !Passes(c, layerMask, q)) continue;
+                if (!c.IsLive || !Passes(c, layerMask)) continue;
                 if (c.Shape().Ray(origin, d, out float t, out Vector3 n) && t <= maxDistance && (!found || t < hit.distance))
                 {
                     found = true;
@@ -83,10 +78,10 @@ namespace UnityEngine
             return found;
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {
             var s = Shape.Sphere(position, radius);
-            return colliders.Where(c => c.IsLive && Passes(c, layerMask, queryTriggerInteraction) && Shape.Separate(s, c.Shape(), out _, out _, out _) >= 0).ToArray();
+            return colliders.Where(c => c.IsLive && Passes(c, layerMask) && Shape.Separate(s, c.Shape(), out _, out _, out _) >= 0).ToArray();
         }
 
         // ---- simulation (called by Host after FixedUpdate) ----

@@ -62,12 +62,12 @@ namespace UnityEngine
         }
         public void SetPosition(int index, Vector3 position)
         {
-            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
+            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("The line has no point " + index + " to set."); return; }
             m_Positions[index] = position;
         }
         public Vector3 GetPosition(int index)
         {
-            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
+            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("The line has no point " + index + " to read."); return Vector3.zero; }
             return m_Positions[index];
         }
     }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public float linearDamping = 0f;
         public float angularDamping = 0.05f;
         public bool useGravity = true;
         public bool isKinematic;
@@ -52,7 +51,6 @@ namespace UnityEngine
             linearVelocity += (m_Accel + (useGravity ? Physics.gravity : Vector3.zero)) * dt + m_DeltaV;
             angularVelocity += m_AngAccel * dt + m_DeltaW;
             m_Accel = m_DeltaV = m_AngAccel = m_DeltaW = Vector3.zero;
-            linearVelocity *= 1f / (1f + linearDamping * dt);
             angularVelocity *= 1f / (1f + angularDamping * dt);
             float w = angularVelocity.magnitude;
             if (w > 1e-5f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;

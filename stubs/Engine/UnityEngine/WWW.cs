@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!done) { Debug.LogError("You are trying to load data from a www stream which has not completed the download yet."); return ""; }
+                if (!done) { Debug.LogError("The reply is not here yet; wait for the request to finish first."); return ""; }
                 return m_Text ??= Encoding.UTF8.GetString(m_Bytes);
             }
         }

@@ -107,7 +107,7 @@ namespace UnityEngine
             bool any = false;
             foreach (var c in components.ToArray())
                 if (!c.destroyed && Host.CallMessage(c, methodName, value)) any = true;
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("Nothing on " + m_Name + " answers " + methodName + ".");
         }
 
         public static GameObject Find(string name)

@@ -21,7 +21,6 @@ namespace UnityEngine
         static int assetDepth;
 
         public static float DeltaTime = 1f / 60f;
-        public static bool WaitForNetwork = true;
         public static event Action BeforeUpdate;
         public static event Action AfterLateUpdate;
         public static readonly List<string> Errors = new List<string>();
@@ -72,7 +71,7 @@ namespace UnityEngine
         // ---- frame ----
         static void Frame()
         {
-            if (WaitForNetwork) WWW.WaitPending();
+            WWW.WaitPending();
             Time.BeginFrame(DeltaTime);
             Input.NextFrame();
             SafeCall(BeforeUpdate);
@@ -97,7 +96,7 @@ namespace UnityEngine
             SafeCall(AfterLateUpdate);
             ResumeWhere(co => co.waiting is WaitForEndOfFrame);
             while (pendingDestroys.Count > 0) { var o = pendingDestroys[0]; pendingDestroys.RemoveAt(0); DestroyNow(o); }
-            if (pendingScene.HasValue && pendingScene.Value.op.allowSceneActivation)
+            if (pendingScene.HasValue)
             {
                 var (name, op) = pendingScene.Value;
                 pendingScene = null;
@@ -293,10 +292,10 @@ namespace UnityEngine
             pendingScene = (name, op);
             return op;
         }
-        internal static string SceneName(int buildIndex) => scenes.FirstOrDefault(s => s.Value.index == buildIndex).Key ?? throw new ArgumentException("Scene with build index " + buildIndex + " is not registered");
+        internal static string SceneName(int buildIndex) => scenes.FirstOrDefault(s => s.Value.index == buildIndex).Key ?? throw new ArgumentException("The host gave no scene number " + buildIndex);
         internal static void DoLoadScene(string name)
         {
-            if (!scenes.TryGetValue(name, out var sc)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
+            if (!scenes.TryGetValue(name, out var sc)) { Debug.LogError("The host gave no scene called " + name + ", so it stays unloaded."); return; }
             foreach (var go in all.ToArray())
                 if (!go.destroyed && go.transform.parent == null && !go.dontDestroy) DestroyNow(go);
             foreach (var co in coroutines.ToArray()) if (co.owner.destroyed) coroutines.Remove(co);

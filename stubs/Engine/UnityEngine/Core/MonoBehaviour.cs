@@ -40,9 +40,7 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0.9f;
-        public bool allowSceneActivation = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; }
     }
 
     public class MonoBehaviour : Behaviour
@@ -54,10 +52,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null) throw new NullReferenceException("routine is null");
+            if (routine == null) throw new NullReferenceException("No coroutine given to start.");
             if (gameObject == null || !gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + gameObject?.m_Name + "' is inactive!");
+                Debug.LogError(gameObject?.m_Name + " is switched off, so it runs no coroutine.");
                 return null;
             }
             var co = new Coroutine { owner = this, routine = routine };

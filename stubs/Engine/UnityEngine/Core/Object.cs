@@ -24,7 +24,7 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+                if (destroyed) throw new MissingReferenceException("This " + GetType().Name + " is gone; it was destroyed before this use.");
                 return this is Component c ? c.gameObject.m_Name : m_Name;
             }
             set { if (this is Component c) c.gameObject.m_Name = value; else m_Name = value; }
@@ -88,7 +88,7 @@ namespace UnityEngine
 
         static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original == null) throw new ArgumentException("Nothing given to copy.");
             if (!(original is GameObject) && !(original is Component))
             {
                 var map0 = new Dictionary<object, object>();

@@ -15,10 +15,10 @@ namespace UnityEngine.EventSystems
 
         public static void Reset() { s_Selected = null; selecting = false; hovered.Clear(); }
 
-        // A pointer ray reaches go when it is active and no CanvasGroup above it turns raycasts off.
+        // A pointer ray reaches go when it is active, no CanvasGroup above it turns raycasts off and no overlay covers it.
         public static bool CanReach(GameObject go)
         {
-            if (go == null || !go.activeInHierarchy) return false;
+            if (go == null || !go.activeInHierarchy || Covered(go)) return false;
             for (var t = go.transform; t != null; t = t.parent)
                 foreach (var g in t.GetComponents<CanvasGroup>())
                 {
@@ -27,6 +27,22 @@ namespace UnityEngine.EventSystems
                     if (g.ignoreParentGroups) return true;
                 }
             return true;
+        }
+
+        // The topmost UI that blocks raycasts takes the ray. With no layout here, a root kept across scenes (drawn over the
+        // scene's canvases, later ones over earlier ones) whose CanvasGroup shows and blocks raycasts covers the whole screen.
+        static bool Covered(GameObject go)
+        {
+            var root = go.transform.root.gameObject;
+            bool above = !root.dontDestroy;
+            foreach (var r in Host.AllGameObjects)
+            {
+                if (r == root) { above = true; continue; }
+                if (!above || !r.dontDestroy || r.transform.parent != null || !r.activeInHierarchy) continue;
+                var g = r.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled && g.blocksRaycasts && g.alpha > 0) return true;
+            }
+            return false;
         }
 
         internal static bool GroupsAllowInteraction(GameObject go)
@@ -117,7 +133,7 @@ namespace UnityEngine.EventSystems
 
         public static void SetSelected(GameObject go)
         {
-            if (selecting) { Debug.LogError("Attempting to select " + go + " while already selecting an object."); return; }
+            if (selecting) { Debug.LogError(go + " asked for the focus while the focus was still moving."); return; }
             if (go == selected) return;
             selecting = true;
             try

@@ -32,7 +32,7 @@ namespace UnityEngine
         public override string ToString()
         {
             var c = CultureInfo.InvariantCulture;
-            return "RGBA(" + r.ToString("F3", c) + ", " + g.ToString("F3", c) + ", " + b.ToString("F3", c) + ", " + a.ToString("F3", c) + ")";
+            return "colour " + r.ToString("F2", c) + " " + g.ToString("F2", c) + " " + b.ToString("F2", c) + " alpha " + a.ToString("F2", c);
         }
     }
 }

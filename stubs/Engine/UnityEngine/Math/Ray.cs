@@ -10,6 +10,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; m_Direction = direction.normalized; }
 
         public Vector3 GetPoint(float distance) => origin + m_Direction * distance;
-        public override string ToString() => "Origin: " + origin + ", Dir: " + m_Direction;
+        public override string ToString() => "from " + origin + " towards " + m_Direction;
     }
 }

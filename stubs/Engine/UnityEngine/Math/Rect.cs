@@ -14,7 +14,7 @@ namespace UnityEngine
         public override string ToString()
         {
             var c = CultureInfo.InvariantCulture;
-            return "(x:" + x.ToString("F2", c) + ", y:" + y.ToString("F2", c) + ", width:" + width.ToString("F2", c) + ", height:" + height.ToString("F2", c) + ")";
+            return width.ToString("F2", c) + " by " + height.ToString("F2", c) + " at " + x.ToString("F2", c) + ", " + y.ToString("F2", c);
         }
     }
 }

@@ -22,8 +22,8 @@ namespace UnityEngine
 
         public float this[int i]
         {
-            get { switch (i) { case 0: return x; case 1: return y; case 2: return z; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
-            set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+            get { switch (i) { case 0: return x; case 1: return y; case 2: return z; default: throw new IndexOutOfRangeException("A vector has parts 0, 1 and 2 only."); } }
+            set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("A vector has parts 0, 1 and 2 only."); } }
         }
 
         public float sqrMagnitude => x * x + y * y + z * z;
