@@ -18,15 +18,7 @@ namespace UnityEngine.EventSystems
         // A pointer ray reaches go when it is active, no CanvasGroup above it turns raycasts off and no overlay covers it.
         public static bool CanReach(GameObject go)
         {
-            if (go == null || !go.activeInHierarchy || Covered(go)) return false;
-            for (var t = go.transform; t != null; t = t.parent)
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled) continue;
-                    if (!g.blocksRaycasts) return false;
-                    if (g.ignoreParentGroups) return true;
-                }
-            return true;
+            return go != null && go.activeInHierarchy && !Covered(go) && GroupsAllow(go, g => g.blocksRaycasts);
         }
 
         // The topmost UI that blocks raycasts takes the ray. With no layout here, a root kept across scenes (drawn over the
@@ -45,13 +37,16 @@ namespace UnityEngine.EventSystems
             return false;
         }
 
-        internal static bool GroupsAllowInteraction(GameObject go)
+        internal static bool GroupsAllowInteraction(GameObject go) => GroupsAllow(go, g => g.interactable);
+
+        // The enabled CanvasGroups from go up to the first that ignores its parents all allow it.
+        static bool GroupsAllow(GameObject go, Func<CanvasGroup, bool> allows)
         {
             for (var t = go.transform; t != null; t = t.parent)
                 foreach (var g in t.GetComponents<CanvasGroup>())
                 {
                     if (!g.enabled) continue;
-                    if (!g.interactable) return false;
+                    if (!allows(g)) return false;
                     if (g.ignoreParentGroups) return true;
                 }
             return true;
