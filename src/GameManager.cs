@@ -196,6 +196,9 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
     void OnTourneyStarted()
     {
         isInit = true;
+        UIManager.SetStatusText("");
+        if (PhotonNetwork.IsMasterClient)
+            OrbsManager.instance.StartSpawning();
 
         InventoryManager.ResetStocks(); // the spawn gave the default loadout already; Respawn gives it again
         PlayerNetwork.localPlayer.Respawn();
@@ -335,7 +338,8 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
 
         PhotonNetwork.Destroy(loot);
 
-        StartCoroutine(Coroutine_AutoSpawn(spawner));
+        if (spawner != null)
+            StartCoroutine(Coroutine_AutoSpawn(spawner));
     }
 
     IEnumerator Coroutine_AutoSpawn(LootSpawner spawner)

@@ -7,8 +7,14 @@ using UnityEngine;
 public class OrbPickup : MonoBehaviour
 {
     public OrbType orbType;
-    // Set by OrbsManager to the anchor's position in its list.
+    // The anchor's position in OrbsManager's list; it comes with the orb's instantiation data on every client.
     public int index;
+
+    private void Awake()
+    {
+        index = (int)GetComponent<Photon.Pun.PhotonView>().InstantiationData[0];
+        OrbsManager.instance.orbsSpawned.Add(gameObject);
+    }
 
     private void OnTriggerEnter(Collider other)
     {

@@ -43,32 +43,24 @@ public class OrbsManager : MonoBehaviourPunCallbacks
 
     }
 
-    private List<GameObject> orbsSpawned = new List<GameObject>();
+    public List<GameObject> orbsSpawned = new List<GameObject>();
 
 
     void Populate()
     {
-        int index = 1;
         orbsSpawned = new List<GameObject>();
 
         for (int i = 0; i < orbSpawnPositions.Count; i++)
         {
-            GameObject go;
-
             // OrbBias is the percent chance of a health orb; for example 50 gives an even split.
             if (Random.Range(0f, 100f) < OrbBias)
             {
-                go = PhotonNetwork.Instantiate(healthOrbPrefabName, orbSpawnPositions[i].position, Quaternion.identity);
+                PhotonNetwork.Instantiate(healthOrbPrefabName, orbSpawnPositions[i].position, Quaternion.identity, 0, new object[] { i });
             }
             else
             {
-                go = PhotonNetwork.Instantiate(shieldOrbPrefabName, orbSpawnPositions[i].position, Quaternion.identity);
+                PhotonNetwork.Instantiate(shieldOrbPrefabName, orbSpawnPositions[i].position, Quaternion.identity, 0, new object[] { i });
             }
-            index = i;
-            // The index is the anchor position, so it uniquely identifies an orb within this list.
-            go.GetComponent<OrbPickup>().index = index;
-
-            orbsSpawned.Add(go);
         }
     }
 
@@ -76,8 +68,6 @@ public class OrbsManager : MonoBehaviourPunCallbacks
 
     public void OnPickup(OrbPickup orb)
     {
-        // Only the client that ran Populate has orbsSpawned filled, so other clients find no orb
-        // to hide here.
         base.photonView.RPC("RpcOnOrbPickup", RpcTarget.All, new object[] { orb.index});
     }
 

@@ -416,6 +416,7 @@ public class MatchTests : GameTest
         At(59.05);   // started a minute ago: nine of the ten minutes left
         Assert.Null(Find("TournamentWaitingText"));
         Assert.Equal("09:00", Text("TimerText"));
+        Assert.Equal(("", 4), (Text("StatusText"), UnityEngine.Object.FindObjectsOfType<OrbPickup>().Length));
         Assert.True(GameManager.isInit);
         Assert.Equal("12 / 30", Text("PistolSlotAmount"));   // the default loadout, given once
         Host.RunFor(1.5f);   // the scoreboard's list is refreshed
@@ -453,6 +454,10 @@ public class MatchTests : GameTest
         Assert.False(PhotonNetwork.IsMasterClient);
         Assert.Equal("09:29", Text("TimerText"));
         Assert.Equal("12 / 30", Text("PistolSlotAmount"));
+        // Bob's orbs arrive with their anchor index: the one taken here is hidden by that index, the others stay.
+        var orbs = LocationAnchor.GetLocations("orb").Select((t, i) => PhotonServer.InstantiateRemote(PhotonNetwork.CurrentRoom.Players.Values.First(p => !p.IsLocal), "health_orb", t.position, Quaternion.identity, new object[] { i })).ToList();
+        OrbsManager.instance.OnPickup(orbs[2].GetComponent<OrbPickup>());
+        Assert.Equal(new[] { true, true, false, true }, orbs.Select(o => o.activeSelf));
         NoErrors();
     }
 

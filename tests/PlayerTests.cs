@@ -364,6 +364,7 @@ public class PlayerTests : GameTest
         Teleport(Pos + Vector3.back * 3);   // walking away clears the prompt
         Host.Step(6);
         Assert.Equal("", Text("PickupText"));
+        Host.RunFor(10);   // the rifle taken came from no spawner: nothing respawns it
         NoErrors();
     }
 

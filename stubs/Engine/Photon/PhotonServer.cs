@@ -221,6 +221,7 @@ namespace Photon.Pun
                 v.networkInstantiated = true;
                 v.Owner = owner;
                 v.ViewID = AllocateViewID(actor);
+                v.InstantiationData = data;
             }
             var root = go.GetComponent<PhotonView>();
             if (send) Log("Instantiate", root != null ? root.ViewID : 0, prefabName, 0, "Others", data);

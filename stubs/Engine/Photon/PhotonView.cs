@@ -53,6 +53,8 @@ namespace Photon.Pun
     {
         [SerializeField] int viewIdField;
         [NonSerialized] public Player Owner;
+        // What the instantiating client handed along with a networked object; the same on every client.
+        [NonSerialized] public object[] InstantiationData;
         [NonSerialized] internal bool awoken, networkInstantiated;
 
         public int ViewID
