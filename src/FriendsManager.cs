@@ -167,9 +167,8 @@ public class FriendsManager : MonoBehaviour
             listItem.transform.GetChild(1).gameObject.SetActive(onlineRightNow);
 
             listItem.transform.GetChild(1).GetComponent<Button>().onClick.AddListener(() => StartCoroutine(CoroutineInviteFriend(friendUID)));
-            // Invites are only possible while the current room holds fewer than 3 players; this
-            // needs PhotonNetwork.CurrentRoom to be set.
-            listItem.transform.GetChild(1).GetComponent<Button>().interactable = PhotonNetwork.CurrentRoom.PlayerCount < 3;
+            // Invites are only possible while in a room that holds fewer than 3 players.
+            listItem.transform.GetChild(1).GetComponent<Button>().interactable = PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.PlayerCount < 3;
 
             listItem.transform.GetChild(2).gameObject.SetActive(!onlineRightNow);
             // Under one hour this shows minutes, with 0 raised to 1, e.g. 40 seconds gives "Last

@@ -103,8 +103,6 @@ public class LoadingScreen : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
 
-        canvasGroup.blocksRaycasts = false;
-
         while (canvasGroup.alpha > 0)
         {
             canvasGroup.alpha -= 0.03f;
@@ -117,6 +115,7 @@ public class LoadingScreen : MonoBehaviour
 
         Debug.Log("Loading scene vanishing");
 
+        canvasGroup.blocksRaycasts = false;
         loading = false;
     }
 

@@ -29,11 +29,17 @@ public class ObjectsPool : MonoBehaviour
         bool effect = false)
     {
 
-        // When nothing is pooled, a new copy is created under the pool's transform.
+        // When nothing is pooled, a new copy is created under the pool's transform and listed in
+        // borrowed; BorrowItem has already listed a reused object.
         GameObject obj = BorrowItem(go.name);
         if (obj == null)
         {
             obj = Instantiate(go, this.transform);
+
+            if (borrowed.ContainsKey(go.name))
+                borrowed[go.name].Add(obj);
+            else
+                borrowed.Add(go.name, new List<GameObject>() { obj });
         }
 
 
@@ -43,13 +49,6 @@ public class ObjectsPool : MonoBehaviour
         obj.transform.position = position;
         obj.transform.rotation = rotation;
 
-
-        // BorrowItem has already added reused objects to borrowed, so these get a second entry in
-        // that list.
-        if (borrowed.ContainsKey(go.name))
-            borrowed[go.name].Add(obj);
-        else
-            borrowed.Add(go.name, new List<GameObject>() { obj });
 
         if (destructionTimer > 0)
             StartCoroutine(SelfDestruct(obj, destructionTimer));

@@ -87,6 +87,7 @@ public class UIManager : MonoBehaviour
 
 
     public Image txtpopupPanel;
+    private int txtpopupCount;
     public Sprite doubleKillPanel;
     public Sprite tripleKillPanel;
     public Sprite killingSpreePanel;
@@ -716,16 +717,17 @@ void Update()
 
     /// <summary>
     /// The popup fades in over about one second, holds for one second, then fades out over about
-    /// one second. Every popup shares one panel, so overlapping calls fight over its sprite and
-    /// alpha.
+    /// one second. Every popup shares one panel, so a newer popup takes it over and the older one
+    /// stops touching it.
     /// </summary>
     public IEnumerator ShowTextpopup(Sprite img)
     {
+        int popup = ++txtpopupCount;
         txtpopupPanel.sprite = img;
 
         float op = 0;
 
-        while (op < 1)
+        while (op < 1 && popup == txtpopupCount)
         {
 
             op += Time.deltaTime;
@@ -736,7 +738,7 @@ void Update()
         }
         yield return new WaitForSeconds(1);
 
-        while (op > 0)
+        while (op > 0 && popup == txtpopupCount)
         {
 
             op -= Time.deltaTime;
@@ -749,7 +751,8 @@ void Update()
 
         // The fade-out loop can leave op slightly below zero, so alpha is set to exactly 0 at the
         // end.
-        txtpopupPanel.color = new UnityEngine.Color(1, 1, 1, 0);
+        if (popup == txtpopupCount)
+            txtpopupPanel.color = new UnityEngine.Color(1, 1, 1, 0);
     }
 
     public void ShowDoubleKill()

@@ -324,6 +324,8 @@ public class HudTests : GameTest
         Assert.Matches(@"^\d+%$", Text("LoadingProgressText"));
         Host.Step();
         Assert.Equal("Connecting.", Text("ConnectingText")); // the menu's connecting panel counts dots until it is connected
+        Assert.True(Host.RunUntil(() => screen.alpha < 1, 10));
+        Assert.False(UIHost.Click(Find("PlayButton"))); // the fading screen still takes the click
         Assert.True(Host.RunUntil(() => !LoadingScreen.loading, 10));
         Assert.Equal("100%", Text("LoadingProgressText"));
         Assert.True(screen.alpha <= 0);

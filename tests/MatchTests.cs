@@ -169,13 +169,15 @@ public class MatchTests : GameTest
 
         // Bob's client credits the local player with two kills and an assist: XP popups, level 2, the double-kill popup.
         PhotonServer.DeliverRpc(me.photonView, "RpcGainKill", bob.photonView.Owner, false);
-        Host.Step(2);
+        Host.RunFor(1.5f);
         Assert.Equal(("Level 2", "100"), (Text("LevelText"), Text("XpText")));
         PhotonServer.DeliverRpc(me.photonView, "RpcGainKill", bob.photonView.Owner, true);
         PhotonServer.DeliverRpc(me.photonView, "RpcGainAssist", bob.photonView.Owner);
         Host.RunFor(0.5f);
         Assert.Equal(new[] { "+10 Kill", "+50 Headshot", "+10 Killstreak x2", "+5 Assist" }, Texts("XpPopups"));
         Assert.True(Find<UnityEngine.UI.Image>("KillPopup").color.a > 0);
+        Host.RunFor(1.2f);
+        Assert.True(Find<UnityEngine.UI.Image>("KillPopup").color.a >= 1);   // the level-up popup's fade-out leaves the double kill's hold alone
         Assert.Equal((2, 1, 165), (me.kills, me.assists, UserDataManager.instance.XP));
         Assert.True(Host.RunUntil(() => Api("login", ("username", "tester"), ("password", "secret")).Contains("\"xp\":165,\"kills\":2,\"deaths\":1,\"assists\":1"), 5));
 

@@ -283,6 +283,8 @@ public class MenuTests : GameTest
 
         ClickIn(Row("FriendsList", "carol"), "InviteFriendButton");
         Assert.True(Host.RunUntil(() => Api("get_invites", ("uid", Id("carol"))).Contains("\"lobby\":\"tester#1\""), 5));
+        PhotonNetwork.Disconnect();   // the 5 s refresh between rooms: no invites
+        Assert.True(Host.RunUntil(() => !Row("FriendsList", "carol").transform.Find("InviteFriendButton").GetComponent<Button>().interactable, 6));
         NoErrors();
     }
 

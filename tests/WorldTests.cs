@@ -397,6 +397,7 @@ public class WorldTests : GameTest
         Host.RunFor(0.2f);
         Assert.False(a.activeSelf);
         Assert.Equal(2, pool.pooled["Spark"].Count);
+        Assert.Empty(pool.borrowed["Spark"]);   // each borrowed object was listed once
         Assert.Empty(Host.Errors);
     }
 
