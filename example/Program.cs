@@ -37,7 +37,7 @@ namespace GameExample
             {
                 case "type":
                     var field = Find(arg).GetComponent<TMP_InputField>();
-                    if (!field.isFocused) UIHost.Click(field.gameObject);
+                    if (!field.isFocused && !UIHost.Click(field.gameObject)) Console.WriteLine(arg + " can't be clicked");
                     UIHost.TypeText(field, w.Length > 2 ? w[2] : "");
                     break;
                 case "enter": UIHost.PressEnter(Find(arg).GetComponent<TMP_InputField>()); break;

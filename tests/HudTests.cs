@@ -307,10 +307,10 @@ public class HudTests : GameTest
         Click("MessageClose");
         Assert.Equal(0f, box.alpha);
 
-        // The Login button fades the fader to black before leaving (refused logins too); the next scene's fader starts dark and clears.
+        // Only Play Again fades the fader to black (the loading screen covers the other loads): a refused login leaves it clear.
         var fader = Find<LoadingScreenSmoother>("Fader");
         Host.RunFor(1.1f);
-        Assert.True(fader.img.color.a > 0.95f);
+        Assert.Equal(0f, fader.img.color.a, 3);
         var loading = LoadingScreen.instance;
         var screen = Find("LoadingScreen").GetComponent<CanvasGroup>();
         var music = screen.GetComponent<AudioSource>();
@@ -320,7 +320,6 @@ public class HudTests : GameTest
         Assert.Equal(1f, music.volume, 2);
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == Scenes.MainMenu, 10));
         Assert.False(UIHost.Click(Find("PlayButton"))); // the loading screen on top takes the click
-        Assert.True(Find<Image>("Fader").color.a > 0.9f);
         Assert.Matches(@"^\d+%$", Text("LoadingProgressText"));
         Host.Step();
         Assert.Equal("Connecting.", Text("ConnectingText")); // the menu's connecting panel counts dots until it is connected
@@ -337,7 +336,6 @@ public class HudTests : GameTest
         SceneManager.LoadScene(Scenes.MainMenu);   // the menu again while connected: the panel removes itself at once, its text with it
         Host.Step(2);
         Assert.DoesNotContain(Host.AllGameObjects, g => g.name == "ConnectingText");
-        LoadingScreenSmoother.isShowing = false;
         NoErrors();
     }
 

@@ -321,6 +321,7 @@ public class MenuTests : GameTest
         Api("admin/set_vault", ("username", "tester"), ("vc", "100"));
         string id = Api("admin/create_tournament", ("name", "Friday Cup"), ("fee", "30"), ("starts_in", "7300"));
         LoginToMenu(false);
+        Assert.True(Find("TVCanvas") == null && Find<GifPlayer>("TVScreen").enabled);   // until the start the menu's TV plays its gif
         Assert.Equal("UPCOMING TOURNAMENT!", Text("TournamentStatus"));
         Assert.Equal("'Friday Cup'\n begins in", Text("TournamentText"));
         Assert.Equal("2 Hours 1 mins", Text("TournamentTimeLeft"));

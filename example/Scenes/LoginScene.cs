@@ -21,9 +21,7 @@ namespace GameExample
             lm.btnReg = Kit.Button("RegisterButton", reg, "Register");
             AddMessageBox();
             AddLoadingScreen();
-            var fader = AddFader();
-            lm.btnLogin.onClick.AddListener(fader.Activate);
-            lm.btnReg.onClick.AddListener(fader.Activate);
+            AddFader();
         }
 
         static TMP_InputField Password(string name, Transform parent)

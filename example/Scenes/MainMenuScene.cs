@@ -72,6 +72,20 @@ namespace GameExample
             slp.tournamentNameTxt = Kit.Text("TournamentName", board.transform);
             slp.parent = Kit.Panel("TournamentRows", board.transform).transform;
             slp.itemPrefab = Host.BuildPrefab(() => Row("TournamentRow", "Username", "Kills", "Deaths", "Assists", "XP"));
+            // The menu's TV plays its gif; while a tournament runs, its own canvas shows the standings on a blanked screen.
+            var tv = Kit.Add<MeshRenderer>("TVScreen");
+            tv.sharedMaterial = Kit.BlankMaterial("TVGif");
+            var gif = tv.gameObject.AddComponent<GifPlayer>();
+            gif.frames = new[] { new Texture2D(4, 4) { name = "tv0" }, new Texture2D(4, 4) { name = "tv1" } };
+            var tvCanvas = Kit.Canvas("TVCanvas").gameObject;
+            var tvBoard = tvCanvas.AddComponent<SpecialLeaderboardPopulator>();
+            tvBoard.canvas = tvCanvas;
+            tvBoard.TVdisplay = tv;
+            tvBoard.black = Kit.BlankMaterial("Black");
+            tvBoard.scriptsToDisable = new MonoBehaviour[] { gif };
+            tvBoard.tournamentNameTxt = Kit.Text("TVTournamentName", tvCanvas.transform);
+            tvBoard.parent = Kit.Panel("TVRows", tvCanvas.transform).transform;
+            tvBoard.itemPrefab = slp.itemPrefab;
 
             var friends = BuildFriends(canvas);
             var settings = BuildSettings(canvas);
@@ -127,7 +141,7 @@ namespace GameExample
 
             LoginScene.AddMessageBox();
             LoginScene.AddLoadingScreen();
-            mm.btnPlay.onClick.AddListener(LoginScene.AddFader().Activate);
+            LoginScene.AddFader();
         }
 
         static AudioClipEntry Sfx(string name) => new AudioClipEntry { clip = Kit.Clip(name, 0.1f) };

@@ -309,7 +309,7 @@ namespace GameExample
             ui.DeathmatchPanel = finish;
             ui.DeathmatchPositionTxt = T("FinishPositionText", finish.transform);
             ui.DeathmatchWinnerTxt = T("FinishWinnerText", finish.transform);
-            Kit.Button("PlayAgainButton", finish.transform, "Play Again", gm.PlayAgain);
+            Kit.Button("PlayAgainButton", finish.transform, "Play Again", gm.PlayAgain).onClick.AddListener(LoginScene.AddFader().Activate);
             Kit.Button("FinishMainMenuButton", finish.transform, "Main Menu", ui.LoadMainMenu);
             var tourney = Kit.Panel("TournamentEndScreen", menu.transform);
             Kit.Group(tourney);
