@@ -58,6 +58,7 @@ public abstract class GameTest : IDisposable
         PhotonServer.Reset();
         Input.ReleaseAll();
         UIHost.Reset();
+        LoadingScreenSmoother.isShowing = false;
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId + ".json"));
         PlayerPrefs.DeleteAll();
         Api("admin/reset");

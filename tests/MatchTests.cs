@@ -127,7 +127,11 @@ public class MatchTests : GameTest
         Assert.Contains("{\"username\":\"tester\",\"xp\":0,\"kills\":2,\"deaths\":0,\"assists\":0}", Api("get_leaderboard_ingame"));
 
         Assert.True(UIHost.Click(Find("PlayAgainButton")));
+        Host.Step(2);
+        Assert.True(Find<UnityEngine.UI.Image>("Fader").color.a > 0.9f);   // the reloaded match fades in from dark
         Assert.True(Host.RunUntil(() => Text("LastChampText") == "Last session Champion: tester", 5));
+        Host.RunFor(1.1f);
+        Assert.Equal(0f, Find<UnityEngine.UI.Image>("Fader").color.a, 3);
         Assert.Equal("2", Api("add_match_count", ("username", "tester")));   // the session counted one match
         NoErrors();
     }
