@@ -1530,6 +1530,9 @@ public class PlayerController : MonoBehaviourPunCallbacks
                 movingVector = Vector3.zero;
 
                 anim.SetBool("moving", false);
+                if (UIManager.instance != null)
+                    UIManager.instance.UpdatePlayerSpeed(0);
+                CameraFollow.instance.currentTargetSpeed = 0;
 
                 // Reports this step's yaw change, clamped to ±0.9, for the turn-in-place
                 // animation. With a lerp factor of 1 the new value replaces the old one outright.

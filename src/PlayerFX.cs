@@ -407,6 +407,7 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		ShowImpactFX(point);
 	}
 
+	private Coroutine compassMarkerRoutine;
 
 	/// <summary>
 	/// Shows a remote shooter's compass marker for 3 seconds after each shot.
@@ -507,7 +508,9 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 
 		if (!photonView.IsMine)
 		{
-			StartCoroutine(Coroutine_SetCompassMarker());
+			if (compassMarkerRoutine != null)
+				StopCoroutine(compassMarkerRoutine);
+			compassMarkerRoutine = StartCoroutine(Coroutine_SetCompassMarker());
 			Debug.Log("Enemy fire");
 		}
 

@@ -100,6 +100,16 @@ public class PlayerTests : GameTest
         Tap(KeyCode.Space);
         Assert.True(Host.RunUntil(() => Pos.y > 5, 2));
         Assert.True(Host.RunUntil(Landed, 3));
+
+        Input.PressKey(KeyCode.W);   // a sprint-jump with the keys let go in the air: standing, the sprint's FOV goes
+        Input.PressKey(KeyCode.LeftShift);
+        Host.RunFor(0.5f);
+        Tap(KeyCode.Space);
+        Input.ReleaseKey(KeyCode.LeftShift);
+        Input.ReleaseKey(KeyCode.W);
+        Assert.True(Host.RunUntil(() => Pos.y > 5, 2) && Host.RunUntil(Landed, 3));
+        Host.RunFor(1);
+        Assert.Equal(60f, Camera.main.fieldOfView, 0);
         NoErrors();
     }
 
@@ -196,6 +206,15 @@ public class PlayerTests : GameTest
         Input.Scroll(1);
         Host.Step(2);
         Assert.Equal(2, player.activeWeaponSlot);
+
+        // Another player firing every 2 s: his compass marker stays on until 3 s after his last shot.
+        var bob = Other(Pos + Vector3.forward * 5);
+        PhotonServer.DeliverSerialize(bob.photonView, PhotonServer.LastSerialized[Net.photonView.ViewID]);   // he holds a pistol too
+        var marker = bob.GetComponent<PlayerFX>().compassMarker.gameObject;
+        for (int i = 0; i < 3; i++) { PhotonServer.DeliverRpc(bob.photonView, "RpcFireFX", bob.photonView.Owner, Pos, Vector3.zero, ""); Host.RunFor(2); }
+        Assert.True(marker.activeSelf);
+        Host.RunFor(1.2f);
+        Assert.False(marker.activeSelf);
         NoErrors();
     }
 

@@ -110,13 +110,13 @@ public class WorldTests : GameTest
         Host.RunFor(0.3f);
         Assert.Equal(1f, group.alpha);
 
-        // Destroy: 0.5 s countdown, 0.5 s more and a short fade. Disable: 1 + 1 s, then the marker is hidden. The arrows go.
+        // Destroy: 0.5 s countdown and a short fade. Disable: 1 s, then the marker is hidden. The arrows go.
         Assert.True(gone != null && up != null);
         Assert.True(Host.RunUntil(() => gone == null, 2));
-        Assert.InRange(Time.time, 1f, 1.3f);
+        Assert.InRange(Time.time, 0.5f, 0.7f);
         Assert.True(hidden.gameObject.activeSelf && left != null);
         Assert.True(Host.RunUntil(() => !hidden.gameObject.activeSelf, 2));
-        Assert.InRange(Time.time, 2f, 2.3f);
+        Assert.InRange(Time.time, 1f, 1.2f);
         Host.Step();
         Assert.True(left == null && up == null && hidden != null);
         Assert.Empty(Host.Errors);

@@ -42,7 +42,7 @@ namespace TallaNix.UWI
         public DisableType _disableType = DisableType.none;
 
         /// <summary>
-        /// Seconds counted down before the disable starts; the fade then waits this long again.
+        /// Seconds counted down before the disable starts.
         /// </summary>
         public float destroyTime;
 

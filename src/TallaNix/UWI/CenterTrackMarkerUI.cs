@@ -283,9 +283,6 @@ namespace TallaNix.UWI
         IEnumerator Disable()
         {
             disabling = true;
-            // The fade waits a further destroyTime after the countdown, so with destroyTime 3
-            // fading starts after 6 s.
-            yield return new WaitForSeconds(worldMarker.centerTrackProperties.destroyTime);
             // Alpha drops by 10 per second, so from 1 it reaches 0.1 in about 0.09 s.
             while (canvasGroup.alpha > 0.1)
             {
