@@ -51,8 +51,8 @@ public class UserDataManager : MonoBehaviour
     public Dictionary<string, string> tournamentData;
     public DateTime tournamentEndTime;
 
-    // tournamentEndTime is when the tournament match begins; it runs for 10 minutes after it.
-    public bool tournamentStarted => tournamentData != null && GetAccurateTime >= tournamentEndTime;
+    // tournamentEndTime is when the tournament match begins; it has started until the 10 minutes after it are over.
+    public bool tournamentStarted => tournamentData != null && GetAccurateTime >= tournamentEndTime && GetAccurateTime < tournamentEndTime.AddMinutes(10);
 
     public TimeSpan serverTimeOffset;
     public DateTime GetAccurateTime => DateTime.UtcNow + serverTimeOffset;

@@ -439,6 +439,7 @@ public class MatchTests : GameTest
         // Back in the main menu, its tournament panel shows the server's next one.
         Assert.True(UIHost.Click(Find("TourneyMainMenuButton")));
         Assert.True(Host.RunUntil(() => !LoadingScreen.loading && Text("TournamentText") == "'Saturday Cup'\n begins in", 15), "tournament panel: " + Text("TournamentText"));
+        Assert.True(Find("TVCanvas") == null && Find<GifPlayer>("TVScreen").enabled);   // the ended cup no longer takes the TV
         NoErrors();
     }
 

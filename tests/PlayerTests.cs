@@ -308,6 +308,8 @@ public class PlayerTests : GameTest
         float d = Vector3.Distance(Pos, blast);
         Assert.True(d < 10, "blast at " + d);
         Assert.InRange(Net.shield - (100 - (10 - d) * 10), -0.5f, 0.5f);   // (range - distance) * damage, shield first
+        Host.RunFor(2.1f);
+        Assert.Empty(ObjectsPool.instance.borrowed["GrenadeBlast"]);   // back in the pool once its sound is over
         NoErrors();
     }
 

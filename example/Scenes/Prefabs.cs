@@ -269,6 +269,8 @@ namespace GameExample
             var go = Effect("GrenadeBlast", false).gameObject;
             var audio = go.AddComponent<AudioSource>();
             audio.clip = Kit.Clip("explosion", 2); audio.playOnAwake = false;
+            var helper = go.AddComponent<ActionHelper>();   // hands the blast back to the pool once its sound is over
+            helper.usingPool = true; helper.destructionTimer = 2;
             return go;
         }
 
