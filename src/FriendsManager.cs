@@ -189,7 +189,7 @@ public class FriendsManager : MonoBehaviour
         form.AddField("uid", UserDataManager.instance.UserID);
         form.AddField("friend_username", friendUsername);
         
-        WWW req = new WWW(UserDataManager.GetApiUrl("friend_request"), form);
+        using WWW req = new WWW(UserDataManager.GetApiUrl("friend_request"), form);
 
         yield return req;
 
@@ -243,7 +243,7 @@ public class FriendsManager : MonoBehaviour
         form.AddField("fid", fid);
         form.AddField("lobby", PhotonNetwork.CurrentRoom.Name);
         Debug.Log("inviting " + fid.ToString() + " to this session");
-        WWW req = new WWW(UserDataManager.GetApiUrl("invite_lobby"), form);
+        using WWW req = new WWW(UserDataManager.GetApiUrl("invite_lobby"), form);
 
         yield return req;
 

@@ -432,7 +432,7 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
         form.AddField("deaths", PlayerNetwork.localPlayer.deaths);
         form.AddField("assists", PlayerNetwork.localPlayer.assists);
 
-        WWW req = new WWW(UserDataManager.GetApiUrl("set_user_leaderboard"), form);
+        using WWW req = new WWW(UserDataManager.GetApiUrl("set_user_leaderboard"), form);
         yield return req;
         Debug.Log("Leaderboard submission response: " + req.text);
     }
@@ -489,14 +489,14 @@ public class GameManager : MonoBehaviourPunCallbacks, IOnEventCallback
         }
         form.AddField("players", players);
 
-        WWW req = new WWW(UserDataManager.GetApiUrl("add_session"), form);
+        using WWW req = new WWW(UserDataManager.GetApiUrl("add_session"), form);
         yield return req;
 
         Debug.Log("Session record add response: " + req.text);
 
         WWWForm form2 = new WWWForm();
         form2.AddField("username", UserDataManager.instance.Username);
-        WWW req2 = new WWW(UserDataManager.GetApiUrl("add_match_count"), form2);
+        using WWW req2 = new WWW(UserDataManager.GetApiUrl("add_match_count"), form2);
         yield return req2;
     }
 

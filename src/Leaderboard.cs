@@ -142,6 +142,8 @@ public class Leaderboard : MonoBehaviour
 		{
 			req = new WWW(UserDataManager.GetApiUrl("get_leaderboard_ingame"));
 			yield return req;
+			if (!string.IsNullOrEmpty(req.error) || req.text.Length == 0)
+				yield break;
 
 			// The regular ranking deserializes straight into PlayerStat, so its JSON field names
 			// must match the fields below.

@@ -32,7 +32,7 @@ public class LoginManager : MonoBehaviour
 
         string[] args = System.Environment.GetCommandLineArgs();
         var found = 0;
-        for (int i = 0; i < args.Length; i++)
+        for (int i = 0; i < args.Length - 1; i++)
         {
             if (args[i] == USERNAME_KEY)
             {

@@ -55,10 +55,10 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
     public GameObject newFriendNotification;
 
     /// <summary>
-    /// Static so the matchmaking coroutine can read the latest list; it stays null until the first
+    /// Static so the matchmaking coroutine can read the latest list; it stays empty until the first
     /// room list update arrives.
     /// </summary>
-    public static List<RoomInfo> RoomList;
+    public static List<RoomInfo> RoomList = new List<RoomInfo>();
 
 
 
@@ -549,8 +549,8 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
         // match.
         GameManager.partyId = PhotonNetwork.CurrentRoom.Name;
 
-        // Repeats every second until CancelMatchmaking stops it. Each pass re-reads RoomList and
-        // the selected mode.
+        // Repeats every second until CancelMatchmaking or LoadGame stops it. Each pass re-reads
+        // RoomList and the selected mode.
         while (true)
         {
 
@@ -646,6 +646,7 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
         // Leaving the room rejoins the lobby, and OnJoinedLobby sees GAME_READY and loads the
         // match scene.
         queuedRoomname = "GAME_READY";
+        StopCoroutine(MathcmakeOperation);
         PhotonNetwork.LeaveRoom(true);
 
         GameManager.RoomName = newRoomname;

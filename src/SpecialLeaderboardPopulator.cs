@@ -61,8 +61,10 @@ public class SpecialLeaderboardPopulator : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("mode", (string)UserDataManager.instance.tournamentData["name"]);
-        WWW req = new WWW(UserDataManager.GetApiUrl("get_leaderboard_custom"), form);
+        using WWW req = new WWW(UserDataManager.GetApiUrl("get_leaderboard_custom"), form);
         yield return req;
+        if (!string.IsNullOrEmpty(req.error) || req.text.Length == 0)
+            yield break;
         // Every row must contain username, kills, deaths, assists and xp as strings, or Populate
         // throws on the missing key.
         leaderboard_json = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(req.text);

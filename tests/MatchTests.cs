@@ -335,10 +335,13 @@ public class MatchTests : GameTest
     public void Scoreboard_ShowsOnTab_GlobalRanksWithLiveStatsOfPlayersInTheMatch()
     {
         foreach (var n in new[] { "tester", "alice", "Robin" }) Assert.Equal("0", Api("register", ("username", n), ("password", "secret")));
+        StartMatch();
+        Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:1/");   // a fetch of the still empty ranking finds the API out of reach
+        Host.RunFor(1.1f);
+        Environment.SetEnvironmentVariable("GAME_API_URL", ApiServerFixture.Url);
         Api("set_user_leaderboard", ("uid", "1"), ("game_mode", "Deathmatch"), ("kills", "1"), ("deaths", "1"), ("assists", "1"));
         Api("set_user_leaderboard", ("uid", "2"), ("game_mode", "Deathmatch"), ("kills", "9"), ("deaths", "1"), ("assists", "2"));
         Api("set_user_leaderboard", ("uid", "3"), ("game_mode", "Deathmatch"), ("kills", "5"), ("deaths", "5"), ("assists", "5"));
-        StartMatch();
         var robin = Remote("Robin", new Vector3(0, 0, 20));
         Stream(robin, 7);
         Host.RunFor(1.5f);   // the global ranking is fetched every second until it has rows

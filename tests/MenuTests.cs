@@ -225,6 +225,7 @@ public class MenuTests : GameTest
     public void PartyGuest_FollowsTheHostsModeAndMatchmaking_AndCancelStopsIt()
     {
         InvitedToLobbies();
+        PhotonServer.CreateRemoteRoom("game_room_deathmatch#0", 8, null, "p1");
         ClickIn(Row("InviteList", "bobby"), "JoinInviteButton");
         Assert.True(Host.RunUntil(() => InRoom == "bobby#2", 5));
         var bob = PhotonNetwork.PlayerListOthers[0];
@@ -240,6 +241,8 @@ public class MenuTests : GameTest
         Assert.True(Host.RunUntil(() => Find("PlayButton") != null && Find("CancelButton") == null, 2));
         Host.RunFor(1.5f);
         Assert.DoesNotContain(PhotonServer.Sent, m => m.Kind == "Event" && m.Code == MainMenu.MatchmadeEventCode);
+        PhotonServer.DeliverEvent(MainMenu.StartMatchmakeEventCode, "", bob);   // bob's match is found while ours still searches
+        Host.RunFor(0.5f);
         PhotonServer.DeliverEvent(MainMenu.MatchmadeEventCode, "game_room_deathmatch#4", bob);
         Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
         Assert.Equal("game_room_deathmatch#4", InRoom);
@@ -334,10 +337,16 @@ public class MenuTests : GameTest
         Assert.Contains("\"vc\":70", Api("get_vault", ("id", "tester")));
 
         Api("register_tournament_leaderboard", ("username", "tester"), ("tournament_id", id));
+        float shown = Time.time;
         Click("TournamentLeaderboardButton");
         Assert.True(Host.RunUntil(() => Row("TournamentRows", "tester") != null, 5));
         Assert.Equal("Friday Cup", Text("TournamentName"));
         Assert.Equal("0", Row("TournamentRows", "tester").transform.Find("Kills").GetComponent<TMP_Text>().text);
+        Host.RunFor(59.5f - (Time.time - shown));
+        System.Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:1/");   // the refresh a minute on finds the API out of reach
+        Host.RunFor(1);
+        System.Environment.SetEnvironmentVariable("GAME_API_URL", ApiServerFixture.Url);
+        Assert.NotNull(Row("TournamentRows", "tester"));   // the last rows stay
         NoErrors();
     }
 
