@@ -69,7 +69,11 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
         base.OnRoomListUpdate(roomList);
 
 
-        RoomList = roomList;
+        foreach (RoomInfo room in roomList)
+        {
+            RoomList.RemoveAll(r => r.Name == room.Name);
+            if (!room.RemovedFromList) RoomList.Add(room);
+        }
         Debug.Log(string.Format("{0} rooms available", RoomList.Count));
     }
 
@@ -89,6 +93,7 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
     public override void OnJoinedLobby()
     {
         base.OnJoinedLobby();
+        RoomList.Clear();
         PhotonNetwork.LocalPlayer.NickName = UserDataManager.instance.DisplayName;
 
         // GAME_READY is a sentinel set by LoadGame and LoadCustomGame: after leaving the party

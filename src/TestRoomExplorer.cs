@@ -27,10 +27,20 @@ public class TestRoomExplorer : MonoBehaviourPunCallbacks
         PhotonNetwork.JoinLobby();
     }
 
+    public override void OnJoinedLobby()
+    {
+        base.OnJoinedLobby();
+        rooms.Clear();
+    }
+
     public override void OnRoomListUpdate(List<RoomInfo> roomList)
     {
         base.OnRoomListUpdate(roomList);
-        rooms = roomList;
+        foreach (RoomInfo room in roomList)
+        {
+            rooms.RemoveAll(r => r.Name == room.Name);
+            if (!room.RemovedFromList) rooms.Add(room);
+        }
         Debug.Log("Updated room list, length " + roomList.Count);
         PopulateRoomList();
     }

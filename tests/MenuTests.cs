@@ -470,7 +470,7 @@ public class MenuTests : GameTest
     public void RoomExplorer_ListsTheRooms_AndShowsOneAsJson()
     {
         var room = PhotonServer.CreateRemoteRoom("game_room_deathmatch#0", 8, null, "p1", "p2", "p3");
-        PhotonServer.CreateRemoteRoom("bobby#2", 8, null, "bobby");
+        var bobby = PhotonServer.CreateRemoteRoom("bobby#2", 8, null, "bobby");
         PhotonServer.CreateRemoteRoom("carol#3", 8, null, "carol");
         LoginToMenu();
         Assert.True(3 == Rows("RoomList", "RoomItem"));
@@ -479,12 +479,16 @@ public class MenuTests : GameTest
         Assert.True(UIHost.Click(row));
         Assert.Contains("\"Name\":\"game_room_deathmatch#0\"", Text("RoomInfoText"));
         Assert.Contains("\"PlayerCount\":3", Text("RoomInfoText"));
-        // Back in the lobby on the way to a match, an update for the room another player joins still lists all three.
+        // Back in the lobby on the way to a match, an update for the room another player joins still lists all three,
+        // and one for a room its last player left takes that room off.
         Click("PlayButton");
         Assert.True(Host.RunUntil(() => PhotonNetwork.InLobby, 5));
         PhotonServer.AddRemotePlayer("p4", room);
         Host.Step();
         Assert.True(3 == Rows("RoomList", "RoomItem") && MainMenu.RoomList.Count == 3);
+        PhotonServer.RemoveRemotePlayer(bobby.Players.Values.First());
+        Host.Step();
+        Assert.True(2 == Rows("RoomList", "RoomItem") && MainMenu.RoomList.Count == 2 && Row("RoomList", "bobby#2") == null);
         Assert.True(Host.RunUntil(() => In(Scenes.Match), 30));
         NoErrors();
     }

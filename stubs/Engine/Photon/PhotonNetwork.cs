@@ -141,7 +141,7 @@ namespace Photon.Pun
                 room.AddPlayer(LocalPlayer);
                 PhotonServer.current = room;
                 State = ClientState.Joined;
-                PhotonServer.RoomChanged();
+                PhotonServer.RoomChanged(room);
                 PhotonServer.Callback(c => c.OnJoinedRoom());
             });
             return true;

@@ -63,7 +63,7 @@ namespace Photon.Pun
             var room = new Room(name, maxPlayers, true, true, props);
             Rooms.Add(room);
             foreach (var n in playerNames) room.AddPlayer(NewPlayer(n, false));
-            RoomChanged();
+            RoomChanged(room);
             return room;
         }
 
@@ -74,7 +74,7 @@ namespace Photon.Pun
             if (room == null || !Rooms.Contains(room)) { Debug.LogError("AddRemotePlayer: no such room on the server."); return null; }
             var p = room.AddPlayer(NewPlayer(nickName, false));
             if (room == current && state == ClientState.Joined) Callback(c => c.OnPlayerEnteredRoom(p));
-            RoomChanged();
+            RoomChanged(room);
             return p;
         }
 
@@ -88,7 +88,7 @@ namespace Photon.Pun
             room.RemovePlayer(player);
             if (room.PlayerCount == 0) Rooms.Remove(room);
             if (here && state == ClientState.Joined) Callback(c => c.OnPlayerLeftRoom(player));
-            RoomChanged();
+            RoomChanged(room);
         }
 
         // A copy of the prefab owned by another player in this client's room (IsMine false).
@@ -190,11 +190,11 @@ namespace Photon.Pun
 
         internal static List<RoomInfo> RoomList() => Rooms.Where(r => r.Listed).Select(r => new RoomInfo(r)).ToList();
 
-        // Lobby members get the whole current list of listed rooms at each change, as its callers take it.
-        internal static void RoomChanged()
+        // Lobby members get an update with the changed room alone, marked RemovedFromList once it is gone, shut, hidden or full.
+        internal static void RoomChanged(Room room)
         {
             if (state != ClientState.JoinedLobby) return;
-            var list = RoomList();
+            var list = new List<RoomInfo> { new RoomInfo(room, !room.Listed || !Rooms.Contains(room)) };
             Callback(c => c.OnRoomListUpdate(list));
         }
 
@@ -207,7 +207,7 @@ namespace Photon.Pun
             local.ActorNumber = -1;
             current = null;
             if (room.PlayerCount == 0) Rooms.Remove(room);
-            RoomChanged();
+            RoomChanged(room);
         }
 
         // ---- views and network-instantiated objects ----

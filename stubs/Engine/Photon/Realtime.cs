@@ -36,11 +36,12 @@ namespace Photon.Realtime
         public bool IsOpen => isOpen;
         public bool IsVisible => isVisible;
         public Hashtable CustomProperties => customProperties;
+        public bool RemovedFromList { get; private set; }
 
         internal RoomInfo(string name) { this.name = name; }
-        internal RoomInfo(Room r)
+        internal RoomInfo(Room r, bool removed = false)
         {
-            name = r.Name; maxPlayers = r.MaxPlayers; isOpen = r.IsOpen; isVisible = r.IsVisible;
+            name = r.Name; maxPlayers = r.MaxPlayers; isOpen = r.IsOpen; isVisible = r.IsVisible; RemovedFromList = removed;
             playerCount = r.PlayerCount; customProperties = new Hashtable(r.CustomProperties);
         }
         public override string ToString() => name + ", " + PlayerCount + " of " + maxPlayers + " players" + (isOpen ? "" : ", shut") + (isVisible ? "" : ", hidden");
@@ -59,8 +60,8 @@ namespace Photon.Realtime
         }
 
         public override int PlayerCount => Players.Count;
-        public new bool IsOpen { get => isOpen; set { isOpen = value; PhotonServer.RoomChanged(); } }
-        public new bool IsVisible { get => isVisible; set { isVisible = value; PhotonServer.RoomChanged(); } }
+        public new bool IsOpen { get => isOpen; set { isOpen = value; PhotonServer.RoomChanged(this); } }
+        public new bool IsVisible { get => isVisible; set { isVisible = value; PhotonServer.RoomChanged(this); } }
 
         // Merges the given properties into the room's (a null value removes the key).
         public bool SetCustomProperties(Hashtable propertiesToSet)
@@ -68,7 +69,7 @@ namespace Photon.Realtime
             if (propertiesToSet == null) return false;
             foreach (var kv in propertiesToSet.ToArray())
                 if (kv.Value == null) customProperties.Remove(kv.Key); else customProperties[kv.Key] = kv.Value;
-            PhotonServer.RoomChanged();
+            PhotonServer.RoomChanged(this);
             return true;
         }
 
