@@ -25,6 +25,7 @@ public class BulletImpactReceiver : MonoBehaviourPunCallbacks
     void Start()
     {
 	    SettingsManager.instance.OnSettingsChanged.AddListener(OnSettingsChanged);
+	    OnSettingsChanged();
     }
 
     private void OnSettingsChanged()

@@ -3,12 +3,12 @@ using UnityEngine;
 public static class CustomExtensions
 {
     /// <summary>
-    /// Destroys every descendant, not only direct children. Destruction is deferred to the end of
-    /// the frame.
+    /// Destroys every descendant, inactive ones too, not only direct children. Destruction is
+    /// deferred to the end of the frame.
     /// </summary>
     public static void PurgeChildren(this Transform parent)
     {
-        foreach (Transform transform in parent.GetComponentsInChildren<Transform>())
+        foreach (Transform transform in parent.GetComponentsInChildren<Transform>(true))
         {
             if (transform == parent)
             {

@@ -22,7 +22,7 @@ public class Floaty : MonoBehaviour
     void Update()
     {
         a += Time.deltaTime * speed;
-        float sin = Mathf.Sin(Mathf.Rad2Deg * a);
+        float sin = Mathf.Sin(Mathf.Deg2Rad * a);
         if (a >= 360)
         {
             a = 0;

@@ -42,11 +42,11 @@ public class FreeCamPathTool : MonoBehaviour
 
         if (isPlaying)
         {
-            // Playback needs a next waypoint, so it stops on reaching the last one. With zero or
-            // one waypoint it also stops at once.
+            // Playback needs a next waypoint, so it stops on reaching the last one and shows the
+            // markers again. With zero or one waypoint it also stops at once.
             if (index >= pathTransforms.Count - 1)
             {
-                isPlaying = false;
+                PlayOrPause();
                 return;
             }
 
@@ -202,10 +202,14 @@ public class FreeCamPathTool : MonoBehaviour
     }
 
     /// <summary>
-    /// _index must be within pathTransforms.
+    /// Does nothing while there are no waypoints; otherwise _index must be within pathTransforms.
     /// </summary>
     public void TeleportToWaypoint(int _index)
     {
+        if (pathTransforms.Count == 0)
+        {
+            return;
+        }
         Debug.Log(string.Format("Teleporting to waypoint #{0}", _index));
         index = _index;
         UpdateUI();

@@ -34,6 +34,11 @@ public class GifPlayer : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (frames.Length == 0)
+        {
+            return;
+        }
+
         // Frame from elapsed time. At 2.35 s and 10 fps, that is frame 23 modulo frames.Length.
         int total = (int)(Time.time * frameRate);
         total = total  % frames.Length;

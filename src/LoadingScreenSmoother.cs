@@ -11,7 +11,7 @@ public class LoadingScreenSmoother : MonoBehaviour
     public static bool isShowing = false;
 
     public Color darkColor = Color.black;
-    public Color clearColor = Color.white;
+    public Color clearColor = new Color(0, 0, 0, 0);
 
     public Image img;
 

@@ -51,8 +51,7 @@ public class MessageBox : MonoBehaviour
     }
 
     /// <summary>
-    /// Static, so a second message shown while the first is still typing replaces the text that
-    /// coroutine reads.
+    /// Static: the typing coroutine reads the message shown last.
     /// </summary>
     static string message;
     public static void ShowMessage(string message, string title = "Notice")
@@ -72,8 +71,8 @@ public class MessageBox : MonoBehaviour
         message = _message;
         titleTxt.text = title;
 
-        // A previous typing coroutine is not stopped, so two could append characters at the same
-        // time.
+        // A previous typing coroutine is stopped, so only the newest message is typed.
+        StopAllCoroutines();
         StartCoroutine(_showMessage());   
         SetActive(true);
     }

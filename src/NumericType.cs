@@ -10,8 +10,8 @@ public class NumericType : IEquatable<NumericType>
 
     #region Constructors
     /// <summary>
-    /// Non-numeric input throws. The runtime type is captured here, and every comparison casts both
-    /// sides to it.
+    /// Non-numeric input throws. The runtime type is captured here; comparisons between two wrappers
+    /// of this type cast both sides to it.
     /// </summary>
     public NumericType(object obj)
     {
@@ -30,8 +30,9 @@ public class NumericType : IEquatable<NumericType>
         object leftObj = left.GetValue();
         object rightObj = right.GetValue();
 
-        // Both values are unboxed as the left operand's type, so the right operand must hold
-        // exactly that type. Unboxing a boxed long as int throws InvalidCastException.
+        // Values of different types are compared as decimals; values of one type are unboxed as it.
+        if (left.type != right.type)
+            return Convert.ToDecimal(leftObj) < Convert.ToDecimal(rightObj);
         switch (Type.GetTypeCode(left.type))
         {
             case TypeCode.Byte:
@@ -66,6 +67,8 @@ public class NumericType : IEquatable<NumericType>
         object leftObj = left.GetValue();
         object rightObj = right.GetValue();
 
+        if (left.type != right.type)
+            return Convert.ToDecimal(leftObj) > Convert.ToDecimal(rightObj);
         switch (Type.GetTypeCode(left.type))
         {
             case TypeCode.Byte:
@@ -96,10 +99,13 @@ public class NumericType : IEquatable<NumericType>
     }
 
     /// <summary>
-    /// Equality comes from ordering: values are equal when neither is greater than the other.
+    /// Equality comes from ordering: values are equal when neither is greater than the other. Null
+    /// equals only null.
     /// </summary>
     public static bool operator ==(NumericType left, NumericType right)
     {
+        if (left is null || right is null)
+            return left is null && right is null;
         return !(left > right) && !(left < right);
     }
 

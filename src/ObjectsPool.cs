@@ -21,6 +21,8 @@ public class ObjectsPool : MonoBehaviour
 
     public Dictionary<string, List<GameObject>> borrowed = new Dictionary<string, List<GameObject>>();
 
+    Dictionary<GameObject, Coroutine> timers = new Dictionary<GameObject, Coroutine>();
+
     public GameObject Spawn(
         GameObject go,
         Vector3 position,
@@ -51,7 +53,7 @@ public class ObjectsPool : MonoBehaviour
 
 
         if (destructionTimer > 0)
-            StartCoroutine(SelfDestruct(obj, destructionTimer));
+            timers[obj] = StartCoroutine(SelfDestruct(obj, destructionTimer));
 
 
         if (effect)
@@ -73,6 +75,7 @@ public class ObjectsPool : MonoBehaviour
     IEnumerator SelfDestruct(GameObject go, float timer)
     {
         yield return new WaitForSeconds(timer);
+        timers.Remove(go);
         ReturnItem(go);
     }
 
@@ -101,6 +104,13 @@ public class ObjectsPool : MonoBehaviour
     
     public void ReturnItem(GameObject item)
     {
+        // An early return stops the object's timer, so it cannot return the object once reused.
+        if (timers.TryGetValue(item, out Coroutine timer))
+        {
+            StopCoroutine(timer);
+            timers.Remove(item);
+        }
+
         if (!borrowed.ContainsKey(item.name))
         {
             Debug.LogError(item.name + " was not borrowed to return!");

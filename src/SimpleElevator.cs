@@ -13,6 +13,8 @@ public class SimpleElevator : MonoBehaviour
     // Update is called once per frame
     void FixedUpdate()
     {
+        if (!on)
+            return;
         // Direction flips only past a limit, so the platform overshoots by up to one step.
         if (transform.position.y < minY)
             m_Direction = 1;

@@ -18,7 +18,7 @@ public class SpawnInCircle : MonoBehaviour
             {
                 int random = Random.Range(0, 360);
 
-                var pos2 = new Vector3(Mathf.Cos(random), 0, Mathf.Sin(random));
+                var pos2 = new Vector3(Mathf.Cos(random * Mathf.Deg2Rad), 0, Mathf.Sin(random * Mathf.Deg2Rad));
                 // The square root spreads points evenly over the disc instead of bunching them at
                 // the centre.
                 pos2 = pos + pos2 * Mathf.Sqrt(Random.Range(0f, 1f)) * Radius;

@@ -20,7 +20,7 @@ public class URPtoHDRP : MonoBehaviour
             {
                 var material = materials[i];
 
-                if (material.shader != urpPipeShader)
+                if (material == null || material.shader != urpPipeShader)
                 {
                     continue;
                 }

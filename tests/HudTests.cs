@@ -172,6 +172,9 @@ public class HudTests : GameTest
         string Labels() => string.Join(",", list.Cast<Transform>().Select(t => t.GetComponentInChildren<TMP_Text>().text + (t.GetComponent<Image>().color == Color.black ? "*" : "")));
         Host.Step();
         Assert.Equal("Camera Speed : 10\n", Text("PathStatus"));
+        foreach (var key in new[] { KeyCode.LeftBracket, KeyCode.RightBracket, KeyCode.P }) Tap(key);   // no waypoints yet: nothing to step to or play
+        Assert.Empty(Host.Errors);
+        Assert.Equal(new Vector3(0, 5, 0), cam.position);
         for (int i = 0; i < 3; i++) { if (i > 0) Hold(KeyCode.W, 1); Tap(KeyCode.Space); } // waypoints at z 0, 10, 20
         Assert.Equal("1,2,3*", Labels());
         Tap(KeyCode.LeftBracket);
@@ -306,11 +309,23 @@ public class HudTests : GameTest
         Assert.Equal("Username or Password is incorrect", Text("MessageText"));
         Click("MessageClose");
         Assert.Equal(0f, box.alpha);
+        MessageBox.ShowMessage("First, still typing");
+        Host.Step(3);
+        MessageBox.ShowMessage("Second"); // a newer message takes over the typing
+        Assert.True(Host.RunUntil(() => Find("MessageClose") != null, 2));
+        Host.RunFor(0.3f);
+        Assert.Equal("Second", Text("MessageText"));
+        Click("MessageClose");
 
         // Only Play Again fades the fader to black (the loading screen covers the other loads): a refused login leaves it clear.
         var fader = Find<LoadingScreenSmoother>("Fader");
         Host.RunFor(1.1f);
         Assert.Equal(0f, fader.img.color.a, 3);
+        LoadingScreenSmoother.isShowing = true; // as after Play Again: a fader left at its default colours clears too
+        var plain = Kit.Image("PlainFader", fader.transform.parent).gameObject.AddComponent<LoadingScreenSmoother>();
+        Host.RunFor(1.1f);
+        LoadingScreenSmoother.isShowing = false;
+        Assert.Equal(0f, plain.img.color.a, 3);
         var loading = LoadingScreen.instance;
         var screen = Find("LoadingScreen").GetComponent<CanvasGroup>();
         var music = screen.GetComponent<AudioSource>();

@@ -86,7 +86,7 @@ public class WorldTests : GameTest
         Host.BuildDeferred(() =>
         {
             MainCam(Vector3.zero);
-            MatchScene.WaypointIndicator(3);
+            MatchScene.WaypointIndicator(0);   // no compass styles: the arrows need none
             fading = Track("Right", new Vector3(10, 0, 10), new CenterTrackMarkerProperties { UnlimitedDistance = false, MaxDistance = 20, maxDisFadingTime = 10 });
             hidden = Track("Left", new Vector3(-10, 0, 10), new CenterTrackMarkerProperties { _disableType = CenterTrackMarkerProperties.DisableType.Disable, destroyTime = 1 });
             gone = Track("Above", new Vector3(0, 10, 10), new CenterTrackMarkerProperties { _disableType = CenterTrackMarkerProperties.DisableType.Destroy, destroyTime = 0.5f });
@@ -119,6 +119,14 @@ public class WorldTests : GameTest
         Assert.InRange(Time.time, 1f, 1.2f);
         Host.Step();
         Assert.True(left == null && up == null && hidden != null);
+
+        // With the indicator gone, a new marker finds no panel and still goes quietly.
+        Object.Destroy(Find("WaypointIndicator"));
+        Host.Step();
+        var lost = Kit.Go("Lost").AddComponent<CenterTrackWorldMarker>();
+        Host.Step(2);
+        Object.Destroy(lost.gameObject);
+        Host.Step();
         Assert.Empty(Host.Errors);
     }
 
@@ -277,6 +285,12 @@ public class WorldTests : GameTest
         Click("closeNaturalManaBtn");
         Host.RunFor(4.1f);
         Assert.Equal(20f, mp[2].currentMana);
+
+        // Half capacity: 88 of 100 HP fill 0.44, 70 of 100 mana 0.35, the trailing bars alike.
+        hp[0].barCapacity = mp[0].barCapacity = 0.5f;
+        hp[0].ChangeBarFilled();
+        mp[0].ChangeBarFilled();
+        Assert.Equal(new[] { 0.44f, 0.44f, 0.35f, 0.35f }, new[] { hp[0].healthbar, hp[0].damagebar, mp[0].manabar, mp[0].damagebar }.Select(b => (float)System.Math.Round(b.fillAmount, 3)));
         Assert.Empty(Host.Errors);
     }
 
@@ -341,7 +355,7 @@ public class WorldTests : GameTest
         lit.SetTexture("_BumpMap", frames[3]);
         var toon = new Material(Shader.Find("Custom/Toon"));
         var prop = Kit.Go("Prop");
-        Kit.Go("PropChild", prop.transform, false).AddComponent<MeshRenderer>().sharedMaterials = new[] { lit, toon };
+        Kit.Go("PropChild", prop.transform, false).AddComponent<MeshRenderer>().sharedMaterials = new[] { null, lit, toon };   // an empty slot first
         prop.AddComponent<URPtoHDRP>().Convert();
         Assert.Same(Shader.Find("HDRP/Lit"), lit.shader);
         Assert.Same(frames[2], lit.GetTexture("_BaseColorMap"));
@@ -390,10 +404,12 @@ public class WorldTests : GameTest
         // The next spawns reuse the returned objects at their new place; the helper counts afresh.
         Assert.Same(a, pool.Spawn(spark, new Vector3(4, 0, 0), Quaternion.identity));
         Assert.True(a.activeSelf && a.transform.position == new Vector3(4, 0, 0));
+        Assert.Same(s1, pool.Spawn(shell, Vector3.one, Quaternion.identity, 0.3f));
+        pool.ReturnItem(s1);   // returned early: its timer goes, so the next use keeps it
         Assert.Same(s1, pool.Spawn(shell, Vector3.one, Quaternion.identity));
         Assert.NotSame(a, pool.Spawn(spark, Vector3.zero, Quaternion.identity));
         Host.RunFor(0.4f);
-        Assert.True(a.activeSelf);
+        Assert.True(a.activeSelf && s1.activeSelf);
         Host.RunFor(0.2f);
         Assert.False(a.activeSelf);
         Assert.Equal(2, pool.pooled["Spark"].Count);
@@ -411,7 +427,8 @@ public class WorldTests : GameTest
         {
             MainCam(new Vector3(0, 30, 0));
             floaty = Kit.Go("Pickup", new Vector3(0, 1, 0)).transform;
-            floaty.gameObject.AddComponent<Floaty>().direction = new Vector3(0, 0.5f, 0);
+            var bob = floaty.gameObject.AddComponent<Floaty>();
+            bob.direction = new Vector3(0, 0.5f, 0); bob.speed = 180;   // degrees a second: a swing in 2 s
             turret = Kit.Go("Turret").transform;
             target = Kit.Go("AimTarget", new Vector3(10, 0, 0)).transform;
             turret.gameObject.AddComponent<PointAtAimTarget>().AimTarget = target;
@@ -425,12 +442,14 @@ public class WorldTests : GameTest
             foreach (var (name, id, on) in new[] { ("OrbA", "orb", true), ("OrbB", "orb", true), ("OrbOff", "orb", false), ("Spawn", "spawn", true) })
                 Kit.Go(name, null, on).AddComponent<LocationAnchor>().id = id;
         });
-        // Floaty bobs along its direction, as far as its length either way.
-        float lo = 0, hi = 0;
+        // Floaty bobs smoothly along its direction, as far as its length either way.
+        float lo = 0, hi = 0, last = 1;
         for (int i = 0; i < 120; i++)
         {
             Host.Step();
             Assert.Equal(0, floaty.position.x);
+            Assert.InRange(floaty.position.y - last, -0.03f, 0.03f);
+            last = floaty.position.y;
             lo = Mathf.Min(lo, floaty.position.y - 1); hi = Mathf.Max(hi, floaty.position.y - 1);
         }
         Assert.InRange(hi, 0.45f, 0.5001f);
@@ -531,7 +550,7 @@ public class WorldTests : GameTest
         Host.BuildDeferred(() =>
         {
             list = Kit.Go("List").transform;
-            for (int i = 0; i < 3; i++) Kit.Go("Grandchild", Kit.Go("Row" + i, list).transform);
+            for (int i = 0; i < 3; i++) Kit.Go("Grandchild", Kit.Go("Row" + i, list, i > 0).transform);   // Row0 inactive
             scroll = Kit.Add<ScrollRect>("Scroll");
         });
         Host.Step();
@@ -550,7 +569,7 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void NumericType_ComparesSameTypedNumbers_AndRefusesOthers()
+    public void NumericType_ComparesNumbersOfAnyNumericType_AndRefusesOthers()
     {
         NumericType five = new NumericType(5), seven = new NumericType(7);
         Assert.True(five < seven && seven > five && five <= seven && !(five >= seven) && five != seven);
@@ -559,7 +578,9 @@ public class WorldTests : GameTest
         Assert.True(five.Equals(5) && !five.Equals(5L) && !five.Equals((object)null));
         Assert.Throws<Exceptions.NumericTypeExpectedException>(() => new NumericType("5"));
         Assert.Throws<Exceptions.NumericTypeExpectedException>(() => new NumericType(KeyCode.A));
-        Assert.Throws<InvalidCastException>(() => five < new NumericType(7L));
+        // Different numeric types compare by value; null equals only null.
+        Assert.True(five < new NumericType(7L) && new NumericType(7L) > five && five == new NumericType(5.0) && new NumericType((byte)5) > new NumericType(4.5f));
+        Assert.True(five != null && !(null == five) && !five.Equals((NumericType)null) && (NumericType)null == null);
     }
 
     [Fact]

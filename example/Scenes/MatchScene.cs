@@ -90,7 +90,7 @@ namespace GameExample
             Box("Crate", new Vector3(-8, 0.75f, 5), new Vector3(1.5f, 1.5f, 1.5f), w);
             Box("JumpPad", new Vector3(10, 0.1f, 0), new Vector3(2, 0.2f, 2), w, true).AddComponent<JumpBooster>().boost = 20;
             var lift = Box("Elevator", new Vector3(-18, 0.15f, 18), new Vector3(3, 0.3f, 3), w).AddComponent<SimpleElevator>();
-            lift.tag = "MovingPlatform"; lift.minY = 0.15f; lift.maxY = 6; lift.speed = 1.5f;
+            lift.tag = "MovingPlatform"; lift.on = true; lift.minY = 0.15f; lift.maxY = 6; lift.speed = 1.5f;
             var ramp = View<Move_ramp>(Box("MovingRamp", new Vector3(-18, 0.5f, -18), new Vector3(3, 0.3f, 3), w), 3);
             ramp.tag = "MovingPlatform"; ramp.pointA = new Vector3(-18, 0.5f, -18); ramp.pointB = new Vector3(-6, 0.5f, -18); ramp.speed = 30;
             var sw = View<LightSwitch>(Box("LightSwitch", new Vector3(0, 1.2f, 39), new Vector3(0.3f, 0.5f, 0.2f), w), 4);

@@ -114,9 +114,10 @@ namespace Improved_Health_Bars.Scripts
                 Debug.LogWarning("Barfilled must be between 0.1 and 1");
             }
 
-            blockbar.fillAmount = 1 - barCapacity;
-            healthbar.fillAmount = barCapacity;
-            damagebar.fillAmount = barCapacity;
+            if (blockbar)
+                blockbar.fillAmount = 1 - barCapacity;
+            healthbar.fillAmount = barCapacity * currentHP / maxHP;
+            damagebar.fillAmount = healthbar.fillAmount;
         }
 
         //Coroutine - Recovery

@@ -87,9 +87,10 @@ namespace Improved_Health_Bars.Scripts
                 Debug.LogWarning("Barfilled must be between 0.1 and 1");
             }
 
-            blockbar.fillAmount = 1 - barCapacity;
-            manabar.fillAmount = barCapacity;
-            damagebar.fillAmount = barCapacity;
+            if (blockbar)
+                blockbar.fillAmount = 1 - barCapacity;
+            manabar.fillAmount = barCapacity * currentMana / maxMana;
+            damagebar.fillAmount = manabar.fillAmount;
         }
 
         public void SetNaturalMana()

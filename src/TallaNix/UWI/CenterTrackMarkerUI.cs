@@ -39,13 +39,14 @@ namespace TallaNix.UWI
         private void Start()
         {
             // Subscribed in Start and removed in OnDestroy, so mainCam follows camera switches
-            // while this UI lives.
+            // while this UI lives. OnDestroy also removes the helper object g.
             UltimateWaypointIndicator.Instance.OnCameraChange += CameraChange;
         }
 
         private void OnDestroy()
         {
             UltimateWaypointIndicator.Instance.OnCameraChange -= CameraChange;
+            Destroy(g);
         }
 
         void CameraChange(Camera cam)
@@ -165,7 +166,7 @@ namespace TallaNix.UWI
             // zero at first.
             if (mainCam != null)
             {
-                distance = Vector3.Distance(targetPos, mainCam.transform.position);
+                distance = Vector3.Distance(worldMarker.transform.position, mainCam.transform.position);
                 targetPos = worldMarker.transform.position;
             }
 

@@ -54,7 +54,10 @@ namespace TallaNix.UWI
         private void OnDestroy()
         {
             // Unregisters from the panel so its list no longer holds this marker.
-            waypointPanelManager.removeCenterTrackMarker(this);
+            if (waypointPanelManager != null)
+            {
+                waypointPanelManager.removeCenterTrackMarker(this);
+            }
         }
     }
 }

@@ -95,7 +95,7 @@ namespace TallaNix.UWI
         /// </summary>
         public void ShowCompass(bool show = true)
         {
-            if (compassPanelManager == null) return;
+            if (compassPanelManager == null || compassPanelManager.Length == 0) return;
             this.compassPanelManager[currentCompass].gameObject.SetActive(show);
         }
         /// <summary>
