@@ -120,6 +120,8 @@ public class Leaderboard : MonoBehaviour
 
 			req = new WWW(UserDataManager.GetApiUrl("get_leaderboard_custom"), form);
 			yield return req;
+			if (!string.IsNullOrEmpty(req.error) || req.text.Length == 0)
+				yield break;
 
 			var response = JsonConvert.DeserializeObject<List<dynamic>>(req.text);
 			var leaderboard = new List<PlayerStat>();
