@@ -33,6 +33,10 @@ public class CrosshairDrawer : MonoBehaviour
         CrosshairShape[] array = shapes;
         foreach (CrosshairShape crosshairShape in array)
         {
+            // Hidden shapes get no images in SetupRects, so there is nothing to lay out.
+            if (crosshairShape.hide)
+                continue;
+
             if (crosshairShape.count > 1)
             {
                 for (int j = 0; j < crosshairShape.count; j++)

@@ -236,7 +236,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
 
     bool throwInit = false;
 
-    public float usableSlotKeyDownTimer = 0;
+    public float usableSlotKeyDownTimer = -1;
     float jumpBoostCooldown;
 
     bool throwing;

@@ -695,18 +695,20 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
                 if (InventoryManager.instance.PrimaryWeapon != null)
                     lootDrop.Add(InventoryManager.instance.PrimaryWeapon, 1);
 
-                for (int i = 0; i < lootDrop.Count; i++)
-                {
-                    float angle = Mathf.Lerp(0, 360, i / (float)lootDrop.Count);
-                    float paraSin = Mathf.Sin(Mathf.Deg2Rad * angle);
-                    float paraCos = Mathf.Cos(Mathf.Deg2Rad * angle);
-                    float radius = 1.5f;
+                // Outside deathmatch the pickups above already dropped all of it.
+                if (GameManager.desiredGameMode == GameModes.Deathmatch.ToString())
+                    for (int i = 0; i < lootDrop.Count; i++)
+                    {
+                        float angle = Mathf.Lerp(0, 360, i / (float)lootDrop.Count);
+                        float paraSin = Mathf.Sin(Mathf.Deg2Rad * angle);
+                        float paraCos = Mathf.Cos(Mathf.Deg2Rad * angle);
+                        float radius = 1.5f;
 
-                    Vector3 position = this.transform.position + new Vector3(paraSin * radius, 0.5f, paraCos * radius);
-                    var pair = lootDrop.ElementAt(i);
-                    Debug.Log($"spitting out {pair.Value} of {pair.Key.displayName}");
-                    GameManager.instance.SpawnCustomLoot(pair.Key.spawnableName, position, pair.Value);
-                }
+                        Vector3 position = this.transform.position + new Vector3(paraSin * radius, 0.5f, paraCos * radius);
+                        var pair = lootDrop.ElementAt(i);
+                        Debug.Log($"spitting out {pair.Value} of {pair.Key.displayName}");
+                        GameManager.instance.SpawnCustomLoot(pair.Key.spawnableName, position, pair.Value);
+                    }
 
                 InventoryManager.ResetStocks();
                 CameraFollow.Pause();

@@ -454,6 +454,13 @@ public class HudTests : GameTest
         Assert.True(Host.RunUntil(() => drawer.recoil == 1, 5)); // never below the resting size
         Host.Step();
         Assert.Equal(new Vector2(0, 12), tick.anchoredPosition);
+
+        // A hidden shape gets no images; the shapes after it are still laid out each frame.
+        var dot2 = new CrosshairShape { size = new Vector2(4, 4) };
+        Host.BuildDeferred(() => Kit.Panel("TestDrawer", null).AddComponent<CrosshairDrawer>().shapes = new[] { new CrosshairShape { hide = true }, dot2 });
+        dot2.size = new Vector2(6, 6);
+        Host.Step();
+        Assert.Equal(new Vector2(6, 6), dot2.GetRect(0).sizeDelta);
         NoErrors();
     }
 

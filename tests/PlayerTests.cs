@@ -14,6 +14,7 @@ public class PlayerTests : GameTest
     InventoryManager Inv => InventoryManager.instance;
     PlayerNetwork Net => player.playerNetwork;
     Vector3 Pos => player.transform.position;
+    float spawnRing;   // the most of the usable hold ring seen from the spawn to the round start
 
     // Enters the match room as the main menu leaves it, waits for the local player and the round start
     // (deathmatch loadout: pistol with 12 loaded and 30 pistol_ammo), and looks along +z.
@@ -25,7 +26,11 @@ public class PlayerTests : GameTest
         GameManager.tournamentMode = false;
         GameManager.RoomName = "game_room_" + mode + "#1";
         SceneManager.LoadScene(Scenes.Match);
-        Assert.True(Host.RunUntil(() => GameManager.localPlayer != null && GameManager.instance.StartTime > 0, 20));
+        Assert.True(Host.RunUntil(() =>
+        {
+            if (GameManager.localPlayer != null) spawnRing = Mathf.Max(spawnRing, Find<Image>("UsableSlotRing").fillAmount);
+            return GameManager.localPlayer != null && GameManager.instance.StartTime > 0;
+        }, 20));
         player = GameManager.localPlayer;
         CameraFollow.instance.x = 0;
         Assert.True(Host.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(player.transform.eulerAngles.y, 0)) < 0.5f, 3));
@@ -317,6 +322,7 @@ public class PlayerTests : GameTest
     public void Usables_HoldToUse_ShieldKitRefusedAtFull_HealthAndShieldBoosts()
     {
         StartMatch();
+        Assert.Equal(0f, spawnRing);   // nothing held since the spawn
         var bob = Other(new Vector3(3, 0.05f, 0));
         Take("shield_kit");
         Assert.Equal("1", Text("UsableSlotAmount"));
@@ -416,9 +422,9 @@ public class PlayerTests : GameTest
     }
 
     [Theory]
-    [InlineData("Deathmatch", 100, 0)]   // deathmatch keeps all
-    [InlineData("BattleRoyale", 60, 1)]  // elsewhere the stock is cut to the limit and one round is dropped
-    public void CarryingLimit_AppliesOutsideDeathmatch(string mode, int stock, int dropped)
+    [InlineData("Deathmatch", 100, 0, 2)]   // deathmatch keeps all; a death drops the ammo and the pistol
+    [InlineData("BattleRoyale", 60, 1, 1)]  // elsewhere the stock is cut to the limit and one round is dropped; a death drops the ammo
+    public void CarryingLimit_AppliesOutsideDeathmatch_AndADeathDropsEachItemOnce(string mode, int stock, int dropped, int deathDrops)
     {
         StartMatch(mode);
         var ammo = Prefabs.Loot("pistol_ammo");
@@ -428,6 +434,12 @@ public class PlayerTests : GameTest
         var drops = Object.FindObjectsOfType<PickupItem>().Where(i => i.type == ammo && Vector3.Distance(i.transform.position, Pos) < 3).ToList();
         Assert.Equal(dropped, drops.Count);
         Assert.All(drops, d => Assert.Equal(1, d.count));
+
+        var bob = Other(Pos + Vector3.forward * 5);
+        int pickups = Object.FindObjectsOfType<PickupItem>().Length;
+        for (int i = 0; i < 2; i++) PhotonServer.DeliverRpc(Net.photonView, "RpcOnHit", bob.photonView.Owner, bob.photonView.ViewID, 200f, Pos, "Body");
+        Host.Step(3);
+        Assert.Equal(pickups + deathDrops, Object.FindObjectsOfType<PickupItem>().Length);
         NoErrors();
     }
 }
