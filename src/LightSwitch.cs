@@ -25,6 +25,7 @@ public class LightSwitch : MonoBehaviourPunCallbacks
     void Start()
     {
         defaultExposure = SettingsManager.instance.ExposureSlider.value;
+        isOn = true;   // the slider holds the lit exposure
         UpdateSwitchVisual();
     }
 
@@ -94,8 +95,14 @@ public class LightSwitch : MonoBehaviourPunCallbacks
 
         onObject.SetActive(val);
         offObject.SetActive(!val);
-        // Turning the lights off forces exposure to -1.6, and turning them on restores the value
-        // read in Start.
-        SettingsManager.instance.ExposureSlider.value = val ? defaultExposure : -1.6f;
+        // Exposure follows only a change of the lights, so the player's own setting stays: turning
+        // them off keeps that value and forces -1.6, turning them on restores it.
+        if (val != isOn)
+        {
+            if (!val)
+                defaultExposure = SettingsManager.instance.ExposureSlider.value;
+            SettingsManager.instance.ExposureSlider.value = val ? defaultExposure : -1.6f;
+        }
+        isOn = val;
     }
 }

@@ -340,7 +340,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
         {
             // Releasing the button throws the grenade started in OnMouse0. The return skips the
             // rest of the release handling if a throw is already running.
-            if (throwInit && WeaponTypeInHand.isThrowable)
+            if (throwInit && WeaponTypeInHand != null && WeaponTypeInHand.isThrowable)
             {
                 if (throwing)
                     return;
@@ -350,6 +350,12 @@ public class PlayerController : MonoBehaviourPunCallbacks
                 anim.SetBool("throw_end", true);
                 ToggleNadeTrajectory(false);
                 StartCoroutine(CoroutineThrowNade());
+            }
+            else if (throwInit)
+            {
+                // The throwable was put away before the release: the throw is dropped with its preview.
+                anim.SetBool("throw_start", false);
+                ToggleNadeTrajectory(false);
             }
 
 

@@ -144,9 +144,9 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 				transform.parent = null;
 		}
 
-		// Fires once per change, so remote clients only get an RPC when the parent actually
-		// switches.
-		if (prevParent != transform.parent)
+		// Fires once per change on the owner, so remote clients only get an RPC when the parent
+		// actually switches; their copies follow it without relaying it.
+		if (photonView.IsMine && prevParent != transform.parent)
 		{
 			Debug.Log("Parent changed!");
 			prevParent = transform.parent;

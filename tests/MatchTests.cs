@@ -474,7 +474,9 @@ public class MatchTests : GameTest
         StartMatch();
         var me = PlayerNetwork.localPlayer;
         var exposure = SettingsManager.instance.ExposureSlider;
-        float normal = exposure.value;
+        float normal = exposure.value = 0.5f;   // the player's own setting stays while the lights do not change
+        Host.RunFor(1.1f);
+        Assert.Equal(normal, exposure.value);
         Teleport(me, new Vector3(0, 0, 36));
         Host.RunFor(0.7f);
         Assert.Equal("Press F to flip the switch", Text("InteractionText"));

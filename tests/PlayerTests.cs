@@ -142,6 +142,11 @@ public class PlayerTests : GameTest
         Assert.Equal(1.5f, path, 1);   // the elevator moves 1.5 m/s between its limits
         Assert.InRange(lift.position.y, 0.1f, 6.1f);
         Assert.Equal(above, Pos.y - lift.position.y, 1);
+        var bob = Other(lift.position + Vector3.up);   // his client's platform change reaches his copy here, which relays nothing
+        PhotonServer.DeliverRpc(bob.photonView, "RpcSetParent", bob.photonView.Owner, "Elevator");
+        Host.Step(2);
+        Assert.Equal(lift, bob.transform.parent);
+        Assert.DoesNotContain(PhotonServer.Sent, m => m.Name == "RpcSetParent" && m.ViewID == bob.photonView.ViewID);
 
         var ramp = Find("MovingRamp").transform;
         Teleport(ramp.position + Vector3.up * 0.3f);
@@ -292,8 +297,16 @@ public class PlayerTests : GameTest
         Assert.Equal("Grenade", Text("ThrowableSlotTitle"));
         Tap(KeyCode.Alpha4);
         Assert.Equal(3, player.activeWeaponSlot);
-        Teleport(new Vector3(0, 0.05f, 36));   // facing the wall 3.5 m ahead: the grenade stops close by
         var line = player.NadeTrajectoryRenderer;
+        Input.PressKey(KeyCode.Mouse0);   // put away unarmed before the release: no throw, the preview goes
+        Host.Step();
+        Tap(KeyCode.X);
+        Input.ReleaseKey(KeyCode.Mouse0);
+        Host.Step();
+        Assert.False(line.enabled);
+        Assert.Equal("1", Text("ThrowableSlotAmount"));
+        Tap(KeyCode.Alpha4);
+        Teleport(new Vector3(0, 0.05f, 36));   // facing the wall 3.5 m ahead: the grenade stops close by
         Input.PressKey(KeyCode.Mouse0);
         Host.RunFor(1);
         Assert.True(line.enabled && line.positionCount > 1);
