@@ -103,7 +103,7 @@ public class InventoryManager : MonoBehaviourPunCallbacks
         {
             if (item != null)
             {
-                Pickup(item.type, item.count, false);
+                Pickup(item.type, item.count);
                 item.OnPickup();
                 item = null;
             }
@@ -122,7 +122,8 @@ public class InventoryManager : MonoBehaviourPunCallbacks
 
     public void Pickup(LootItemScriptableObject type, int count, bool spawnLeftover = true, bool isMute = false)
     {
-        bool autoReload = !spawnLeftover;
+        // A weapon comes loaded, whether taken with E or given by the default loadout.
+        bool autoReload = true;
         
         // This is a weapon
         if (type.isWeapon)
@@ -227,7 +228,7 @@ public class InventoryManager : MonoBehaviourPunCallbacks
             Stock[type] = type.carryingLimit;
         
             // Drop the overflow weapon
-            GameManager.instance.SpawnPickup(type.spawnableName, transform.position + transform.forward);
+            GameManager.instance.SpawnPickup(type.spawnableName, transform.position + transform.forward, stock - carryingLimit);
         }
 
         UIManager.UpdateInventory(this);

@@ -419,34 +419,39 @@ public class PlayerTests : GameTest
         Assert.Equal(1, player.activeWeaponSlot);
         Take("rifle");   // a second of the same is not taken, but the pickup is used up
         Assert.Null(Inv.FirstWeapon);
-        Take("shotgun");   // the second slot selected and full: replaced
+        Take("shotgun");   // the second slot selected and full: replaced, the rifle dropped in front
         Assert.Null(Inv.FirstWeapon);
         Assert.Equal("shotgun", Inv.SecondWeapon.spawnableName);
+        bool Dropped(string loot) => Object.FindObjectsOfType<PickupItem>().Any(i => i.type.spawnableName == loot && Vector3.Distance(i.transform.position, Pos) < 2);
+        Assert.True(Dropped("rifle"));
         Tap(KeyCode.Alpha1);
-        Take("rifle");
+        Assert.True(Host.RunUntil(() => Text("PickupText") == "Press E to pickup Assault Rifle", 1));
+        Tap(KeyCode.E);   // taken back into the empty first slot
+        Host.RunFor(0.6f);
         Assert.Equal("rifle", Inv.FirstWeapon.spawnableName);
         Assert.Equal(0, player.activeWeaponSlot);
         Tap(KeyCode.Alpha3);
         Hold(KeyCode.Mouse0, 0.3f);
         Assert.Equal(11, Inv.loadedRoundsPrimary);
-        Take("pistol");   // the pistol slot holds one: replaced, loaded full
+        Take("pistol");   // the pistol slot holds one: replaced, loaded full, the old one dropped
         Assert.Equal((2, 12), (player.activeWeaponSlot, Inv.loadedRoundsPrimary));
+        Assert.True(Dropped("pistol"));
         NoErrors();
     }
 
     [Theory]
     [InlineData("Deathmatch", 100, 0, 2)]   // deathmatch keeps all; a death drops the ammo and the pistol
-    [InlineData("BattleRoyale", 60, 1, 1)]  // elsewhere the stock is cut to the limit and one round is dropped; a death drops the ammo
+    [InlineData("BattleRoyale", 60, 1, 1)]  // elsewhere the stock is cut to the limit and the rest dropped; a death drops the ammo
     public void CarryingLimit_AppliesOutsideDeathmatch_AndADeathDropsEachItemOnce(string mode, int stock, int dropped, int deathDrops)
     {
         StartMatch(mode);
         var ammo = Prefabs.Loot("pistol_ammo");
-        Inv.Pickup(ammo, 100 - Inv.getStock(ammo));   // the leftover-dropping pickup (E never drops, see InventoryManager.Update)
+        Take("pistol_ammo", 100 - Inv.getStock(ammo));
         Host.Step(3);
         Assert.Equal(stock, Inv.getStock(ammo));
         var drops = Object.FindObjectsOfType<PickupItem>().Where(i => i.type == ammo && Vector3.Distance(i.transform.position, Pos) < 3).ToList();
         Assert.Equal(dropped, drops.Count);
-        Assert.All(drops, d => Assert.Equal(1, d.count));
+        Assert.All(drops, d => Assert.Equal(100 - stock, d.count));
 
         var bob = Other(Pos + Vector3.forward * 5);
         int pickups = Object.FindObjectsOfType<PickupItem>().Length;
