@@ -404,7 +404,8 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 
 	public void PlayPunchFX(Vector3 point)
 	{
-		ShowImpactFX(point);
+		// The struck side faces the puncher.
+		ShowImpactFX(point, -transform.forward);
 	}
 
 	private Coroutine compassMarkerRoutine;
@@ -638,7 +639,7 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 	{
 		if (tag == "Player")
 		{
-			ShowImpactFX(point);
+			ShowImpactFX(point, normal);
 			return;
 		}
 
@@ -651,9 +652,9 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		hole.position += hole.up * 0.01f;
 	}
 
-	public void ShowImpactFX(Vector3 position)
+	public void ShowImpactFX(Vector3 position, Vector3 normal)
 	{
-		Transform splash = ObjectsPool.instance.Spawn(bloodSplash, position, Quaternion.FromToRotation(Vector3.up, position), 3f, false).transform;
+		Transform splash = ObjectsPool.instance.Spawn(bloodSplash, position, Quaternion.FromToRotation(Vector3.up, normal), 3f, false).transform;
 		splash.position += splash.up * 0.01f;
 	}
 

@@ -362,6 +362,7 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
         {
             selectedNadeIndex = nadeI;
             selectedWeaponIndex = weaponI;
+            selectedUsableIndex = usableI;
             return;
         }
         if (data.isThrowable)
@@ -463,7 +464,7 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
             partyId = (string)stream.ReceiveNext();
             partyname = (string)stream.ReceiveNext();
 
-            if (prevActiveWeapon != selectedWeaponIndex || prevActiveNade != selectedNadeIndex)
+            if (prevActiveWeapon != selectedWeaponIndex || prevActiveNade != selectedNadeIndex || prevActiveUsable != selectedUsableIndex)
                 UpdateActiveWeapon();
 
             prevActiveWeapon = selectedWeaponIndex;

@@ -26,9 +26,9 @@ public class WeaponSliderMover : MonoBehaviour
 
         this.a += Time.deltaTime * speed;
 
-        // Over 0 to 180 degrees the offset reaches dif at 90 and returns to defPos at 180. At
-        // speed 1 that takes 180 s.
-        transform.localPosition = defPos + dif * Mathf.Sin(a * Mathf.Deg2Rad);
+        // Over 0 to 180 degrees the offset reaches dif at 90 and returns to defPos at 180, where a
+        // last step past 180 ends. At speed 1 that takes 180 s.
+        transform.localPosition = defPos + dif * Mathf.Sin(Mathf.Min(a, 180) * Mathf.Deg2Rad);
         playerController.UpdateWeapon();
     }
 
