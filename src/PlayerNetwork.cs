@@ -655,6 +655,9 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
 
                     foreach (var item in InventoryManager.instance.Stock)
                     {
+                        // A used-up stock entry stays at 0 and drops nothing.
+                        if (item.Value <= 0)
+                            continue;
                         currentAngle += Mathf.Deg2Rad * 360 / 10;
                         float paraSin = Mathf.Sin(currentAngle);
                         float paraCos = Mathf.Cos(currentAngle);
@@ -707,6 +710,8 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
 
                         Vector3 position = this.transform.position + new Vector3(paraSin * radius, 0.5f, paraCos * radius);
                         var pair = lootDrop.ElementAt(i);
+                        if (pair.Value <= 0)
+                            continue;
                         Debug.Log($"spitting out {pair.Value} of {pair.Key.displayName}");
                         GameManager.instance.SpawnCustomLoot(pair.Key.spawnableName, position, pair.Value);
                     }

@@ -328,6 +328,11 @@ public class PlayerTests : GameTest
         Assert.InRange(Net.shield - (100 - (10 - d) * 10), -0.5f, 0.5f);   // (range - distance) * damage, shield first
         Host.RunFor(2.1f);
         Assert.Empty(ObjectsPool.instance.borrowed["GrenadeBlast"]);   // back in the pool once its sound is over
+
+        var bob = Other(Pos + Vector3.forward * 3);   // killed now, the thrown grenade leaves no empty grenade to drop
+        for (int i = 0; i < 2; i++) PhotonServer.DeliverRpc(Net.photonView, "RpcOnHit", bob.photonView.Owner, bob.photonView.ViewID, 200f, Pos, "Body");
+        Host.Step(3);
+        Assert.DoesNotContain(Object.FindObjectsOfType<PickupItem>(), i => i.type.spawnableName == "grenade" && Vector3.Distance(i.transform.position, Pos) < 3);
         NoErrors();
     }
 
