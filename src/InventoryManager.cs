@@ -122,8 +122,7 @@ public class InventoryManager : MonoBehaviourPunCallbacks
 
     public void Pickup(LootItemScriptableObject type, int count, bool spawnLeftover = true, bool isMute = false)
     {
-        // A weapon comes loaded, whether taken with E or given by the default loadout.
-        bool autoReload = true;
+        bool autoReload = !spawnLeftover;
         
         // This is a weapon
         if (type.isWeapon)

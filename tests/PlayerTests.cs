@@ -232,8 +232,9 @@ public class PlayerTests : GameTest
     public void Weapons_AutomaticFireRate_AutoReloadWhenEmpty_PartialReloads_ShotgunSlideAndCrosshairRecoil()
     {
         StartMatch();
-        Take("rifle");   // a weapon picked up with E comes loaded
-        Take("rifle_ammo", 40);
+        Take("rifle_ammo", 70);
+        Take("rifle");   // a weapon taken with E comes empty and loads from the stock
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Assert.Equal("30 / 40", Text("Slot1Amount"));
         Input.PressKey(KeyCode.Mouse0);
         Host.RunFor(0.3f);
@@ -249,8 +250,9 @@ public class PlayerTests : GameTest
         Tap(KeyCode.R);   // a full clip does not reload
         Assert.False(player.reloading);
 
+        Take("shotgun_ammo", 8);
         Take("shotgun");
-        Take("shotgun_ammo", 2);
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         var slide = player.GetComponentInChildren<WeaponSliderMover>().transform;
         for (int i = 0; i < 4; i++) { Tap(KeyCode.Mouse0); Host.RunFor(0.9f); }
         Assert.Equal("2 / 2", Text("Slot2Amount"));
@@ -384,8 +386,9 @@ public class PlayerTests : GameTest
         Assert.Equal("", Text("PickupText"));
         Assert.Equal("rifle", Inv.FirstWeapon.spawnableName);
         Assert.True(Find<Image>("Slot1Icon").enabled);
-        Assert.Equal("30 / 0", Text("Slot1Amount"));
-        Take("rifle_ammo", 40);
+        Assert.Equal("0 / 0", Text("Slot1Amount"));   // it comes empty: ammo taken with it in hand loads it
+        Take("rifle_ammo", 70);
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Take("grenade");
         Take("health_kit");
         Assert.Equal("30 / 40", Text("Slot1Amount"));
@@ -438,7 +441,8 @@ public class PlayerTests : GameTest
         Tap(KeyCode.Alpha3);
         Hold(KeyCode.Mouse0, 0.3f);
         Assert.Equal(11, Inv.loadedRoundsPrimary);
-        Take("pistol");   // the pistol slot holds one: replaced, loaded full, the old one dropped
+        Take("pistol");   // the pistol slot holds one: replaced, loaded from the stock, the old one dropped
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Assert.Equal((2, 12), (player.activeWeaponSlot, Inv.loadedRoundsPrimary));
         Assert.True(Dropped("pistol"));
         NoErrors();
