@@ -103,7 +103,7 @@ public class InventoryManager : MonoBehaviourPunCallbacks
         {
             if (item != null)
             {
-                Pickup(item.type, item.count, false);
+                Pickup(item.type, item.count);
                 item.OnPickup();
                 item = null;
             }
@@ -227,7 +227,7 @@ public class InventoryManager : MonoBehaviourPunCallbacks
             Stock[type] = type.carryingLimit;
         
             // Drop the overflow weapon
-            GameManager.instance.SpawnPickup(type.spawnableName, transform.position + transform.forward);
+            GameManager.instance.SpawnPickup(type.spawnableName, transform.position + transform.forward, stock - carryingLimit);
         }
 
         UIManager.UpdateInventory(this);

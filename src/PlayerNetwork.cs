@@ -362,6 +362,7 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
         {
             selectedNadeIndex = nadeI;
             selectedWeaponIndex = weaponI;
+            selectedUsableIndex = usableI;
             return;
         }
         if (data.isThrowable)
@@ -463,7 +464,7 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
             partyId = (string)stream.ReceiveNext();
             partyname = (string)stream.ReceiveNext();
 
-            if (prevActiveWeapon != selectedWeaponIndex || prevActiveNade != selectedNadeIndex)
+            if (prevActiveWeapon != selectedWeaponIndex || prevActiveNade != selectedNadeIndex || prevActiveUsable != selectedUsableIndex)
                 UpdateActiveWeapon();
 
             prevActiveWeapon = selectedWeaponIndex;
@@ -654,6 +655,9 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
 
                     foreach (var item in InventoryManager.instance.Stock)
                     {
+                        // A used-up stock entry stays at 0 and drops nothing.
+                        if (item.Value <= 0)
+                            continue;
                         currentAngle += Mathf.Deg2Rad * 360 / 10;
                         float paraSin = Mathf.Sin(currentAngle);
                         float paraCos = Mathf.Cos(currentAngle);
@@ -695,18 +699,22 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
                 if (InventoryManager.instance.PrimaryWeapon != null)
                     lootDrop.Add(InventoryManager.instance.PrimaryWeapon, 1);
 
-                for (int i = 0; i < lootDrop.Count; i++)
-                {
-                    float angle = Mathf.Lerp(0, 360, i / (float)lootDrop.Count);
-                    float paraSin = Mathf.Sin(Mathf.Deg2Rad * angle);
-                    float paraCos = Mathf.Cos(Mathf.Deg2Rad * angle);
-                    float radius = 1.5f;
+                // Outside deathmatch the pickups above already dropped all of it.
+                if (GameManager.desiredGameMode == GameModes.Deathmatch.ToString())
+                    for (int i = 0; i < lootDrop.Count; i++)
+                    {
+                        float angle = Mathf.Lerp(0, 360, i / (float)lootDrop.Count);
+                        float paraSin = Mathf.Sin(Mathf.Deg2Rad * angle);
+                        float paraCos = Mathf.Cos(Mathf.Deg2Rad * angle);
+                        float radius = 1.5f;
 
-                    Vector3 position = this.transform.position + new Vector3(paraSin * radius, 0.5f, paraCos * radius);
-                    var pair = lootDrop.ElementAt(i);
-                    Debug.Log($"spitting out {pair.Value} of {pair.Key.displayName}");
-                    GameManager.instance.SpawnCustomLoot(pair.Key.spawnableName, position, pair.Value);
-                }
+                        Vector3 position = this.transform.position + new Vector3(paraSin * radius, 0.5f, paraCos * radius);
+                        var pair = lootDrop.ElementAt(i);
+                        if (pair.Value <= 0)
+                            continue;
+                        Debug.Log($"spitting out {pair.Value} of {pair.Key.displayName}");
+                        GameManager.instance.SpawnCustomLoot(pair.Key.spawnableName, position, pair.Value);
+                    }
 
                 InventoryManager.ResetStocks();
                 CameraFollow.Pause();

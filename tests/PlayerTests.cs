@@ -14,6 +14,7 @@ public class PlayerTests : GameTest
     InventoryManager Inv => InventoryManager.instance;
     PlayerNetwork Net => player.playerNetwork;
     Vector3 Pos => player.transform.position;
+    float spawnRing;   // the most of the usable hold ring seen from the spawn to the round start
 
     // Enters the match room as the main menu leaves it, waits for the local player and the round start
     // (deathmatch loadout: pistol with 12 loaded and 30 pistol_ammo), and looks along +z.
@@ -25,7 +26,11 @@ public class PlayerTests : GameTest
         GameManager.tournamentMode = false;
         GameManager.RoomName = "game_room_" + mode + "#1";
         SceneManager.LoadScene(Scenes.Match);
-        Assert.True(Host.RunUntil(() => GameManager.localPlayer != null && GameManager.instance.StartTime > 0, 20));
+        Assert.True(Host.RunUntil(() =>
+        {
+            if (GameManager.localPlayer != null) spawnRing = Mathf.Max(spawnRing, Find<Image>("UsableSlotRing").fillAmount);
+            return GameManager.localPlayer != null && GameManager.instance.StartTime > 0;
+        }, 20));
         player = GameManager.localPlayer;
         CameraFollow.instance.x = 0;
         Assert.True(Host.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(player.transform.eulerAngles.y, 0)) < 0.5f, 3));
@@ -137,6 +142,11 @@ public class PlayerTests : GameTest
         Assert.Equal(1.5f, path, 1);   // the elevator moves 1.5 m/s between its limits
         Assert.InRange(lift.position.y, 0.1f, 6.1f);
         Assert.Equal(above, Pos.y - lift.position.y, 1);
+        var bob = Other(lift.position + Vector3.up);   // his client's platform change reaches his copy here, which relays nothing
+        PhotonServer.DeliverRpc(bob.photonView, "RpcSetParent", bob.photonView.Owner, "Elevator");
+        Host.Step(2);
+        Assert.Equal(lift, bob.transform.parent);
+        Assert.DoesNotContain(PhotonServer.Sent, m => m.Name == "RpcSetParent" && m.ViewID == bob.photonView.ViewID);
 
         var ramp = Find("MovingRamp").transform;
         Teleport(ramp.position + Vector3.up * 0.3f);
@@ -222,8 +232,9 @@ public class PlayerTests : GameTest
     public void Weapons_AutomaticFireRate_AutoReloadWhenEmpty_PartialReloads_ShotgunSlideAndCrosshairRecoil()
     {
         StartMatch();
-        Take("rifle");   // a weapon picked up with E comes loaded
-        Take("rifle_ammo", 40);
+        Take("rifle_ammo", 70);
+        Take("rifle");   // a weapon taken with E comes empty and loads from the stock
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Assert.Equal("30 / 40", Text("Slot1Amount"));
         Input.PressKey(KeyCode.Mouse0);
         Host.RunFor(0.3f);
@@ -239,8 +250,9 @@ public class PlayerTests : GameTest
         Tap(KeyCode.R);   // a full clip does not reload
         Assert.False(player.reloading);
 
+        Take("shotgun_ammo", 8);
         Take("shotgun");
-        Take("shotgun_ammo", 2);
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         var slide = player.GetComponentInChildren<WeaponSliderMover>().transform;
         for (int i = 0; i < 4; i++) { Tap(KeyCode.Mouse0); Host.RunFor(0.9f); }
         Assert.Equal("2 / 2", Text("Slot2Amount"));
@@ -287,8 +299,16 @@ public class PlayerTests : GameTest
         Assert.Equal("Grenade", Text("ThrowableSlotTitle"));
         Tap(KeyCode.Alpha4);
         Assert.Equal(3, player.activeWeaponSlot);
-        Teleport(new Vector3(0, 0.05f, 36));   // facing the wall 3.5 m ahead: the grenade stops close by
         var line = player.NadeTrajectoryRenderer;
+        Input.PressKey(KeyCode.Mouse0);   // put away unarmed before the release: no throw, the preview goes
+        Host.Step();
+        Tap(KeyCode.X);
+        Input.ReleaseKey(KeyCode.Mouse0);
+        Host.Step();
+        Assert.False(line.enabled);
+        Assert.Equal("1", Text("ThrowableSlotAmount"));
+        Tap(KeyCode.Alpha4);
+        Teleport(new Vector3(0, 0.05f, 36));   // facing the wall 3.5 m ahead: the grenade stops close by
         Input.PressKey(KeyCode.Mouse0);
         Host.RunFor(1);
         Assert.True(line.enabled && line.positionCount > 1);
@@ -310,6 +330,11 @@ public class PlayerTests : GameTest
         Assert.InRange(Net.shield - (100 - (10 - d) * 10), -0.5f, 0.5f);   // (range - distance) * damage, shield first
         Host.RunFor(2.1f);
         Assert.Empty(ObjectsPool.instance.borrowed["GrenadeBlast"]);   // back in the pool once its sound is over
+
+        var bob = Other(Pos + Vector3.forward * 3);   // killed now, the thrown grenade leaves no empty grenade to drop
+        for (int i = 0; i < 2; i++) PhotonServer.DeliverRpc(Net.photonView, "RpcOnHit", bob.photonView.Owner, bob.photonView.ViewID, 200f, Pos, "Body");
+        Host.Step(3);
+        Assert.DoesNotContain(Object.FindObjectsOfType<PickupItem>(), i => i.type.spawnableName == "grenade" && Vector3.Distance(i.transform.position, Pos) < 3);
         NoErrors();
     }
 
@@ -317,6 +342,7 @@ public class PlayerTests : GameTest
     public void Usables_HoldToUse_ShieldKitRefusedAtFull_HealthAndShieldBoosts()
     {
         StartMatch();
+        Assert.Equal(0f, spawnRing);   // nothing held since the spawn
         var bob = Other(new Vector3(3, 0.05f, 0));
         Take("shield_kit");
         Assert.Equal("1", Text("UsableSlotAmount"));
@@ -360,8 +386,9 @@ public class PlayerTests : GameTest
         Assert.Equal("", Text("PickupText"));
         Assert.Equal("rifle", Inv.FirstWeapon.spawnableName);
         Assert.True(Find<Image>("Slot1Icon").enabled);
-        Assert.Equal("30 / 0", Text("Slot1Amount"));
-        Take("rifle_ammo", 40);
+        Assert.Equal("0 / 0", Text("Slot1Amount"));   // it comes empty: ammo taken with it in hand loads it
+        Take("rifle_ammo", 70);
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Take("grenade");
         Take("health_kit");
         Assert.Equal("30 / 40", Text("Slot1Amount"));
@@ -400,34 +427,46 @@ public class PlayerTests : GameTest
         Assert.Equal(1, player.activeWeaponSlot);
         Take("rifle");   // a second of the same is not taken, but the pickup is used up
         Assert.Null(Inv.FirstWeapon);
-        Take("shotgun");   // the second slot selected and full: replaced
+        Take("shotgun");   // the second slot selected and full: replaced, the rifle dropped in front
         Assert.Null(Inv.FirstWeapon);
         Assert.Equal("shotgun", Inv.SecondWeapon.spawnableName);
+        bool Dropped(string loot) => Object.FindObjectsOfType<PickupItem>().Any(i => i.type.spawnableName == loot && Vector3.Distance(i.transform.position, Pos) < 2);
+        Assert.True(Dropped("rifle"));
         Tap(KeyCode.Alpha1);
-        Take("rifle");
+        Assert.True(Host.RunUntil(() => Text("PickupText") == "Press E to pickup Assault Rifle", 1));
+        Tap(KeyCode.E);   // taken back into the empty first slot
+        Host.RunFor(0.6f);
         Assert.Equal("rifle", Inv.FirstWeapon.spawnableName);
         Assert.Equal(0, player.activeWeaponSlot);
         Tap(KeyCode.Alpha3);
         Hold(KeyCode.Mouse0, 0.3f);
         Assert.Equal(11, Inv.loadedRoundsPrimary);
-        Take("pistol");   // the pistol slot holds one: replaced, loaded full
+        Take("pistol");   // the pistol slot holds one: replaced, loaded from the stock, the old one dropped
+        Assert.True(Host.RunUntil(() => !player.reloading, 3));
         Assert.Equal((2, 12), (player.activeWeaponSlot, Inv.loadedRoundsPrimary));
+        Assert.True(Dropped("pistol"));
         NoErrors();
     }
 
     [Theory]
-    [InlineData("Deathmatch", 100, 0)]   // deathmatch keeps all
-    [InlineData("BattleRoyale", 60, 1)]  // elsewhere the stock is cut to the limit and one round is dropped
-    public void CarryingLimit_AppliesOutsideDeathmatch(string mode, int stock, int dropped)
+    [InlineData("Deathmatch", 100, 0, 2)]   // deathmatch keeps all; a death drops the ammo and the pistol
+    [InlineData("BattleRoyale", 60, 1, 1)]  // elsewhere the stock is cut to the limit and the rest dropped; a death drops the ammo
+    public void CarryingLimit_AppliesOutsideDeathmatch_AndADeathDropsEachItemOnce(string mode, int stock, int dropped, int deathDrops)
     {
         StartMatch(mode);
         var ammo = Prefabs.Loot("pistol_ammo");
-        Inv.Pickup(ammo, 100 - Inv.getStock(ammo));   // the leftover-dropping pickup (E never drops, see InventoryManager.Update)
+        Take("pistol_ammo", 100 - Inv.getStock(ammo));
         Host.Step(3);
         Assert.Equal(stock, Inv.getStock(ammo));
         var drops = Object.FindObjectsOfType<PickupItem>().Where(i => i.type == ammo && Vector3.Distance(i.transform.position, Pos) < 3).ToList();
         Assert.Equal(dropped, drops.Count);
-        Assert.All(drops, d => Assert.Equal(1, d.count));
+        Assert.All(drops, d => Assert.Equal(100 - stock, d.count));
+
+        var bob = Other(Pos + Vector3.forward * 5);
+        int pickups = Object.FindObjectsOfType<PickupItem>().Length;
+        for (int i = 0; i < 2; i++) PhotonServer.DeliverRpc(Net.photonView, "RpcOnHit", bob.photonView.Owner, bob.photonView.ViewID, 200f, Pos, "Body");
+        Host.Step(3);
+        Assert.Equal(pickups + deathDrops, Object.FindObjectsOfType<PickupItem>().Length);
         NoErrors();
     }
 }
