@@ -9,14 +9,14 @@ public class CrosshairCustomAction_Advanced_E7 : CrosshairCustomAction
 
     public override void UpdateCustomAction()
     {
-        CLSurroundPolygons cLSurroundPolygons = base.GetCrosshairLayer("sidePolygons") as CLSurroundPolygons;
-        if (cLSurroundPolygons != null)
+        CLSurroundPolygons sidePolygons = GetCrosshairLayer("sidePolygons") as CLSurroundPolygons;
+        if (sidePolygons != null)
         {
             if (Input.GetMouseButtonDown(0))
             {
                 // A new click first applies any unfinished turn at once, so each click still ends
                 // on a 45-degree step.
-                cLSurroundPolygons.LayerAngle += addAngle;
+                sidePolygons.LayerAngle += addAngle;
                 addAngle = 45f;
             }
 
@@ -29,9 +29,9 @@ public class CrosshairCustomAction_Advanced_E7 : CrosshairCustomAction
             {
                 // At 300 degrees per second, capped at what is left, so a 45-degree turn takes
                 // 0.15 s.
-                float num = Mathf.Min(Time.deltaTime * 300f, addAngle);
-                cLSurroundPolygons.LayerAngle += num;
-                addAngle -= num;
+                float step = Mathf.Min(Time.deltaTime * 300f, addAngle);
+                sidePolygons.LayerAngle += step;
+                addAngle -= step;
             }
         }
     }

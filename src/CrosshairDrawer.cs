@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,8 +29,7 @@ public class CrosshairDrawer : MonoBehaviour
 
     private void Update()
     {
-        CrosshairShape[] array = shapes;
-        foreach (CrosshairShape crosshairShape in array)
+        foreach (CrosshairShape crosshairShape in shapes)
         {
             // Hidden shapes get no images in SetupRects, so there is nothing to lay out.
             if (crosshairShape.hide)
@@ -44,15 +42,15 @@ public class CrosshairDrawer : MonoBehaviour
                     // Spreads items evenly around a circle. With count 4 and rotation_mult 0 the
                     // angles are 0, 90, 180 and 270. Sin for x and cos for y put 0 at the top and
                     // go clockwise.
-                    float num = (float)j / (float)crosshairShape.count * 360f + crosshairShape.rotation_mult;
-                    float f = Mathf.Sin((float)Math.PI / 180f * num);
-                    float f2 = Mathf.Cos((float)Math.PI / 180f * num);
+                    float angle = (float)j / crosshairShape.count * 360f + crosshairShape.rotation_mult;
+                    float x = Mathf.Sin(Mathf.Deg2Rad * angle);
+                    float y = Mathf.Cos(Mathf.Deg2Rad * angle);
                     // Recoil scales only the distance from the centre, never the size.
-                    crosshairShape.GetRect(j).anchoredPosition = new Vector2(f, f2) * crosshairShape.offset_mult * (crosshairShape.isEffectedByRecoil ? recoil : 1f);
+                    crosshairShape.GetRect(j).anchoredPosition = new Vector2(x, y) * crosshairShape.offset_mult * (crosshairShape.isEffectedByRecoil ? recoil : 1f);
                     crosshairShape.GetRect(j).sizeDelta = crosshairShape.size;
                     // Subtracting the angle turns each item with its position, so every item keeps
                     // the same facing toward the centre.
-                    crosshairShape.GetRect(j).localEulerAngles = new Vector3(0f, 0f, crosshairShape.rotation - num);
+                    crosshairShape.GetRect(j).localEulerAngles = new Vector3(0f, 0f, crosshairShape.rotation - angle);
                 }
             }
             else
@@ -71,17 +69,17 @@ public class CrosshairDrawer : MonoBehaviour
     /// </summary>
     private bool ValidateStruct()
     {
-        if (base.transform.childCount != 2)
+        if (transform.childCount != 2)
         {
             return false;
         }
 
-        if (base.transform.GetChild(0).name != "Recoiled")
+        if (transform.GetChild(0).name != "Recoiled")
         {
             return false;
         }
 
-        if (base.transform.GetChild(1).name != "Static")
+        if (transform.GetChild(1).name != "Static")
         {
             return false;
         }
@@ -105,33 +103,32 @@ public class CrosshairDrawer : MonoBehaviour
 
     public void SetupRects()
     {
-        GameObject gameObject;
-        GameObject gameObject2;
+        GameObject recoiled;
+        GameObject unrecoiled;
         if (!ValidateStruct())
         {
             // Anything else under the drawer is destroyed before the two containers are rebuilt.
-            CustomExtensions.PurgeChildren(base.transform);
-            gameObject = new GameObject("Recoiled");
-            gameObject2 = new GameObject("Static");
-            gameObject.transform.parent = base.transform;
-            gameObject2.transform.parent = base.transform;
-            RectTransform rectTransform = gameObject.AddComponent<RectTransform>();
-            RectTransform rectTransform2 = gameObject2.AddComponent<RectTransform>();
-            rectTransform.anchoredPosition = Vector3.zero;
-            rectTransform2.anchoredPosition = Vector3.zero;
+            CustomExtensions.PurgeChildren(transform);
+            recoiled = new GameObject("Recoiled");
+            unrecoiled = new GameObject("Static");
+            recoiled.transform.parent = transform;
+            unrecoiled.transform.parent = transform;
+            RectTransform recoiledRect = recoiled.AddComponent<RectTransform>();
+            RectTransform unrecoiledRect = unrecoiled.AddComponent<RectTransform>();
+            recoiledRect.anchoredPosition = Vector3.zero;
+            unrecoiledRect.anchoredPosition = Vector3.zero;
         }
         else
         {
-            gameObject = base.transform.GetChild(0).gameObject;
-            gameObject2 = base.transform.GetChild(1).gameObject;
+            recoiled = transform.GetChild(0).gameObject;
+            unrecoiled = transform.GetChild(1).gameObject;
             // Containers are kept but their old images are removed.
-            CustomExtensions.PurgeChildren(base.transform.GetChild(0));
-            CustomExtensions.PurgeChildren(base.transform.GetChild(1));
+            CustomExtensions.PurgeChildren(transform.GetChild(0));
+            CustomExtensions.PurgeChildren(transform.GetChild(1));
         }
 
         drewItems = new Dictionary<CrosshairShape, RectTransform>();
-        CrosshairShape[] array = shapes;
-        foreach (CrosshairShape crosshairShape in array)
+        foreach (CrosshairShape crosshairShape in shapes)
         {
             if (!crosshairShape.hide)
             {
@@ -141,17 +138,17 @@ public class CrosshairDrawer : MonoBehaviour
                     for (int j = 0; j < crosshairShape.count; j++)
                     {
                         GameObject itemObject = new GameObject("item_" + j);
-                        Image component = itemObject.AddComponent<Image>();
+                        Image image = itemObject.AddComponent<Image>();
                         // Adding an Image also gives the object a RectTransform.
                         RectTransform rectTransform = itemObject.GetComponent<RectTransform>() ?? itemObject.AddComponent<RectTransform>();
-                        itemObject.transform.parent = ((!crosshairShape.isEffectedByRecoil) ? gameObject2.transform : gameObject.transform);
-                        float num = (float)j / (float)crosshairShape.count * 360f + crosshairShape.rotation_mult;
-                        float f = Mathf.Sin((float)Math.PI / 180f * num);
-                        float f2 = Mathf.Cos((float)Math.PI / 180f * num);
-                        rectTransform.anchoredPosition = new Vector2(f, f2) * crosshairShape.offset_mult * (crosshairShape.isEffectedByRecoil ? recoil : 1f);
+                        itemObject.transform.parent = crosshairShape.isEffectedByRecoil ? recoiled.transform : unrecoiled.transform;
+                        float angle = (float)j / crosshairShape.count * 360f + crosshairShape.rotation_mult;
+                        float x = Mathf.Sin(Mathf.Deg2Rad * angle);
+                        float y = Mathf.Cos(Mathf.Deg2Rad * angle);
+                        rectTransform.anchoredPosition = new Vector2(x, y) * crosshairShape.offset_mult * (crosshairShape.isEffectedByRecoil ? recoil : 1f);
                         rectTransform.sizeDelta = crosshairShape.size;
-                        rectTransform.localEulerAngles = new Vector3(0f, 0f, crosshairShape.rotation - num);
-                        component.sprite = crosshairShape.sprite;
+                        rectTransform.localEulerAngles = new Vector3(0f, 0f, crosshairShape.rotation - angle);
+                        image.sprite = crosshairShape.sprite;
                         list.Add(rectTransform);
                     }
                 }
@@ -160,7 +157,7 @@ public class CrosshairDrawer : MonoBehaviour
                     GameObject itemObject = new GameObject("item");
                     Image image = itemObject.AddComponent<Image>();
                     RectTransform rectTransform = itemObject.GetComponent<RectTransform>() ?? itemObject.AddComponent<RectTransform>();
-                    itemObject.transform.parent = ((!crosshairShape.isEffectedByRecoil) ? gameObject2.transform : gameObject.transform);
+                    itemObject.transform.parent = crosshairShape.isEffectedByRecoil ? recoiled.transform : unrecoiled.transform;
                     rectTransform.anchoredPosition = crosshairShape.offset * (crosshairShape.isEffectedByRecoil ? recoil : 1f);
                     rectTransform.sizeDelta = crosshairShape.size;
                     rectTransform.localEulerAngles = new Vector3(0f, 0f, crosshairShape.rotation);

@@ -10,7 +10,7 @@ public class m_DamageIndicator : MonoBehaviour
 {
     private const float m_MaxTimer = 8f;
 
-    private float m_Timer = 8f;
+    private float m_Timer = m_MaxTimer;
 
     public CanvasGroup m_CanvasGroup;
 
@@ -40,7 +40,7 @@ public class m_DamageIndicator : MonoBehaviour
     private IEnumerator RotateTowardsTarget()
     {
         // If the target is destroyed, the arrow keeps pointing at its last known position.
-        while (base.enabled)
+        while (enabled)
         {
             if (m_Target != null)
             {
@@ -48,11 +48,11 @@ public class m_DamageIndicator : MonoBehaviour
                 m_TargetRotation = m_Target.rotation;
             }
 
-            Vector3 vector = m_Player.position - m_TargetPosition;
-            m_TargetRotation = Quaternion.LookRotation(vector);
+            Vector3 direction = m_Player.position - m_TargetPosition;
+            m_TargetRotation = Quaternion.LookRotation(direction);
             // Moves the yaw part of the look rotation onto the screen's z axis, mirrored, so the
             // arrow turns flat in the UI plane.
-            m_TargetRotation.z = 0f - m_TargetRotation.y;
+            m_TargetRotation.z = -m_TargetRotation.y;
             m_TargetRotation.x = 0f;
             m_TargetRotation.y = 0f;
             // Adding the player's heading makes the direction relative to where the player faces.
@@ -99,13 +99,13 @@ public class m_DamageIndicator : MonoBehaviour
 
         // Unregisters before destroying itself, so the owner drops its reference first.
         m_UnregisterAction();
-        UnityEngine.Object.Destroy(base.gameObject);
+        Destroy(gameObject);
     }
 
     public void RestartIndicator()
     {
         // Restarting from full alpha skips the fade-in and holds for another 8 s.
-        m_Timer = 8f;
+        m_Timer = m_MaxTimer;
         StartIndicatorTimer();
     }
 }
