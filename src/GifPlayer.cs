@@ -18,7 +18,7 @@ public class GifPlayer : MonoBehaviour
     }
 
 
-    [ButtonInvoke("Half", null, ButtonInvoke.DisplayIn.PlayAndEditModes, "")]
+    [ButtonInvoke("Half")]
     public bool halfFrameRate = false;
 
     private void OnValidate()

@@ -45,7 +45,7 @@ public class KillLogManager : MonoBehaviour
         for (int i = steps; i > 0; i--)
         {
             var img = go.GetComponent<Image>();
-            img.color = new Color(img.color.r, img.color.g, img.color.b, (float)(i - 1) / (float)steps);
+            img.color = new Color(img.color.r, img.color.g, img.color.b, (i - 1) / (float)steps);
             yield return new WaitForSeconds(1f / steps);
         }
 

@@ -861,7 +861,7 @@ public class MainMenu : MonoBehaviourPunCallbacks, IOnEventCallback
 
 
 
-    System.Collections.IEnumerator Coroutine_JoinTourney()
+    IEnumerator Coroutine_JoinTourney()
     {
         WWWForm form = new WWWForm();
         btnEnterTournament.interactable = false;

@@ -40,7 +40,7 @@ public class SpecialLeaderboardPopulator : MonoBehaviour
             // replaces what the screen was showing.
             TVdisplay.material = black;
         }
-        tournamentNameTxt.text = (string)UserDataManager.instance.tournamentData["name"];
+        tournamentNameTxt.text = UserDataManager.instance.tournamentData["name"];
 
     }
 
@@ -60,7 +60,7 @@ public class SpecialLeaderboardPopulator : MonoBehaviour
     IEnumerator StartRefresh()
     {
         WWWForm form = new WWWForm();
-        form.AddField("mode", (string)UserDataManager.instance.tournamentData["name"]);
+        form.AddField("mode", UserDataManager.instance.tournamentData["name"]);
         using WWW req = new WWW(UserDataManager.GetApiUrl("get_leaderboard_custom"), form);
         yield return req;
         if (!string.IsNullOrEmpty(req.error) || req.text.Length == 0)

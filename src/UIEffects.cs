@@ -54,10 +54,10 @@ public class UIEffects : MonoBehaviour
 
     void AddNewTriggerEntry(EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> callback)
     {
-        var onMouseEnter = new EventTrigger.Entry();
-        onMouseEnter.eventID = type;
-        onMouseEnter.callback.AddListener(callback);
-        eventTrigger.triggers.Add(onMouseEnter);
+        var entry = new EventTrigger.Entry();
+        entry.eventID = type;
+        entry.callback.AddListener(callback);
+        eventTrigger.triggers.Add(entry);
     }
 
     /// <summary>
@@ -103,12 +103,12 @@ public class UIEffects : MonoBehaviour
     {
         // An enter within 0.05 s of the last enter or exit is ignored, which damps flicker at
         // edges.
-        if (UnityEngine.Time.time - 0.05f < lastInputTime)
+        if (Time.time - 0.05f < lastInputTime)
         {
             return;
         }
 
-        lastInputTime = UnityEngine.Time.time;
+        lastInputTime = Time.time;
 
         Debug.Log("OnEnter");
         isHighlighted = true;
@@ -118,12 +118,12 @@ public class UIEffects : MonoBehaviour
     void OnMouseExit(BaseEventData e)
     {
         // An exit within 0.02 s of the last input is ignored.
-        if (UnityEngine.Time.time - 0.02f < lastInputTime)
+        if (Time.time - 0.02f < lastInputTime)
         {
             return;
         }
 
-        lastInputTime = UnityEngine.Time.time;
+        lastInputTime = Time.time;
         isHighlighted = false;
         UIAudioManager.PlayClip(preset.unhoverSFX);
 
