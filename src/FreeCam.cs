@@ -18,40 +18,39 @@ public class FreeCam : MonoBehaviour
 
     private void Update()
     {
-        // fastMode holds this frame's speed, not a flag.
-        var fastMode = (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) ? movementSpeed * fastMovementMultiplier : movementSpeed;
+        var speed = (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) ? movementSpeed * fastMovementMultiplier : movementSpeed;
 
         if (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow))
         {
-            transform.position = transform.position + (-transform.right * fastMode * Time.deltaTime);
+            transform.position = transform.position + (-transform.right * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow))
         {
-            transform.position = transform.position + (transform.right * fastMode * Time.deltaTime);
+            transform.position = transform.position + (transform.right * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow))
         {
-            transform.position = transform.position + (transform.forward * fastMode * Time.deltaTime);
+            transform.position = transform.position + (transform.forward * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow))
         {
-            transform.position = transform.position + (-transform.forward * fastMode * Time.deltaTime);
+            transform.position = transform.position + (-transform.forward * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.Q))
         {
-            transform.position = transform.position + (transform.up * fastMode * Time.deltaTime);
+            transform.position = transform.position + (transform.up * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.E))
         {
-            transform.position = transform.position + (-transform.up * fastMode * Time.deltaTime);
+            transform.position = transform.position + (-transform.up * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.R) || Input.GetKey(KeyCode.PageUp))
         {
-            transform.position = transform.position + (Vector3.up * fastMode * Time.deltaTime);
+            transform.position = transform.position + (Vector3.up * speed * Time.deltaTime);
         }
         if (Input.GetKey(KeyCode.F) || Input.GetKey(KeyCode.PageDown))
         {
-            transform.position = transform.position + (-Vector3.up * fastMode * Time.deltaTime);
+            transform.position = transform.position + (-Vector3.up * speed * Time.deltaTime);
         }
 
 

@@ -165,8 +165,7 @@ public class FreeCamPathTool : MonoBehaviour
 
             // Each pass takes its own copy of i, so every button's listener teleports to its own
             // waypoint instead of the final loop value.
-            int _i = 0;
-            _i = i;
+            int _i = i;
             go.GetComponent<Button>().onClick.AddListener(() => TeleportToWaypoint(_i) );
             go.transform.GetChild(0).GetComponent<TMP_Text>().text = (i + 1).ToString();
         }

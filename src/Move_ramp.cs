@@ -49,11 +49,11 @@ public class Move_ramp : MonoBehaviourPunCallbacks, IPunObservable
         {
             // Receivers move their angle halfway toward the sender's each update instead of
             // snapping, the short way round across the wrap at 360.
-            float sinR = (float)stream.ReceiveNext();
+            float receivedAngle = (float)stream.ReceiveNext();
 
-            if (!Mathf.Approximately(a, sinR))
+            if (!Mathf.Approximately(a, receivedAngle))
             {
-                a = Mathf.LerpAngle(a, sinR, 0.5f);
+                a = Mathf.LerpAngle(a, receivedAngle, 0.5f);
             }
         }
     }

@@ -12,21 +12,21 @@ public class PlayerMoveOnSphere : MonoBehaviour
     void Update()
     {
         // Get the JumpShot input controls
-        var right = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
-        if (right.magnitude > 0)
+        var move = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
+        if (move.magnitude > 0)
         {
             // Transform input into world space controls
-            right = Camera.main.transform.rotation * right;
-            if (right.magnitude > 0.001f)
+            move = Camera.main.transform.rotation * move;
+            if (move.magnitude > 0.001f)
             {
-                transform.position += right * (speed * Time.deltaTime);
+                transform.position += move * (speed * Time.deltaTime);
 
                 if (rotatePlayer)
                 {
                     // Turns rotationDamping into a frame-rate-independent fraction of the turn to
                     // apply this frame.
                     var blend = Cinemachine.Utility.Damper.Damp(1, rotationDamping, Time.deltaTime);
-                    var desired = Quaternion.LookRotation(right.normalized, transform.up);
+                    var desired = Quaternion.LookRotation(move.normalized, transform.up);
                     transform.rotation = Quaternion.Slerp(transform.rotation, desired, blend);
                 }
             }

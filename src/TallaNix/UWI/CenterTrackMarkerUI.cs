@@ -246,7 +246,7 @@ namespace TallaNix.UWI
                 }
             }
 
-            //Direction(x, y) to angle(rads) ==> Mathftan2(y, x)==> to deg multiply by Mathf.Rad2Deg
+            //Direction(x, y) to angle(rads) ==> Mathf.Atan2(y, x)==> to deg multiply by Mathf.Rad2Deg
 
             //Compute direction as angle-axis, relative to UP vector(This is for letting Waypoint UI up arrow direction the waypoint target)
             Quaternion newRot = Quaternion.LookRotation(dir, Vector3.forward);

@@ -10,7 +10,7 @@ namespace TallaNix.UWI
         public void ApplyRotation(float angle)
         {
             // Only Z is set, replacing any X/Y tilt; RotationOffset adds to every angle.
-            transform.transform.eulerAngles = new Vector3(0, 0, angle + RotationOffset);
+            transform.eulerAngles = new Vector3(0, 0, angle + RotationOffset);
         }
     }
 }
