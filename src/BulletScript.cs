@@ -7,7 +7,7 @@ public class BulletScript : MonoBehaviour
     private void Start()
     {
         // Scheduled once at Start, so a later change to expiryTime has no effect.
-        Object.Destroy(gameObject, expiryTime);
+        Destroy(gameObject, expiryTime);
     }
 
     private void Update()

@@ -89,7 +89,7 @@ public class CameraFollow : MonoBehaviour
     private void OnSettingsChanged()
     {
         // PlayerPrefs returns 0 for an unset key, and a sensitivity of 0 stops mouse look.
-        lookSensitivity = PlayerPrefs.GetFloat("looksense");
+        lookSensitivity = PlayerPrefs.GetFloat(SettingsManager.LOOKSENS_PREF_KEY);
         movingFovIncrease = SettingsManager.instance.cameraFovSlider.value;
     }
 
@@ -281,7 +281,7 @@ public class CameraFollow : MonoBehaviour
             // The shake fades out linearly over 25 frames, with the multiplier going from 24/25
             // down to 0.
             float intensityMultiplier = (float)shakeIndex / SHAKE_FRAMES;
-            transform.position += new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1, 1f)) * shakeIntensity * intensityMultiplier;
+            transform.position += new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1, 1f)) * shakeIntensity * intensityMultiplier;
         }
     }
 

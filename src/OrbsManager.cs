@@ -68,7 +68,7 @@ public class OrbsManager : MonoBehaviourPunCallbacks
 
     public void OnPickup(OrbPickup orb)
     {
-        base.photonView.RPC("RpcOnOrbPickup", RpcTarget.All, new object[] { orb.index});
+        photonView.RPC("RpcOnOrbPickup", RpcTarget.All, orb.index);
     }
 
     [PunRPC]

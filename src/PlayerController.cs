@@ -458,13 +458,13 @@ public class PlayerController : MonoBehaviourPunCallbacks
     {
         switch (index)
         {
-            case 0: return inventoryManager.FirstWeapon;
-            case 1: return inventoryManager.SecondWeapon;
-            case 2: return inventoryManager.PrimaryWeapon;
-            case 3:
+            case (int)WeaponSlot.FIRST: return inventoryManager.FirstWeapon;
+            case (int)WeaponSlot.SECOND: return inventoryManager.SecondWeapon;
+            case (int)WeaponSlot.TERTIARY: return inventoryManager.PrimaryWeapon;
+            case (int)WeaponSlot.THROWABLE:
                 inventoryManager.CycleThrowable();
                 return inventoryManager.EquippedThrowable;
-            case 4: return inventoryManager.EquippedUsable;
+            case (int)WeaponSlot.USABLES: return inventoryManager.EquippedUsable;
         }
 
         return null;
@@ -717,19 +717,19 @@ public class PlayerController : MonoBehaviourPunCallbacks
             if (reloading)
                 return;
 
-            if (inventoryManager.loadedRounds1 <= 0 && activeWeaponSlot == 0)
+            if (inventoryManager.loadedRounds1 <= 0 && activeWeaponSlot == (int)WeaponSlot.FIRST)
             {
                 Debug.Log("Reload to shoot");
                 AutoReload();
                 return;
             }
-            else if (inventoryManager.loadedRounds2 <= 0 && activeWeaponSlot == 1)
+            else if (inventoryManager.loadedRounds2 <= 0 && activeWeaponSlot == (int)WeaponSlot.SECOND)
             {
                 Debug.Log("Reload to shoot");
                 AutoReload();
                 return;
             }
-            else if (inventoryManager.loadedRoundsPrimary <= 0 && activeWeaponSlot == 2)
+            else if (inventoryManager.loadedRoundsPrimary <= 0 && activeWeaponSlot == (int)WeaponSlot.TERTIARY)
             {
                 Debug.Log("Reload to shoot");
                 AutoReload();
@@ -873,7 +873,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
             return;
         }
 
-        if (activeWeaponSlot == 0)
+        if (activeWeaponSlot == (int)WeaponSlot.FIRST)
         {
             if (!CanReload(inventoryManager.FirstWeapon, inventoryManager.loadedRounds1))
             {
@@ -881,7 +881,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
                 return;
             }
         }
-        else if (activeWeaponSlot == 1)
+        else if (activeWeaponSlot == (int)WeaponSlot.SECOND)
         {
             if (!CanReload(inventoryManager.SecondWeapon, inventoryManager.loadedRounds2))
             {
@@ -956,15 +956,15 @@ public class PlayerController : MonoBehaviourPunCallbacks
         if (WeaponTypeInHand == null)
             return;
 
-        if (!(WeaponTypeInHand.ammo == null))
+        if (WeaponTypeInHand.ammo != null)
         {
             int loadedSlot = 0;
 
-            if (activeWeaponSlot == 0)
+            if (activeWeaponSlot == (int)WeaponSlot.FIRST)
                 loadedSlot = inventoryManager.loadedRounds1;
-            else if (activeWeaponSlot == 1)
+            else if (activeWeaponSlot == (int)WeaponSlot.SECOND)
                 loadedSlot = inventoryManager.loadedRounds2;
-            else if (activeWeaponSlot == 2)
+            else if (activeWeaponSlot == (int)WeaponSlot.TERTIARY)
                 loadedSlot = inventoryManager.loadedRoundsPrimary;
 
             if (inventoryManager.getStock(WeaponTypeInHand.ammo) > 0 && loadedSlot <= 0)
@@ -974,7 +974,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
 
     void ReloadBullets()
     {
-        if (activeWeaponSlot == 0)
+        if (activeWeaponSlot == (int)WeaponSlot.FIRST)
         {
             // Fills the clip by the number missing, capped by stock. Example: clip 30, loaded 12,
             // stock 10 gives 10.
@@ -982,13 +982,13 @@ public class PlayerController : MonoBehaviourPunCallbacks
             inventoryManager.loadedRounds1 += toFill;
             inventoryManager.Stock[inventoryManager.FirstWeapon.ammo] -= toFill;
         }
-        else if (activeWeaponSlot == 1)
+        else if (activeWeaponSlot == (int)WeaponSlot.SECOND)
         {
             int toFill = Mathf.Clamp(inventoryManager.SecondWeapon.roundsPerClip - inventoryManager.loadedRounds2, 0, inventoryManager.Stock.GetValueOrDefault(inventoryManager.SecondWeapon.ammo));
             inventoryManager.loadedRounds2 += toFill;
             inventoryManager.Stock[inventoryManager.SecondWeapon.ammo] -= toFill;
         }
-        else if (activeWeaponSlot == 2)
+        else if (activeWeaponSlot == (int)WeaponSlot.TERTIARY)
         {
             int toFill = Mathf.Clamp(inventoryManager.PrimaryWeapon.roundsPerClip - inventoryManager.loadedRoundsPrimary, 0, inventoryManager.Stock.GetValueOrDefault(inventoryManager.PrimaryWeapon.ammo));
             inventoryManager.loadedRoundsPrimary += toFill;
@@ -1608,7 +1608,7 @@ public class PlayerController : MonoBehaviourPunCallbacks
     public void OnDeath()
     {
         isActive = false;
-        activeWeaponSlot = -1;
+        activeWeaponSlot = (int)WeaponSlot.NONE;
         UpdateWeapon();
     }
 

@@ -314,9 +314,9 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		if (anim.GetFloat("movingSpeed") > movingSpeedRunThreshold)
 			return;
 
-		FootstepClipsEntry labeledEntries = GetFootstepClips();
+		FootstepClipsEntry footstepClips = GetFootstepClips();
 		// Volume scales with movingSpeed, so a standing player makes no sound.
-		shortRangeSource.PlayOneShot(labeledEntries.walkClips[UnityEngine.Random.Range(0, labeledEntries.walkClips.Length)], labeledEntries.walkVolumeMultiplier * anim.GetFloat("movingSpeed"));
+		shortRangeSource.PlayOneShot(footstepClips.walkClips[UnityEngine.Random.Range(0, footstepClips.walkClips.Length)], footstepClips.walkVolumeMultiplier * anim.GetFloat("movingSpeed"));
 	}
 
 	public void PlayRunFootstep()
@@ -327,8 +327,8 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		if (anim.GetFloat("movingSpeed") < movingSpeedRunThreshold)
 			return;
 
-		FootstepClipsEntry labeledEntries = GetFootstepClips();
-		shortRangeSource.PlayOneShot(labeledEntries.runClips[UnityEngine.Random.Range(0, labeledEntries.runClips.Length)], labeledEntries.runVolumeMultiplier * anim.GetFloat("movingSpeed")); 
+		FootstepClipsEntry footstepClips = GetFootstepClips();
+		shortRangeSource.PlayOneShot(footstepClips.runClips[UnityEngine.Random.Range(0, footstepClips.runClips.Length)], footstepClips.runVolumeMultiplier * anim.GetFloat("movingSpeed")); 
 	}
 
 	public void PlaySquatFootstep()
@@ -336,9 +336,9 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 		if (anim.GetBool("sliding"))
 			return;
 
-		FootstepClipsEntry labeledEntries = GetFootstepClips();
+		FootstepClipsEntry footstepClips = GetFootstepClips();
 
-		shortRangeSource.PlayOneShot(labeledEntries.squatClips[UnityEngine.Random.Range(0, labeledEntries.squatClips.Length)], labeledEntries.squatVolumeMultiplier * anim.GetFloat("movingSpeed"));
+		shortRangeSource.PlayOneShot(footstepClips.squatClips[UnityEngine.Random.Range(0, footstepClips.squatClips.Length)], footstepClips.squatVolumeMultiplier * anim.GetFloat("movingSpeed"));
 	}
 
 	/// <summary>
@@ -531,7 +531,7 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 	private void CheckForWhoosh(Vector3 endPoint)
 	{
 		float distance = Vector3.Distance(transform.position, endPoint);
-		PlayerNetwork[] allPlayers = UnityEngine.Object.FindObjectsOfType<PlayerNetwork>();
+		PlayerNetwork[] allPlayers = FindObjectsOfType<PlayerNetwork>();
 		bool hasFound = false;
 
 		foreach (PlayerNetwork net in allPlayers)
@@ -549,7 +549,7 @@ public class PlayerFX : MonoBehaviourPunCallbacks
 			{
 				// Sample fraction is index*2/distance. Example: distance 10 gives samples at 0,
 				// 0.2, ... 0.8 of the path.
-				Vector3 pos = Vector3.Lerp(transform.position, endPoint, (float)index / (float)distance * 2f);
+				Vector3 pos = Vector3.Lerp(transform.position, endPoint, (float)index / distance * 2f);
 
 				if (Vector3.Distance(net.transform.position, pos) < 1f)
 				{

@@ -152,7 +152,7 @@ public class PlayerNetwork : MonoBehaviourPunCallbacks, IPunObservable
             }
             else
             {
-                waypointMarker.WaypointProperties.MaxDistance = BATTLE_SOUNDS_PERIOD;
+                waypointMarker.WaypointProperties.MaxDistance = 20;
                 waypointMarker.WaypointProperties.onScreenImageColor = Color.red;
             }
         }

@@ -732,7 +732,7 @@ void Update()
 
             op += Time.deltaTime;
 
-            txtpopupPanel.color = new UnityEngine.Color(1, 1, 1, op);
+            txtpopupPanel.color = new Color(1, 1, 1, op);
 
             yield return null;
         }
@@ -743,7 +743,7 @@ void Update()
 
             op -= Time.deltaTime;
 
-            txtpopupPanel.color = new UnityEngine.Color(1, 1, 1, op);
+            txtpopupPanel.color = new Color(1, 1, 1, op);
 
             yield return null;
         }
@@ -752,7 +752,7 @@ void Update()
         // The fade-out loop can leave op slightly below zero, so alpha is set to exactly 0 at the
         // end.
         if (popup == txtpopupCount)
-            txtpopupPanel.color = new UnityEngine.Color(1, 1, 1, 0);
+            txtpopupPanel.color = new Color(1, 1, 1, 0);
     }
 
     public void ShowDoubleKill()
